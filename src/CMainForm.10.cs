@@ -145,7 +145,7 @@ namespace ECULogger
 		/// clearlogger_states_index. Changing the length or values changes what is sent at each
 		/// step.
 		/// </summary>
-		static byte[] clearlogger_states = { 0, 0, 0, 2, 2 };
+		static byte[] clearlogger_states = { 2, 2, 0, 0, 0 };
 		static int clearlogger_states_index = 0; // initialize the clearlogger counter to first state. This changes progressively
 		/// <summary>
 		/// -1 means no clearlogger call is pending. Any other value blocks a new call until the

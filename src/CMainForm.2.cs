@@ -4,108 +4,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Dialogs;
 
 namespace ECULogger
 {
 	public partial class CMainForm : System.Windows.Forms.Form
 	{
-		private CEcbClient m_ecbclient = null;
-		private CDeviceXML m_devicedatabase = null;
-		private CConfigurationFile m_configfile = null;
-		private CECUConfiguration m_ecuconfigfile = null;
-		private UserSettings m_usersettings = null;
-
-		private BackgroundWorker m_ecujob_connection = null;
-		private BackgroundWorker m_ecujob_periodic = null;
-
-		/// <summary>
-		/// Written only at the end of PeriodicTimer100Msec, after the whole tick has been
-		/// evaluated.
-		/// </summary>
-		private ecustate_t m_ecustate = ecustate_t.ECU_INIT;
-		private bool m_bUpdatingDeviceDatabase = false;
-		private bool m_bDataTransferECU = false;
-		private bool m_bReadingLoggerDataECU = false;
-		private bool m_bPitlaneModeActive = false;
-		private bool m_loggeddata_reversed = false;
-		private DateTime m_lastModifiedDatabase;
-
-		/// <summary>
-		/// These two limits stand in for the channel limits in UpdateGUIElements when the database
-		/// gives no positive maximum channel count.
-		/// </summary>
-		private const int DataFreq6Hz = 32;
-		private const int DataFreq3Hz = 64;
-
-		private Button btnDeviceDatabase;
-		private Button btnReadECUConfig;
-		private ListView lstViewChannels;
-		private RadioButton btnRadioFiltered;
-		private RadioButton btnRadioAll;
-		private RadioButton btnRadioOffsetCorrectable;
-		private ListView lstViewSelectedChannels;
-		private ListView lstViewOffsetCorrChannels;
-		private Button btnAddChannel;
-		private Button btnRemoveChannel;
-		private Button btnRemoveOffsetCorrectable;
-		private Button btnSelectOffsetCorrectable;
-		private Button btnDeselectOffsetCorrectable;
-		private Button btnWriteECUConfig;
-		private Button btnLoadConfigFile;
-		private ComboBox cmbLoggerConfigFile;
-		private Button btnSaveConfigFile;
-		private ComboBox cmbDeviceDatabase;
-		private Button btnNewConfigFile;
-		private Button btnReadData;
-		private Label txtStatusMsg;
-		private Button btnReadDataReverse;
-Label txtEcuTypeVerification;
-		private Label txtDatabaseEcuType;
-		private Label txtDeviceEcuType;
-		private Button btnReadDataPitlane;
-
-		//Database Info
-		private static int database_canaddr_reception = -1;
-		private static int database_canaddr_transmit = -1;
-		private static int database_canspeed = -1;
-		private static int database_memorysize = 0;
-		private static bool database_isBigEndian = true;
-		private static int database_pagesize = 0;
-		private static int database_maxchannels = 0;
-		private static ecutype_t database_ecutype = ecutype_t.unknown;
-
-		//ECU Memory Table Addresses
-		private static uint statictable_address = uint.MaxValue;
-		private static uint clearlogger_address = uint.MaxValue;
-		private static uint stoplogger_address = uint.MaxValue;
-		private static uint runstate_address = uint.MaxValue;
-		private static uint configsetup_address = uint.MaxValue;
-		private static uint channelinfo_address = uint.MaxValue;
-		private static uint datastart_address = uint.MaxValue;
-		private static uint dataend_address = uint.MaxValue;
-		private static uint firmwarename_address = uint.MaxValue;
-		private static uint erasefeedback_address = uint.MaxValue;
-
-		//ECU Memory Variables
-		private static ecutype_t? device_ecutype = null;
-		/// <summary>
-		/// Five-entry histories behind the filtered values. ResetConnection restores these exact
-		/// starting contents.
-		/// </summary>
-		private static byte[] clearlogger_states = {(byte)2, (byte)2, (byte)0, (byte)0, (byte)0};
-		private static int clearlogger_states_index = 0;
-		private static int clearlogger_filtered = -1;
-		private static int percentage_erased = -1;
-		private static int prev_percentage_erased = -1;
-		private static byte[] runlogger_states = {(byte)0, (byte)0, (byte)0, (byte)1, (byte)1};
-		private static int runlogger_states_index = 0;
-		private static int runlogger_filtered = -1;
-		private static int logger_framesize = -1;
-		private static int logger_frametime = -1;
-		private static int logger_usedmemory = -1;
-
 		/// <summary>
 		/// Runs every 100 ms on the UI thread and drives the ECU state machine. It works on a local
 		/// copy of the state and commits it only at the end, so the status label, the log and the

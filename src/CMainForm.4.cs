@@ -7,7 +7,6 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Services;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.WindowsAPICodePack.Shell;
 
 namespace ECULogger
 {
@@ -37,7 +36,7 @@ namespace ECULogger
             m_bDataTransferECU = true;
 
             logDebugMsg("Start Write Logger configuration from ECU");
-			txtStatusMsg.Text = ECULogger.Properties.strings.txtStatusWritingConfig;
+			txtStatusMsg.Text = ECULogger.strings.txtStatusWritingConfig;
 			txtStatusMsg.BackColor = Color.Orange;
 			UpdateGUIElements();
 
@@ -61,7 +60,7 @@ namespace ECULogger
 				if (m_ecbclient.ConnectToCommServer() == false)
 				{
                     logDebugMsg("ERROR not able to connect to comm server");
-					error = ECULogger.Properties.strings.txtErrEFICommServer;
+					error = ECULogger.strings.txtErrEFICommServer;
 
 				}
 
@@ -69,7 +68,7 @@ namespace ECULogger
 				if (String.IsNullOrEmpty(error) && (m_ecbclient.IsInterfaceConnected() == false))
 				{
                     logDebugMsg("no EFI interface found! Please connect an EFI interface.");
-                    error = ECULogger.Properties.strings.txtErrEFIInterface;
+                    error = ECULogger.strings.txtErrEFIInterface;
                 }
 
                 //check if communication partner has permissions to write config (necessary for security access)
@@ -83,7 +82,7 @@ namespace ECULogger
                         permissions != CEcbClient.LoggerAuthorisations_t.CHANGECONFIG_PERMISSION)
                     {
                         logDebugMsg(String.Format("EFI Interface does not have correct permissions to change the config: {0}", permissions));
-                        error = ECULogger.Properties.strings.txtErrEFIInterPermissMod + "\n" + ECULogger.Properties.strings.txtErrContactSupplier;
+                        error = ECULogger.strings.txtErrEFIInterPermissMod + "\n" + ECULogger.strings.txtErrContactSupplier;
                     }
                 }
 
@@ -262,7 +261,7 @@ namespace ECULogger
 						if (time_out.ElapsedMilliseconds > StopLoggerTimeOutMs)
 						{
                             logDebugMsg(String.Format("ERROR time out waiting on logger to stop: {0:0.00} sec", (float)time_out.ElapsedMilliseconds / 1000));
-							error = String.Format("{0}: {1:0.00} sec", ECULogger.Properties.strings.txtErrTimeOutLoggerStop, (float)time_out.ElapsedMilliseconds / 1000);
+							error = String.Format("{0}: {1:0.00} sec", ECULogger.strings.txtErrTimeOutLoggerStop, (float)time_out.ElapsedMilliseconds / 1000);
 							break;
 						}
 
@@ -328,9 +327,9 @@ namespace ECULogger
 
 			} else {
 				//show the error message
-				txtStatusMsg.Text = ECULogger.Properties.strings.txtStatusWriteConfigErr;
+				txtStatusMsg.Text = ECULogger.strings.txtStatusWriteConfigErr;
 				txtStatusMsg.BackColor = Color.IndianRed;
-				MessageBox.Show(this, error, ECULogger.Properties.strings.txtError, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBox.Show(this, error, ECULogger.strings.txtError, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				// On failure the transfer flag is released and a refresh is forced, since the
 				// logger may already have been stopped or the interface reconfigured.
 				m_ecustate = ecustate_t.REFRESH_NEEDED;

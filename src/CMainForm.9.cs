@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using System.Resources;
 using System.Diagnostics;
 using System.IO;
