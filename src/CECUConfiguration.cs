@@ -17,7 +17,7 @@ namespace ECULogger
             public byte size;
         }
 
-        public CECUConfiguration(StreamWriter tempfile, Encoding encoding) { throw new NotImplementedException("issue 5"); }
+        public CECUConfiguration(StreamWriter tempfile, Encoding encoding) { }
 
         public void LoadECUConfigHeader(byte[] data) { throw new NotImplementedException("issue 5"); }
         public void LoadECUConfigSetup(byte[] data, int maxChannels) { throw new NotImplementedException("issue 5"); }
@@ -33,7 +33,7 @@ namespace ECULogger
         public uint GetChannelAddress(int i) { throw new NotImplementedException("issue 5"); }
         public void SetDataInfoTableChannel(int i, uint addr, byte size) { throw new NotImplementedException("issue 5"); }
 
-        public void resetRealTimeData() { throw new NotImplementedException("issue 5"); }
+        public void resetRealTimeData() { }
         public bool isInValidRealTimeFreqCounters() { throw new NotImplementedException("issue 5"); }
         public bool isInValidRealTimeChSizes() { throw new NotImplementedException("issue 5"); }
         public void LoadRealTimeFreqCounters(byte[] counters) { throw new NotImplementedException("issue 5"); }

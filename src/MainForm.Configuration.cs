@@ -5,7 +5,7 @@ namespace ECULogger
 {
     public partial class CMainForm : Form
     {
-        private void LoadConfigChannels() { throw new NotImplementedException("issue 4"); }
+        private void LoadConfigChannels() { UpdateGUIloggingSpeed(true); }
         private void ClickedBtnAddChannel(object sender, EventArgs e) { throw new NotImplementedException("issue 4"); }
         private void ClickedBtnRemoveChannel(object sender, EventArgs e) { throw new NotImplementedException("issue 4"); }
         private void ClickedBtnSelectOffsetCorrectable(object sender, EventArgs e) { throw new NotImplementedException("issue 4"); }

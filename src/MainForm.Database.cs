@@ -6,7 +6,7 @@ namespace ECULogger
     public partial class CMainForm : Form
     {
         private bool LoadDeviceDatabase(string path) { throw new NotImplementedException("issue 3"); }
-        private void LoadDeviceChannels() { throw new NotImplementedException("issue 3"); }
+        private void LoadDeviceChannels() { lstViewChannels.VirtualListSize = 0; }
         private void lstViewChannels_RetrieveVirtualItem(object sender, RetrieveVirtualItemEventArgs e) { throw new NotImplementedException("issue 3"); }
         private void lstViewChannels_CacheVirtualItems(object sender, CacheVirtualItemsEventArgs e) { throw new NotImplementedException("issue 3"); }
         private void ChangedBtnRadioChannels(object sender, EventArgs e) { throw new NotImplementedException("issue 3"); }
