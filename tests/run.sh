@@ -7,9 +7,12 @@ export MONO_IOMAP=all
 dotnet build tests/ECULogger.Tests/ECULogger.Tests.csproj -nologo -v q || exit 1
 runner="$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 -name xunit.console.exe | head -n 1)"
 out="$(mktemp)"
-xvfb-run -a mono "$runner" tests/ECULogger.Tests/bin/Debug/net48/ECULogger.Tests.dll -parallel none "$@" 2>&1 | tee "$out"
+# The tests get their own home folder, so the user settings and storage folders they create
+# (application data and documents under Mono follow HOME) never touch the user's own.
+testhome="$(mktemp -d)"
+HOME="$testhome" XDG_CONFIG_HOME="$testhome/.config" xvfb-run -a mono "$runner" tests/ECULogger.Tests/bin/Debug/net48/ECULogger.Tests.dll -parallel none "$@" 2>&1 | tee "$out"
 summary="$(grep -E 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+' "$out" | tail -n 1)"
-rm -f "$out"
+rm -rf "$out" "$testhome"
 total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')
 errors=$(echo "$summary" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
 failed=$(echo "$summary" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
