@@ -1,17 +1,219 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace ECULogger
 {
     public partial class CMainForm : Form
     {
-        private void LoadConfigChannels() { UpdateGUIloggingSpeed(true); }
-        private void ClickedBtnAddChannel(object sender, EventArgs e) { throw new NotImplementedException("issue 4"); }
-        private void ClickedBtnRemoveChannel(object sender, EventArgs e) { throw new NotImplementedException("issue 4"); }
-        private void ClickedBtnSelectOffsetCorrectable(object sender, EventArgs e) { throw new NotImplementedException("issue 4"); }
-        private void ClickedBtnDeselectOffsetCorrectable(object sender, EventArgs e) { throw new NotImplementedException("issue 4"); }
-        private void ClickedBtnRemoveOffsetCorrectable(object sender, EventArgs e) { throw new NotImplementedException("issue 4"); }
-        private void OnClickColumnLstSelectedChannels(object sender, ColumnClickEventArgs e) { throw new NotImplementedException("issue 4"); }
-        private void OnClickColumnLstOffsetCorrChannels(object sender, ColumnClickEventArgs e) { throw new NotImplementedException("issue 4"); }
+        /// <summary>
+        /// Fills both configuration lists (row i is channel i of its list), the trigger and stop
+        /// controls and the counters from m_configfile. Works with no database loaded.
+        /// </summary>
+        private void LoadConfigChannels()
+        {
+            // the controls written here must not feed back into the configuration
+            bool updating = m_bUpdatingConfigFile;
+            m_bUpdatingConfigFile = true;
+            bool channelTrigger = m_configfile.GetTriggerMode() == triggermode_t.channel;
+
+            // columns: icon, name, unit, speed (filled by UpdateGUIloggingSpeed), description
+            lstViewSelectedChannels.BeginUpdate();
+            lstViewSelectedChannels.Items.Clear();
+            for (int i = 0; i < m_configfile.GetNrOfSelectedChannels(); i++)
+            {
+                CConfigurationFile.channelinfo_t ch = m_configfile.GetSelectedChannel(i);
+                ListViewItem item = new ListViewItem("", (int)ChannelIcon(ch, channelTrigger && m_configfile.IsTriggerChannel(i)));
+                item.SubItems.AddRange(new string[] { ch.channelName, ch.unit, "", ch.channelDescription });
+                lstViewSelectedChannels.Items.Add(item);
+            }
+            lstViewSelectedChannels.EndUpdate();
+
+            // columns: icon, name, zero value, unit, speed, description
+            lstViewOffsetCorrChannels.BeginUpdate();
+            lstViewOffsetCorrChannels.Items.Clear();
+            for (int i = 0; i < m_configfile.GetNrOfOffsetCorrChannels(); i++)
+            {
+                CConfigurationFile.channelinfo_t ch = m_configfile.GetOffsetCorrectableChannel(i);
+                bool trigger = channelTrigger && m_configfile.IsTriggerChannel(m_configfile.GetNrOfSelectedChannels() + i);
+                // the zero value as the periodic job shows it, once the ECU address is known
+                string zero = "-";
+                if (ch.channelAddress != uint.MaxValue)
+                {
+                    float zeroconst = ch.channelType == channeltype_t.decimalsigned ? (int)ch.zeroconst : ch.zeroconst;
+                    zero = String.Format("{0}", (ch.gain1 * zeroconst + ch.offset1) / (ch.gain2 * zeroconst + ch.offset2));
+                }
+                ListViewItem item = new ListViewItem("", (int)ChannelIcon(ch, trigger));
+                item.SubItems.AddRange(new string[] { ch.channelName, zero, ch.unit, "", ch.channelDescription });
+                lstViewOffsetCorrChannels.Items.Add(item);
+            }
+            lstViewOffsetCorrChannels.EndUpdate();
+
+            // trigger channel items follow GetChannel order
+            cmbTriggerMode.SelectedIndex = (int)m_configfile.GetTriggerMode();
+            cmbTriggerChannel.Items.Clear();
+            int triggerChannel = -1;
+            for (int i = 0; i < m_configfile.GetNrOfChannels(); i++)
+            {
+                cmbTriggerChannel.Items.Add(m_configfile.GetChannel(i).channelName);
+                if (m_configfile.IsTriggerChannel(i))
+                {
+                    triggerChannel = i;
+                }
+            }
+            cmbTriggerChannel.SelectedIndex = channelTrigger ? triggerChannel : -1;
+            cmbTriggerChannel.Enabled = channelTrigger;
+            edtTriggerThresLow.Enabled = channelTrigger;
+            edtTriggerThresHigh.Enabled = channelTrigger;
+            if (channelTrigger)
+            {
+                edtTriggerThresLow.Text = String.Format("{0:0.00}", m_configfile.GetTriggerThresholdLow());
+                edtTriggerThresHigh.Text = String.Format("{0:0.00}", m_configfile.GetTriggerThresholdHigh());
+            }
+            else
+            {
+                edtTriggerThresLow.Clear();
+                edtTriggerThresHigh.Clear();
+            }
+            txtUnitThresholdLow.Text = (channelTrigger && triggerChannel >= 0) ? m_configfile.GetChannel(triggerChannel).unit : "";
+            txtUnitThresholdHigh.Text = txtUnitThresholdLow.Text;
+            edtStopLoggerDelay.Text = String.Format("{0}", m_configfile.GetStopLoggerDelay());
+
+            UpdateGUIloggingSpeed(true);
+            m_bUpdatingConfigFile = updating;
+        }
+
+        // question mark while the ECU address is unknown, cross when the ECU does not have the
+        // channel, else checkmark; the trigger variants for the trigger channel
+        private ChannelIcons_t ChannelIcon(CConfigurationFile.channelinfo_t ch, bool trigger)
+        {
+            ChannelIcons_t icon;
+            if (ch.channelAddress == uint.MaxValue)
+                icon = ChannelIcons_t.questionmark;
+            else if (ch.channelAddress == 0 || ch.channelSize == 0)
+                icon = ChannelIcons_t.cross;
+            else
+                icon = ChannelIcons_t.checkmark;
+            return trigger ? icon + 3 : icon;
+        }
+
+        // after an edit: lists, database highlights, counters and buttons
+        private void RefreshConfigChannels()
+        {
+            LoadConfigChannels();
+            UpdateGUIDatabaseChannels();
+            UpdateGUIElements();
+        }
+
+        private void ClickedBtnAddChannel(object sender, EventArgs e)
+        {
+            uint maxchannels = (uint)(database_maxchannels > 0 ? database_maxchannels : DataFreq3Hz);
+            uint maxbytes = (uint)(database_maxchannels > 0 ? database_maxchannels / 2 : DataFreq6Hz);
+            foreach (int idx in lstViewChannels.SelectedIndices)
+            {
+                // the database list keeps the channel of each row in its Tag
+                CDeviceXML.Channel_t channel = (CDeviceXML.Channel_t)lstViewChannels.Items[idx].Tag;
+                CConfigurationFile.channelinfo_t ch = CConfigurationFile.FromDatabaseChannel(channel, m_devicedatabase.isStaticTableBased());
+                if (m_configfile.AddChannel(ch, maxchannels, maxbytes))
+                    logDebugMsg(String.Format("channel {0} added at {1} msec", ch.channelName, ch.selectedSpeed));
+                else
+                    logDebugMsg(String.Format("channel {0} not added: already configured or no room", ch.channelName));
+            }
+            RefreshConfigChannels();
+        }
+
+        private void ClickedBtnRemoveChannel(object sender, EventArgs e)
+        {
+            // from the last row up, so the rows still to remove keep their index
+            foreach (int idx in lstViewSelectedChannels.SelectedIndices.Cast<int>().OrderByDescending(i => i))
+            {
+                m_configfile.RemoveChannel(idx);
+            }
+            RefreshConfigChannels();
+        }
+
+        private void ClickedBtnSelectOffsetCorrectable(object sender, EventArgs e)
+        {
+            // each moved row shifts the later rows up by one
+            int moved = 0;
+            foreach (int idx in lstViewSelectedChannels.SelectedIndices.Cast<int>().OrderBy(i => i))
+            {
+                m_configfile.SetOffsetCorrectable(idx - moved, true);
+                moved++;
+            }
+            RefreshConfigChannels();
+        }
+
+        private void ClickedBtnDeselectOffsetCorrectable(object sender, EventArgs e)
+        {
+            // offset row j is channel (selected count + j); each move adds one selected channel
+            // and takes one offset row away before j
+            int moved = 0;
+            foreach (int idx in lstViewOffsetCorrChannels.SelectedIndices.Cast<int>().OrderBy(i => i))
+            {
+                m_configfile.SetOffsetCorrectable(m_configfile.GetNrOfSelectedChannels() + idx - moved, false);
+                moved++;
+            }
+            RefreshConfigChannels();
+        }
+
+        private void ClickedBtnRemoveOffsetCorrectable(object sender, EventArgs e)
+        {
+            foreach (int idx in lstViewOffsetCorrChannels.SelectedIndices.Cast<int>().OrderByDescending(i => i))
+            {
+                m_configfile.RemoveChannel(m_configfile.GetNrOfSelectedChannels() + idx);
+            }
+            RefreshConfigChannels();
+        }
+
+        private void OnClickColumnLstSelectedChannels(object sender, ColumnClickEventArgs e)
+        {
+            SortConfigChannels(lstViewSelectedChannels, false, e.Column);
+        }
+
+        private void OnClickColumnLstOffsetCorrChannels(object sender, ColumnClickEventArgs e)
+        {
+            SortConfigChannels(lstViewOffsetCorrChannels, true, e.Column);
+        }
+
+        /// <summary>
+        /// Sorts the configuration list shown in the list view by a column, ascending, or
+        /// descending when it is already ascending, so row i stays channel i.
+        /// </summary>
+        private void SortConfigChannels(ListView list, bool offsetCorrectable, int column)
+        {
+            Comparison<int> compare = (a, b) => CompareListColumn(list.Items[a], list.Items[b], column);
+            int[] rows = Enumerable.Range(0, list.Items.Count).ToArray();
+            bool ascending = rows.Skip(1).All(k => compare(k - 1, k) <= 0);
+            var comparer = Comparer<int>.Create(compare);
+            int[] order = (ascending ? rows.OrderByDescending(k => k, comparer) : rows.OrderBy(k => k, comparer)).ToArray();
+            m_configfile.ReorderChannels(offsetCorrectable, order);
+            RefreshConfigChannels();
+        }
+
+        // the icon column by icon, numbers (speeds, zero values) as numbers, else text
+        private static int CompareListColumn(ListViewItem x, ListViewItem y, int column)
+        {
+            if (column == 0)
+            {
+                return x.ImageIndex.CompareTo(y.ImageIndex);
+            }
+            string textX = x.SubItems[column].Text;
+            string textY = y.SubItems[column].Text;
+            float numX, numY;
+            bool isNumX = float.TryParse(textX.Split(' ')[0], NumberStyles.Float, CultureInfo.CurrentCulture, out numX);
+            bool isNumY = float.TryParse(textY.Split(' ')[0], NumberStyles.Float, CultureInfo.CurrentCulture, out numY);
+            if (isNumX && isNumY)
+            {
+                return numX.CompareTo(numY);
+            }
+            if (isNumX != isNumY)
+            {
+                return isNumX ? -1 : 1;
+            }
+            return String.Compare(textX, textY, StringComparison.CurrentCulture);
+        }
     }
 }
