@@ -227,5 +227,104 @@ namespace ECULogger.Tests
             }
             Assert.Throws<FileNotFoundException>(() => new CConfigurationFile(null).LoadConfigurationFile(path));
         }
-    }
+    
+        static ListView List(CMainForm form, string name) { return FormAccess.Get<ListView>(form, name); }
+
+        static void Select(ListView list, params int[] rows)
+        {
+            foreach (int row in rows) list.Items[row].Selected = true;
+        }
+
+        static string[] Names(ListView list) { return list.Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text).ToArray(); }
+
+        [Fact]
+        public void FormListsShowChannelsRatesIconsAndTrigger()
+        {
+            using (CMainForm form = new CMainForm())
+            {
+                CConfigurationFile config = Sample();
+                config.SetOffsetCorrectable(3, true);
+                config.SetTriggerMode(triggermode_t.channel);
+                config.UpdateTriggerChannel(4);
+                config.UpdateChannelAddress(4, 0x2000, 2, 16);
+                config.UpdateChannelAddress(0, 0, 0, 16);
+                config.SetTriggerThresholdLow(1.5f);
+                config.SetAsUnmodified();
+                FormAccess.Set(form, "m_configfile", config);
+                FormAccess.Call(form, "LoadConfigChannels");
+
+                ListView selected = List(form, "lstViewSelectedChannels");
+                ListView offset = List(form, "lstViewOffsetCorrChannels");
+                Assert.Equal(new[] { "EngineSpeed", "ThrottlePosition", "CoolantTemp", "LambdaBank1" }, Names(selected));
+                Assert.Equal(new[] { "", "EngineSpeed", "u20", "200 Hz", "d EngineSpeed" }, selected.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
+                Assert.Equal(new[] { "", "OilPressure", "0", "u23", "50 Hz", "d OilPressure" }, offset.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
+                // cross (no such channel in the ECU), question mark (not yet known), checkmark trigger
+                Assert.Equal((1, 2, 3), (selected.Items[0].ImageIndex, selected.Items[1].ImageIndex, offset.Items[0].ImageIndex));
+
+                Assert.Equal(3, FormAccess.Get<ComboBox>(form, "cmbTriggerMode").SelectedIndex);
+                ComboBox channel = FormAccess.Get<ComboBox>(form, "cmbTriggerChannel");
+                Assert.Equal((5, 4, true), (channel.Items.Count, channel.SelectedIndex, channel.Enabled));
+                Assert.Equal("u23", FormAccess.Get<Label>(form, "txtUnitThresholdHigh").Text);
+                Assert.Equal(string.Format("{0:0.00}", 1.5f), FormAccess.Get<TextBox>(form, "edtTriggerThresLow").Text);
+                // filling the controls wrote nothing back
+                Assert.False(config.IsModified());
+                Assert.False(FormAccess.Get<bool>(form, "m_bUpdatingConfigFile"));
+            }
+        }
+
+        [Fact]
+        public void FormButtonsMoveAndRemoveChannels()
+        {
+            using (CMainForm form = new CMainForm())
+            {
+                CConfigurationFile config = Sample();
+                FormAccess.Set(form, "m_configfile", config);
+                FormAccess.Call(form, "LoadConfigChannels");
+                ListView selected = List(form, "lstViewSelectedChannels");
+                ListView offset = List(form, "lstViewOffsetCorrChannels");
+
+                Select(selected, 1, 3);
+                FormAccess.Call(form, "ClickedBtnSelectOffsetCorrectable", form, EventArgs.Empty);
+                Assert.Equal(new[] { "ThrottlePosition", "OilPressure" }, Names(offset));
+                Assert.Equal(new[] { "EngineSpeed", "CoolantTemp", "LambdaBank1" }, Names(selected));
+
+                Select(offset, 1);
+                FormAccess.Call(form, "ClickedBtnDeselectOffsetCorrectable", form, EventArgs.Empty);
+                Assert.Equal(new[] { "EngineSpeed", "CoolantTemp", "LambdaBank1", "OilPressure" }, Names(selected));
+
+                Select(selected, 0, 2);
+                FormAccess.Call(form, "ClickedBtnRemoveChannel", form, EventArgs.Empty);
+                Select(offset, 0);
+                FormAccess.Call(form, "ClickedBtnRemoveOffsetCorrectable", form, EventArgs.Empty);
+                Assert.Equal(new[] { "CoolantTemp", "OilPressure" }, Names(selected));
+                Assert.Equal((2, 0), (config.GetNrOfSelectedChannels(), config.GetNrOfOffsetCorrChannels()));
+                Assert.StartsWith("2/", FormAccess.Get<Label>(form, "txtTotalChannelCnt").Text);
+            }
+        }
+
+        [Fact]
+        public void FormSortReordersTheConfigurationBothWays()
+        {
+            using (CMainForm form = new CMainForm())
+            {
+                CConfigurationFile config = Sample();
+                config.UpdateSelectedChannelLoggingSpeed(2, 640, 16);
+                FormAccess.Set(form, "m_configfile", config);
+                FormAccess.Call(form, "LoadConfigChannels");
+                ListView selected = List(form, "lstViewSelectedChannels");
+
+                // speeds as numbers: 1.5, 50, 100, 100, 200 Hz
+                FormAccess.Call(form, "OnClickColumnLstSelectedChannels", selected, new ColumnClickEventArgs(3));
+                string[] ascending = { "CoolantTemp", "OilPressure", "ThrottlePosition", "LambdaBank1", "EngineSpeed" };
+                Assert.Equal(ascending, Names(selected));
+                Assert.Equal(ascending, Enumerable.Range(0, 5).Select(i => config.GetSelectedChannel(i).channelName));
+
+                FormAccess.Call(form, "OnClickColumnLstSelectedChannels", selected, new ColumnClickEventArgs(1));
+                FormAccess.Call(form, "OnClickColumnLstSelectedChannels", selected, new ColumnClickEventArgs(1));
+                string[] descending = { "ThrottlePosition", "OilPressure", "LambdaBank1", "EngineSpeed", "CoolantTemp" };
+                Assert.Equal(descending, Names(selected));
+                Assert.Equal(descending, Enumerable.Range(0, 5).Select(i => config.GetSelectedChannel(i).channelName));
+            }
+        }
+}
 }
