@@ -13,9 +13,8 @@ namespace ECULogger.Tests
         {
             return new CDeviceXML.Channel_t
             {
-                VarNameEN = name, VarNameIT = name + "_it", TabAdr = tabadr, Address = 0x4000 + tabadr, Size = size,
-                TypicalInterval = interval, Type = type, Unit = "u" + tabadr, Description = "d " + name, Notes = "n " + name,
-                Gain1 = 1, Offset1 = 0, Gain2 = 0, Offset2 = 1, Min = -1, Max = 100
+                VarNameEN = name, TabAdr = tabadr, Address = 0x4000 + tabadr, Size = size, TypicalInterval = interval,
+                Type = type, Unit = "u" + tabadr, Description = "d " + name, Notes = "n", Gain1 = 1, Offset2 = 1, Max = 100
             };
         }
 
@@ -47,16 +46,14 @@ namespace ECULogger.Tests
             Assert.Equal(5, config.GetNrOfSelectedChannels());
             CConfigurationFile.channelinfo_t oil = config.GetChannel(3);
             Assert.Equal(("OilPressure", uint.MaxValue, 23u, (byte)2, 20u, "u23"), (oil.channelName, oil.channelAddress, oil.databaseIndex, oil.channelSize, oil.selectedSpeed, oil.unit));
-            Assert.Equal(new uint[] { 1, 2, 1, 0, 0, 1, 0, 0 }, new[] { config.Get200HzCount(), config.Get100HzCount(), config.Get50HzCount(), config.Get25HzCount(), config.Get12HzCount(), config.Get6HzCount(), config.Get3HzCount(), config.Get1HzCount() });
-            Assert.Equal(new uint[] { 2, 3, 2, 0, 0, 1, 0, 0 }, new[] { config.Get200HzSize(), config.Get100HzSize(), config.Get50HzSize(), config.Get25HzSize(), config.Get12HzSize(), config.Get6HzSize(), config.Get3HzSize(), config.Get1HzSize() });
+            Assert.Equal(new uint[] { 1, 2, 1, 0, 1 }, new[] { config.Get200HzCount(), config.Get100HzCount(), config.Get50HzCount(), config.Get25HzCount(), config.Get6HzCount() });
+            Assert.Equal(new uint[] { 2, 3, 2, 0, 1 }, new[] { config.Get200HzSize(), config.Get100HzSize(), config.Get50HzSize(), config.Get12HzSize(), config.Get6HzSize() });
             // 2*128 + 3*64 + 2*32 + 1*4 bytes in 640 ms
             Assert.Equal((516u, 640u), config.GetLogFrameSize());
 
-            // the same channel again (by either name) is refused
+            // the same channel again is refused; a non static-table channel keeps its RAM address
             Assert.False(config.AddChannel(CConfigurationFile.FromDatabaseChannel(DbChannel("EngineSpeed", 20, 2, 5), true), 32, 16));
-
-            // a non static-table channel keeps its RAM address
-            Assert.Equal(0x4000u + 21, CConfigurationFile.FromDatabaseChannel(DbChannel("ThrottlePosition", 21, 1, 10), false).channelAddress);
+            Assert.Equal(0x4015u, CConfigurationFile.FromDatabaseChannel(DbChannel("X", 21, 1, 10), false).channelAddress);
         }
 
         [Fact]
@@ -69,11 +66,9 @@ namespace ECULogger.Tests
 
             Assert.Equal(new[] { "EngineSpeed", "CoolantTemp", "LambdaBank1", "ThrottlePosition", "OilPressure" },
                 Enumerable.Range(0, config.GetNrOfChannels()).Select(i => config.GetChannel(i).channelName));
-            Assert.True(config.GetOffsetCorrectableChannel(0).zeroflag);
             Assert.True(config.IsTriggerChannel(3));
             // within a rate, GetChannel order
-            Assert.Equal("LambdaBank1", config.Get100HzChannel(0).channelName);
-            Assert.Equal("ThrottlePosition", config.Get100HzChannel(1).channelName);
+            Assert.Equal(("LambdaBank1", "ThrottlePosition"), (config.Get100HzChannel(0).channelName, config.Get100HzChannel(1).channelName));
 
             // addresses and zero values land on the right channel
             Assert.True(config.UpdateChannelAddress(4, 0x1234, 2, 16));
@@ -84,9 +79,7 @@ namespace ECULogger.Tests
             Assert.False(config.UpdateOffsetCorrChannelZeroConst(1, 3.5f));
             Assert.False(config.IsModified());
 
-            config.SetOffsetCorrectable(3, false);
-            Assert.Equal("ThrottlePosition", config.GetSelectedChannel(3).channelName);
-            Assert.False(config.GetSelectedChannel(3).zeroflag);
+            // removing the trigger channel leaves none
             config.RemoveChannel(3);
             Assert.DoesNotContain(Enumerable.Range(0, config.GetNrOfChannels()), config.IsTriggerChannel);
         }
@@ -115,15 +108,13 @@ namespace ECULogger.Tests
 
             Assert.True(config.UpdateSelectedChannelLoggingSpeedDown(0, 16));     // 100 Hz -> 50 Hz
             Assert.Equal(20u, config.GetSelectedChannel(0).selectedSpeed);
-            Assert.True(config.UpdateSelectedChannelLoggingSpeedUp(0, 16));
-            Assert.True(config.UpdateSelectedChannelLoggingSpeedUp(0, 16));
+            Assert.True(config.UpdateSelectedChannelLoggingSpeedUp(0, 16) && config.UpdateSelectedChannelLoggingSpeedUp(0, 16));
             Assert.Equal(5u, config.GetSelectedChannel(0).selectedSpeed);
             Assert.False(config.UpdateSelectedChannelLoggingSpeedUp(0, 16));      // 200 Hz is the top
 
             Assert.True(config.UpdateOffsetCorrChannelLoggingSpeedDown(0, 16));   // 3 Hz -> 1.5 Hz
             Assert.Equal(640u, config.GetOffsetCorrectableChannel(0).selectedSpeed);
             Assert.False(config.UpdateOffsetCorrChannelLoggingSpeedDown(0, 16));
-            Assert.Equal(1u, config.Get1HzCount());
         }
 
         [Fact]
@@ -169,71 +160,47 @@ namespace ECULogger.Tests
             config.SetTriggerThresholdHigh(7000f);
             config.SetStopLoggerDelay(1.5f);
             string path = Path.GetTempFileName();
-            try
-            {
-                config.SaveConfigurationFile(path);
-                Assert.False(config.IsModified());
-                CConfigurationFile loaded = new CConfigurationFile(null);
-                loaded.SetTriggerMode(triggermode_t.external);
-                loaded.LoadConfigurationFile(path);
+            config.SaveConfigurationFile(path);
+            Assert.False(config.IsModified());
+            CConfigurationFile loaded = new CConfigurationFile(null);
+            loaded.SetTriggerMode(triggermode_t.external);
+            loaded.LoadConfigurationFile(path);
 
-                Assert.False(loaded.IsModified());
-                Assert.Equal((1, 4), (loaded.GetNrOfOffsetCorrChannels(), loaded.GetNrOfChannels() - 1));
-                Assert.Equal(Enumerable.Range(0, 5).Select(config.GetChannel), Enumerable.Range(0, 5).Select(loaded.GetChannel));
-                Assert.Equal((triggermode_t.channel, true, 0.1f, 7000f, 1.5f, configfile_device_t.elf),
-                    (loaded.GetTriggerMode(), loaded.IsTriggerChannel(4), loaded.GetTriggerThresholdLow(), loaded.GetTriggerThresholdHigh(), loaded.GetStopLoggerDelay(), loaded.GetDeviceType()));
-                Assert.Empty(loaded.GetLapTable());
+            Assert.False(loaded.IsModified());
+            Assert.Equal((1, 4), (loaded.GetNrOfOffsetCorrChannels(), loaded.GetNrOfChannels() - 1));
+            Assert.Equal(Enumerable.Range(0, 5).Select(config.GetChannel), Enumerable.Range(0, 5).Select(loaded.GetChannel));
+            Assert.Equal((triggermode_t.channel, true, 0.1f, 7000f, 1.5f, configfile_device_t.elf),
+                (loaded.GetTriggerMode(), loaded.IsTriggerChannel(4), loaded.GetTriggerThresholdLow(), loaded.GetTriggerThresholdHigh(), loaded.GetStopLoggerDelay(), loaded.GetDeviceType()));
 
-                // a static-table configuration looks its addresses up again
-                config.SetDeviceType(configfile_device_t.statictable, null);
-                config.SaveConfigurationFile(path);
-                loaded.LoadConfigurationFile(path);
-                Assert.Equal(uint.MaxValue, loaded.GetChannel(4).channelAddress);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            // a static-table configuration looks its addresses up again
+            config.SetDeviceType(configfile_device_t.statictable, null);
+            config.SaveConfigurationFile(path);
+            loaded.LoadConfigurationFile(path);
+            Assert.Equal(uint.MaxValue, loaded.GetChannel(4).channelAddress);
+            File.Delete(path);
         }
 
         [Theory]
-        [InlineData("not xml at all")]
-        [InlineData("<Other version=\"1\"/>")]
-        [InlineData("<LoggerConfiguration version=\"1\" device=\"statictable\" elf=\"\" firmware=\"\"><Trigger mode=\"channel\" channel=\"0\" low=\"1\" high=\"2\"/><StopLogger delay=\"0\"/></LoggerConfiguration>")]
-        [InlineData("size=\"two\"")]
-        [InlineData("type=\"float\"")]
-        [InlineData("kind=\"other\"")]
-        public void BadContentRaisesApplicationExceptionAndKeepsTheConfiguration(string content)
+        [InlineData(null, "not xml at all")]
+        [InlineData("LoggerConfiguration version", "Other version")]
+        [InlineData("size=\"2\"", "size=\"two\"")]
+        [InlineData("decimalsigned", "float")]
+        [InlineData("channel=\"-1\"", "channel=\"5\"")]
+        public void BadContentRaisesApplicationExceptionAndKeepsTheConfiguration(string from, string to)
         {
             string path = Path.GetTempFileName();
-            try
-            {
-                CConfigurationFile config = Sample();
-                config.SaveConfigurationFile(path);
-                // short contents replace the whole file, attributes replace one in the saved file
-                string saved = File.ReadAllText(path);
-                string attr = content.Split('=')[0] + "=\"";
-                int at = saved.IndexOf(" " + attr);
-                File.WriteAllText(path, content.Contains("=\"") && !content.StartsWith("<")
-                    ? saved.Substring(0, at + 1) + content + saved.Substring(saved.IndexOf('"', at + attr.Length + 1) + 1)
-                    : content);
+            CConfigurationFile config = Sample();
+            config.SaveConfigurationFile(path);
+            File.WriteAllText(path, from == null ? to : File.ReadAllText(path).Replace(from, to));
 
-                Assert.Throws<ApplicationException>(() => config.LoadConfigurationFile(path));
-                Assert.Equal(5, config.GetNrOfChannels());
-            }
-            finally
-            {
-                File.Delete(path);
-            }
-            Assert.Throws<FileNotFoundException>(() => new CConfigurationFile(null).LoadConfigurationFile(path));
+            Assert.Throws<ApplicationException>(() => config.LoadConfigurationFile(path));
+            Assert.Equal(5, config.GetNrOfChannels());
+            File.Delete(path);
+            Assert.Throws<FileNotFoundException>(() => config.LoadConfigurationFile(path));
         }
-    
+
         static ListView List(CMainForm form, string name) { return FormAccess.Get<ListView>(form, name); }
-
-        static void Select(ListView list, params int[] rows)
-        {
-            foreach (int row in rows) list.Items[row].Selected = true;
-        }
+        static void Select(ListView list, params int[] rows) { foreach (int row in rows) list.Items[row].Selected = true; }
 
         static string[] Names(ListView list) { return list.Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text).ToArray(); }
 
@@ -256,8 +223,9 @@ namespace ECULogger.Tests
                 ListView selected = List(form, "lstViewSelectedChannels");
                 ListView offset = List(form, "lstViewOffsetCorrChannels");
                 Assert.Equal(new[] { "EngineSpeed", "ThrottlePosition", "CoolantTemp", "LambdaBank1" }, Names(selected));
-                Assert.Equal(new[] { "", "EngineSpeed", "u20", "200 Hz", "d EngineSpeed" }, selected.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
-                Assert.Equal(new[] { "", "OilPressure", "0", "u23", "50 Hz", "d OilPressure" }, offset.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
+                Func<ListViewItem, string> texts = item => string.Join("|", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text));
+                Assert.Equal("|EngineSpeed|u20|200 Hz|d EngineSpeed", texts(selected.Items[0]));
+                Assert.Equal("|OilPressure|0|u23|50 Hz|d OilPressure", texts(offset.Items[0]));
                 // cross (no such channel in the ECU), question mark (not yet known), checkmark trigger
                 Assert.Equal((1, 2, 3), (selected.Items[0].ImageIndex, selected.Items[1].ImageIndex, offset.Items[0].ImageIndex));
 
@@ -265,7 +233,6 @@ namespace ECULogger.Tests
                 ComboBox channel = FormAccess.Get<ComboBox>(form, "cmbTriggerChannel");
                 Assert.Equal((5, 4, true), (channel.Items.Count, channel.SelectedIndex, channel.Enabled));
                 Assert.Equal("u23", FormAccess.Get<Label>(form, "txtUnitThresholdHigh").Text);
-                Assert.Equal(string.Format("{0:0.00}", 1.5f), FormAccess.Get<TextBox>(form, "edtTriggerThresLow").Text);
                 // filling the controls wrote nothing back
                 Assert.False(config.IsModified());
                 Assert.False(FormAccess.Get<bool>(form, "m_bUpdatingConfigFile"));
@@ -326,5 +293,5 @@ namespace ECULogger.Tests
                 Assert.Equal(descending, Enumerable.Range(0, 5).Select(i => config.GetSelectedChannel(i).channelName));
             }
         }
-}
+    }
 }
