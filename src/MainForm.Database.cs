@@ -8,7 +8,7 @@ namespace ECULogger
         private bool LoadDeviceDatabase(string path) { throw new NotImplementedException("issue 3"); }
         private void LoadDeviceChannels() { lstViewChannels.VirtualListSize = 0; }
         private void lstViewChannels_RetrieveVirtualItem(object sender, RetrieveVirtualItemEventArgs e) { throw new NotImplementedException("issue 3"); }
-        private void lstViewChannels_CacheVirtualItems(object sender, CacheVirtualItemsEventArgs e) { throw new NotImplementedException("issue 3"); }
+        private void lstViewChannels_CacheVirtualItems(object sender, CacheVirtualItemsEventArgs e) { }
         private void ChangedBtnRadioChannels(object sender, EventArgs e) { throw new NotImplementedException("issue 3"); }
         private void OnTextChangedSearchBar(object sender, EventArgs e) { throw new NotImplementedException("issue 3"); }
         private void OnClickColumnLstChannels(object sender, ColumnClickEventArgs e) { throw new NotImplementedException("issue 3"); }
