@@ -136,15 +136,11 @@ namespace ECULogger
 
         public void RemoveChannel(int i)
         {
-            if (i < m_selectedChannels.Count)
+            if (IsTriggerChannel(i))
             {
-                m_selectedChannels.RemoveAt(i);
+                m_triggerChannel = null;
             }
-            else
-            {
-                m_offsetCorrChannels.RemoveAt(i - m_selectedChannels.Count);
-            }
-            m_modified = true;
+            TakeChannel(i);
         }
 
         /// <summary>
@@ -156,10 +152,24 @@ namespace ECULogger
             channelinfo_t ch = GetChannel(i);
             if (ch.zeroflag != offsetCorrectable)
             {
-                RemoveChannel(i);
+                TakeChannel(i);
                 ch.zeroflag = offsetCorrectable;
                 (offsetCorrectable ? m_offsetCorrChannels : m_selectedChannels).Add(ch);
             }
+        }
+
+        // takes channel i (GetChannel order) out of its list
+        private void TakeChannel(int i)
+        {
+            if (i < m_selectedChannels.Count)
+            {
+                m_selectedChannels.RemoveAt(i);
+            }
+            else
+            {
+                m_offsetCorrChannels.RemoveAt(i - m_selectedChannels.Count);
+            }
+            m_modified = true;
         }
 
         /// <summary>

@@ -79,8 +79,9 @@ namespace ECULogger.Tests
             Assert.False(config.UpdateOffsetCorrChannelZeroConst(1, 3.5f));
             Assert.False(config.IsModified());
 
-            // removing the trigger channel leaves none
+            // removing the trigger channel leaves none, also when it comes back
             config.RemoveChannel(3);
+            Add(config, DbChannel("ThrottlePosition", 21, 1, 10));
             Assert.DoesNotContain(Enumerable.Range(0, config.GetNrOfChannels()), config.IsTriggerChannel);
         }
 
