@@ -53,6 +53,8 @@ namespace ECULogger
 
             // trigger channel items follow GetChannel order
             cmbTriggerMode.SelectedIndex = (int)m_configfile.GetTriggerMode();
+            // (cleared before the items go, or Mono keeps the old text)
+            cmbTriggerChannel.SelectedIndex = -1;
             cmbTriggerChannel.Items.Clear();
             int triggerChannel = -1;
             for (int i = 0; i < m_configfile.GetNrOfChannels(); i++)
