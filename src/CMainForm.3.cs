@@ -294,21 +294,9 @@ namespace ECULogger
 
 					ListViewItem item = lstViewChannels.Items[i];
 
-                    // Index i is read from the same source the list was filled from, chosen by the
-                    // radio buttons. If the filter and the list contents differ, rows get the
-                    // wrong channel.
-                    if (btnRadioFiltered.Checked)
-                    {
-                        channel = m_devicedatabase.GetLoggerChannel(i);
-                    }
-                    else if (btnRadioOffsetCorrectable.Checked)
-                    {
-                        channel = m_devicedatabase.GetOffsetCorrectableChannel(i);
-                    }
-                    else
-                    {
-                        channel = m_devicedatabase.GetChannel(i);
-                    }
+                    // The row keeps its channel in Tag, so search and sorting keep rows and
+                    // channels paired.
+                    channel = (CDeviceXML.Channel_t)item.Tag;
 
 					bool bFoundChannel = false;
                     for (int j = 0; j < m_configfile.GetNrOfChannels(); j++)
