@@ -22,6 +22,7 @@ namespace ECULogger
             {
                 m_devicedatabase = null;
                 LoadDeviceChannels();
+                txtDatabaseEcuType.Text = "Database:";
                 logDebugMsg("loading device database failed: " + ex.Message);
                 MessageBox.Show(this, ex.Message, strings.txtError, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;

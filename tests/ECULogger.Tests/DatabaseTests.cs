@@ -160,6 +160,7 @@ namespace ECULogger.Tests
                     Assert.False(loaded);
                     Assert.Null(FormAccess.Get<CDeviceXML>(form, "m_devicedatabase"));
                     Assert.Equal(0, FormAccess.Get<ListView>(form, "lstViewChannels").VirtualListSize);
+                    Assert.Equal("Database:", FormAccess.Get<Label>(form, "txtDatabaseEcuType").Text);
                 }
             }
             finally
