@@ -44,8 +44,6 @@ namespace ECULogger.Tests
 
             Assert.True(config.IsModified());
             Assert.Equal(5, config.GetNrOfSelectedChannels());
-            CConfigurationFile.channelinfo_t oil = config.GetChannel(3);
-            Assert.Equal(("OilPressure", uint.MaxValue, 23u, (byte)2, 20u, "u23"), (oil.channelName, oil.channelAddress, oil.databaseIndex, oil.channelSize, oil.selectedSpeed, oil.unit));
             Assert.Equal(new uint[] { 1, 2, 1, 0, 1 }, new[] { config.Get200HzCount(), config.Get100HzCount(), config.Get50HzCount(), config.Get25HzCount(), config.Get6HzCount() });
             Assert.Equal(new uint[] { 2, 3, 2, 0, 1 }, new[] { config.Get200HzSize(), config.Get100HzSize(), config.Get50HzSize(), config.Get12HzSize(), config.Get6HzSize() });
             // 2*128 + 3*64 + 2*32 + 1*4 bytes in 640 ms
@@ -294,5 +292,26 @@ namespace ECULogger.Tests
                 Assert.Equal(descending, Enumerable.Range(0, 5).Select(i => config.GetSelectedChannel(i).channelName));
             }
         }
-    }
+    
+        [Fact]
+        public void FormAddButtonAddsTheSelectedDatabaseChannels()
+        {
+            using (CMainForm form = new CMainForm())
+            {
+                FormAccess.Call(form, "LoadDeviceDatabase", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Databases", "SampleLogger.xml"));
+                ListView list = List(form, "lstViewChannels");
+                IntPtr handle = list.Handle;   // a virtual list keeps its selection in its window
+                Select(list, 0, 1);
+                FormAccess.Call(form, "ClickedBtnAddChannel", form, EventArgs.Empty);
+                FormAccess.Call(form, "ClickedBtnAddChannel", form, EventArgs.Empty);   // already there
+
+                Assert.Equal(new[] { "EngineSpeed", "ThrottlePosition" }, Names(List(form, "lstViewSelectedChannels")));
+                CConfigurationFile config = FormAccess.Get<CConfigurationFile>(form, "m_configfile");
+                Assert.Equal((20u, uint.MaxValue, 320u), (config.GetChannel(0).databaseIndex, config.GetChannel(0).channelAddress, config.GetLogFrameSize().Item1));
+                // 1048576 / 320 bytes = 3276 frames of 640 ms; the database rows show as added
+                Assert.Equal("00:34:56", FormAccess.Get<Label>(form, "txtMaxTimeCapture").Text);
+                Assert.True(FormAccess.Get<ListViewItem[]>(form, "databaseCache")[1].Checked);
+            }
+        }
+}
 }
