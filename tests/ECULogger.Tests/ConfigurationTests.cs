@@ -198,6 +198,15 @@ namespace ECULogger.Tests
             Assert.Throws<FileNotFoundException>(() => config.LoadConfigurationFile(path));
         }
 
+        // one timer tick while the form lives, as at the start: the form's 100 ms timer outlives the
+        // test, and a first tick (a state change, logged) after disposal would hit the closed log
+        static CMainForm NewForm()
+        {
+            CMainForm form = new CMainForm();
+            FormAccess.Call(form, "PeriodicTimer100Msec", form, EventArgs.Empty);
+            return form;
+        }
+
         static ListView List(CMainForm form, string name) { return FormAccess.Get<ListView>(form, name); }
         static void Select(ListView list, params int[] rows) { foreach (int row in rows) list.Items[row].Selected = true; }
 
@@ -206,7 +215,7 @@ namespace ECULogger.Tests
         [Fact]
         public void FormListsShowChannelsRatesIconsAndTrigger()
         {
-            using (CMainForm form = new CMainForm())
+            using (CMainForm form = NewForm())
             {
                 CConfigurationFile config = Sample();
                 config.SetOffsetCorrectable(3, true);
@@ -241,7 +250,7 @@ namespace ECULogger.Tests
         [Fact]
         public void FormButtonsMoveAndRemoveChannels()
         {
-            using (CMainForm form = new CMainForm())
+            using (CMainForm form = NewForm())
             {
                 CConfigurationFile config = Sample();
                 FormAccess.Set(form, "m_configfile", config);
@@ -271,7 +280,7 @@ namespace ECULogger.Tests
         [Fact]
         public void FormSortReordersTheConfigurationBothWays()
         {
-            using (CMainForm form = new CMainForm())
+            using (CMainForm form = NewForm())
             {
                 CConfigurationFile config = Sample();
                 config.UpdateSelectedChannelLoggingSpeed(2, 640, 16);
@@ -296,7 +305,7 @@ namespace ECULogger.Tests
         [Fact]
         public void FormAddButtonAddsTheSelectedDatabaseChannels()
         {
-            using (CMainForm form = new CMainForm())
+            using (CMainForm form = NewForm())
             {
                 FormAccess.Call(form, "LoadDeviceDatabase", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Databases", "SampleLogger.xml"));
                 ListView list = List(form, "lstViewChannels");
@@ -313,5 +322,5 @@ namespace ECULogger.Tests
                 Assert.True(FormAccess.Get<ListViewItem[]>(form, "databaseCache")[1].Checked);
             }
         }
-}
+    }
 }
