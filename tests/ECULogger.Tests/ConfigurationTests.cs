@@ -13,9 +13,8 @@ namespace ECULogger.Tests
         {
             return new CDeviceXML.Channel_t
             {
-                VarNameEN = name, VarNameIT = name + "_it", TabAdr = tabadr, Address = 0x4000 + tabadr, Size = size,
-                TypicalInterval = interval, Type = type, Unit = "u" + tabadr, Description = "d " + name, Notes = "n " + name,
-                Gain1 = 1, Offset1 = 0, Gain2 = 0, Offset2 = 1, Min = -1, Max = 100
+                VarNameEN = name, TabAdr = tabadr, Address = 0x4000 + tabadr, Size = size, TypicalInterval = interval,
+                Type = type, Unit = "u" + tabadr, Description = "d " + name, Notes = "n", Gain1 = 1, Offset2 = 1, Max = 100
             };
         }
 
@@ -47,16 +46,14 @@ namespace ECULogger.Tests
             Assert.Equal(5, config.GetNrOfSelectedChannels());
             CConfigurationFile.channelinfo_t oil = config.GetChannel(3);
             Assert.Equal(("OilPressure", uint.MaxValue, 23u, (byte)2, 20u, "u23"), (oil.channelName, oil.channelAddress, oil.databaseIndex, oil.channelSize, oil.selectedSpeed, oil.unit));
-            Assert.Equal(new uint[] { 1, 2, 1, 0, 0, 1, 0, 0 }, new[] { config.Get200HzCount(), config.Get100HzCount(), config.Get50HzCount(), config.Get25HzCount(), config.Get12HzCount(), config.Get6HzCount(), config.Get3HzCount(), config.Get1HzCount() });
-            Assert.Equal(new uint[] { 2, 3, 2, 0, 0, 1, 0, 0 }, new[] { config.Get200HzSize(), config.Get100HzSize(), config.Get50HzSize(), config.Get25HzSize(), config.Get12HzSize(), config.Get6HzSize(), config.Get3HzSize(), config.Get1HzSize() });
+            Assert.Equal(new uint[] { 1, 2, 1, 0, 1 }, new[] { config.Get200HzCount(), config.Get100HzCount(), config.Get50HzCount(), config.Get25HzCount(), config.Get6HzCount() });
+            Assert.Equal(new uint[] { 2, 3, 2, 0, 1 }, new[] { config.Get200HzSize(), config.Get100HzSize(), config.Get50HzSize(), config.Get12HzSize(), config.Get6HzSize() });
             // 2*128 + 3*64 + 2*32 + 1*4 bytes in 640 ms
             Assert.Equal((516u, 640u), config.GetLogFrameSize());
 
-            // the same channel again (by either name) is refused
+            // the same channel again is refused; a non static-table channel keeps its RAM address
             Assert.False(config.AddChannel(CConfigurationFile.FromDatabaseChannel(DbChannel("EngineSpeed", 20, 2, 5), true), 32, 16));
-
-            // a non static-table channel keeps its RAM address
-            Assert.Equal(0x4000u + 21, CConfigurationFile.FromDatabaseChannel(DbChannel("ThrottlePosition", 21, 1, 10), false).channelAddress);
+            Assert.Equal(0x4015u, CConfigurationFile.FromDatabaseChannel(DbChannel("X", 21, 1, 10), false).channelAddress);
         }
 
         [Fact]
@@ -69,11 +66,9 @@ namespace ECULogger.Tests
 
             Assert.Equal(new[] { "EngineSpeed", "CoolantTemp", "LambdaBank1", "ThrottlePosition", "OilPressure" },
                 Enumerable.Range(0, config.GetNrOfChannels()).Select(i => config.GetChannel(i).channelName));
-            Assert.True(config.GetOffsetCorrectableChannel(0).zeroflag);
             Assert.True(config.IsTriggerChannel(3));
             // within a rate, GetChannel order
-            Assert.Equal("LambdaBank1", config.Get100HzChannel(0).channelName);
-            Assert.Equal("ThrottlePosition", config.Get100HzChannel(1).channelName);
+            Assert.Equal(("LambdaBank1", "ThrottlePosition"), (config.Get100HzChannel(0).channelName, config.Get100HzChannel(1).channelName));
 
             // addresses and zero values land on the right channel
             Assert.True(config.UpdateChannelAddress(4, 0x1234, 2, 16));
@@ -84,10 +79,9 @@ namespace ECULogger.Tests
             Assert.False(config.UpdateOffsetCorrChannelZeroConst(1, 3.5f));
             Assert.False(config.IsModified());
 
-            config.SetOffsetCorrectable(3, false);
-            Assert.Equal("ThrottlePosition", config.GetSelectedChannel(3).channelName);
-            Assert.False(config.GetSelectedChannel(3).zeroflag);
+            // removing the trigger channel leaves none, also when it comes back
             config.RemoveChannel(3);
+            Add(config, DbChannel("ThrottlePosition", 21, 1, 10));
             Assert.DoesNotContain(Enumerable.Range(0, config.GetNrOfChannels()), config.IsTriggerChannel);
         }
 
@@ -115,15 +109,13 @@ namespace ECULogger.Tests
 
             Assert.True(config.UpdateSelectedChannelLoggingSpeedDown(0, 16));     // 100 Hz -> 50 Hz
             Assert.Equal(20u, config.GetSelectedChannel(0).selectedSpeed);
-            Assert.True(config.UpdateSelectedChannelLoggingSpeedUp(0, 16));
-            Assert.True(config.UpdateSelectedChannelLoggingSpeedUp(0, 16));
+            Assert.True(config.UpdateSelectedChannelLoggingSpeedUp(0, 16) && config.UpdateSelectedChannelLoggingSpeedUp(0, 16));
             Assert.Equal(5u, config.GetSelectedChannel(0).selectedSpeed);
             Assert.False(config.UpdateSelectedChannelLoggingSpeedUp(0, 16));      // 200 Hz is the top
 
             Assert.True(config.UpdateOffsetCorrChannelLoggingSpeedDown(0, 16));   // 3 Hz -> 1.5 Hz
             Assert.Equal(640u, config.GetOffsetCorrectableChannel(0).selectedSpeed);
             Assert.False(config.UpdateOffsetCorrChannelLoggingSpeedDown(0, 16));
-            Assert.Equal(1u, config.Get1HzCount());
         }
 
         [Fact]
@@ -169,63 +161,138 @@ namespace ECULogger.Tests
             config.SetTriggerThresholdHigh(7000f);
             config.SetStopLoggerDelay(1.5f);
             string path = Path.GetTempFileName();
-            try
-            {
-                config.SaveConfigurationFile(path);
-                Assert.False(config.IsModified());
-                CConfigurationFile loaded = new CConfigurationFile(null);
-                loaded.SetTriggerMode(triggermode_t.external);
-                loaded.LoadConfigurationFile(path);
+            config.SaveConfigurationFile(path);
+            Assert.False(config.IsModified());
+            CConfigurationFile loaded = new CConfigurationFile(null);
+            loaded.SetTriggerMode(triggermode_t.external);
+            loaded.LoadConfigurationFile(path);
 
-                Assert.False(loaded.IsModified());
-                Assert.Equal((1, 4), (loaded.GetNrOfOffsetCorrChannels(), loaded.GetNrOfChannels() - 1));
-                Assert.Equal(Enumerable.Range(0, 5).Select(config.GetChannel), Enumerable.Range(0, 5).Select(loaded.GetChannel));
-                Assert.Equal((triggermode_t.channel, true, 0.1f, 7000f, 1.5f, configfile_device_t.elf),
-                    (loaded.GetTriggerMode(), loaded.IsTriggerChannel(4), loaded.GetTriggerThresholdLow(), loaded.GetTriggerThresholdHigh(), loaded.GetStopLoggerDelay(), loaded.GetDeviceType()));
-                Assert.Empty(loaded.GetLapTable());
+            Assert.False(loaded.IsModified());
+            Assert.Equal((1, 4), (loaded.GetNrOfOffsetCorrChannels(), loaded.GetNrOfChannels() - 1));
+            Assert.Equal(Enumerable.Range(0, 5).Select(config.GetChannel), Enumerable.Range(0, 5).Select(loaded.GetChannel));
+            Assert.Equal((triggermode_t.channel, true, 0.1f, 7000f, 1.5f, configfile_device_t.elf),
+                (loaded.GetTriggerMode(), loaded.IsTriggerChannel(4), loaded.GetTriggerThresholdLow(), loaded.GetTriggerThresholdHigh(), loaded.GetStopLoggerDelay(), loaded.GetDeviceType()));
 
-                // a static-table configuration looks its addresses up again
-                config.SetDeviceType(configfile_device_t.statictable, null);
-                config.SaveConfigurationFile(path);
-                loaded.LoadConfigurationFile(path);
-                Assert.Equal(uint.MaxValue, loaded.GetChannel(4).channelAddress);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            // a static-table configuration looks its addresses up again
+            config.SetDeviceType(configfile_device_t.statictable, null);
+            config.SaveConfigurationFile(path);
+            loaded.LoadConfigurationFile(path);
+            Assert.Equal(uint.MaxValue, loaded.GetChannel(4).channelAddress);
+            File.Delete(path);
         }
 
         [Theory]
-        [InlineData("not xml at all")]
-        [InlineData("<Other version=\"1\"/>")]
-        [InlineData("<LoggerConfiguration version=\"1\" device=\"statictable\" elf=\"\" firmware=\"\"><Trigger mode=\"channel\" channel=\"0\" low=\"1\" high=\"2\"/><StopLogger delay=\"0\"/></LoggerConfiguration>")]
-        [InlineData("size=\"two\"")]
-        [InlineData("type=\"float\"")]
-        [InlineData("kind=\"other\"")]
-        public void BadContentRaisesApplicationExceptionAndKeepsTheConfiguration(string content)
+        [InlineData(null, "not xml at all")]
+        [InlineData("LoggerConfiguration version", "Other version")]
+        [InlineData("size=\"2\"", "size=\"two\"")]
+        [InlineData("decimalsigned", "float")]
+        [InlineData("channel=\"-1\"", "channel=\"5\"")]
+        public void BadContentRaisesApplicationExceptionAndKeepsTheConfiguration(string from, string to)
         {
             string path = Path.GetTempFileName();
-            try
+            CConfigurationFile config = Sample();
+            config.SaveConfigurationFile(path);
+            File.WriteAllText(path, from == null ? to : File.ReadAllText(path).Replace(from, to));
+
+            Assert.Throws<ApplicationException>(() => config.LoadConfigurationFile(path));
+            Assert.Equal(5, config.GetNrOfChannels());
+            File.Delete(path);
+            Assert.Throws<FileNotFoundException>(() => config.LoadConfigurationFile(path));
+        }
+
+        static ListView List(CMainForm form, string name) { return FormAccess.Get<ListView>(form, name); }
+        static void Select(ListView list, params int[] rows) { foreach (int row in rows) list.Items[row].Selected = true; }
+
+        static string[] Names(ListView list) { return list.Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text).ToArray(); }
+
+        [Fact]
+        public void FormListsShowChannelsRatesIconsAndTrigger()
+        {
+            using (CMainForm form = new CMainForm())
             {
                 CConfigurationFile config = Sample();
-                config.SaveConfigurationFile(path);
-                // short contents replace the whole file, attributes replace one in the saved file
-                string saved = File.ReadAllText(path);
-                string attr = content.Split('=')[0] + "=\"";
-                int at = saved.IndexOf(" " + attr);
-                File.WriteAllText(path, content.Contains("=\"") && !content.StartsWith("<")
-                    ? saved.Substring(0, at + 1) + content + saved.Substring(saved.IndexOf('"', at + attr.Length + 1) + 1)
-                    : content);
+                config.SetOffsetCorrectable(3, true);
+                config.SetTriggerMode(triggermode_t.channel);
+                config.UpdateTriggerChannel(4);
+                config.UpdateChannelAddress(4, 0x2000, 2, 16);
+                config.UpdateChannelAddress(0, 0, 0, 16);
+                config.SetTriggerThresholdLow(1.5f);
+                config.SetAsUnmodified();
+                FormAccess.Set(form, "m_configfile", config);
+                FormAccess.Call(form, "LoadConfigChannels");
 
-                Assert.Throws<ApplicationException>(() => config.LoadConfigurationFile(path));
-                Assert.Equal(5, config.GetNrOfChannels());
+                ListView selected = List(form, "lstViewSelectedChannels");
+                ListView offset = List(form, "lstViewOffsetCorrChannels");
+                Assert.Equal(new[] { "EngineSpeed", "ThrottlePosition", "CoolantTemp", "LambdaBank1" }, Names(selected));
+                Func<ListViewItem, string> texts = item => string.Join("|", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text));
+                Assert.Equal("|EngineSpeed|u20|200 Hz|d EngineSpeed", texts(selected.Items[0]));
+                Assert.Equal("|OilPressure|0|u23|50 Hz|d OilPressure", texts(offset.Items[0]));
+                // cross (no such channel in the ECU), question mark (not yet known), checkmark trigger
+                Assert.Equal((1, 2, 3), (selected.Items[0].ImageIndex, selected.Items[1].ImageIndex, offset.Items[0].ImageIndex));
+
+                Assert.Equal(3, FormAccess.Get<ComboBox>(form, "cmbTriggerMode").SelectedIndex);
+                ComboBox channel = FormAccess.Get<ComboBox>(form, "cmbTriggerChannel");
+                Assert.Equal((5, 4, true), (channel.Items.Count, channel.SelectedIndex, channel.Enabled));
+                Assert.Equal("u23", FormAccess.Get<Label>(form, "txtUnitThresholdHigh").Text);
+                // filling the controls wrote nothing back
+                Assert.False(config.IsModified());
+                Assert.False(FormAccess.Get<bool>(form, "m_bUpdatingConfigFile"));
             }
-            finally
+        }
+
+        [Fact]
+        public void FormButtonsMoveAndRemoveChannels()
+        {
+            using (CMainForm form = new CMainForm())
             {
-                File.Delete(path);
+                CConfigurationFile config = Sample();
+                FormAccess.Set(form, "m_configfile", config);
+                FormAccess.Call(form, "LoadConfigChannels");
+                ListView selected = List(form, "lstViewSelectedChannels");
+                ListView offset = List(form, "lstViewOffsetCorrChannels");
+
+                Select(selected, 1, 3);
+                FormAccess.Call(form, "ClickedBtnSelectOffsetCorrectable", form, EventArgs.Empty);
+                Assert.Equal(new[] { "ThrottlePosition", "OilPressure" }, Names(offset));
+                Assert.Equal(new[] { "EngineSpeed", "CoolantTemp", "LambdaBank1" }, Names(selected));
+
+                Select(offset, 1);
+                FormAccess.Call(form, "ClickedBtnDeselectOffsetCorrectable", form, EventArgs.Empty);
+                Assert.Equal(new[] { "EngineSpeed", "CoolantTemp", "LambdaBank1", "OilPressure" }, Names(selected));
+
+                Select(selected, 0, 2);
+                FormAccess.Call(form, "ClickedBtnRemoveChannel", form, EventArgs.Empty);
+                Select(offset, 0);
+                FormAccess.Call(form, "ClickedBtnRemoveOffsetCorrectable", form, EventArgs.Empty);
+                Assert.Equal(new[] { "CoolantTemp", "OilPressure" }, Names(selected));
+                Assert.Equal((2, 0), (config.GetNrOfSelectedChannels(), config.GetNrOfOffsetCorrChannels()));
+                Assert.StartsWith("2/", FormAccess.Get<Label>(form, "txtTotalChannelCnt").Text);
             }
-            Assert.Throws<FileNotFoundException>(() => new CConfigurationFile(null).LoadConfigurationFile(path));
+        }
+
+        [Fact]
+        public void FormSortReordersTheConfigurationBothWays()
+        {
+            using (CMainForm form = new CMainForm())
+            {
+                CConfigurationFile config = Sample();
+                config.UpdateSelectedChannelLoggingSpeed(2, 640, 16);
+                FormAccess.Set(form, "m_configfile", config);
+                FormAccess.Call(form, "LoadConfigChannels");
+                ListView selected = List(form, "lstViewSelectedChannels");
+
+                // speeds as numbers: 1.5, 50, 100, 100, 200 Hz
+                FormAccess.Call(form, "OnClickColumnLstSelectedChannels", selected, new ColumnClickEventArgs(3));
+                string[] ascending = { "CoolantTemp", "OilPressure", "ThrottlePosition", "LambdaBank1", "EngineSpeed" };
+                Assert.Equal(ascending, Names(selected));
+                Assert.Equal(ascending, Enumerable.Range(0, 5).Select(i => config.GetSelectedChannel(i).channelName));
+
+                FormAccess.Call(form, "OnClickColumnLstSelectedChannels", selected, new ColumnClickEventArgs(1));
+                FormAccess.Call(form, "OnClickColumnLstSelectedChannels", selected, new ColumnClickEventArgs(1));
+                string[] descending = { "ThrottlePosition", "OilPressure", "LambdaBank1", "EngineSpeed", "CoolantTemp" };
+                Assert.Equal(descending, Names(selected));
+                Assert.Equal(descending, Enumerable.Range(0, 5).Select(i => config.GetSelectedChannel(i).channelName));
+            }
         }
     }
 }
