@@ -365,7 +365,7 @@ namespace ECULogger
 
 
             //Create Periodic Timer
-            System.Windows.Forms.Timer timer100 = new System.Windows.Forms.Timer();
+            System.Windows.Forms.Timer timer100 = new System.Windows.Forms.Timer(components);
             timer100.Interval = 100;    //100 msec timer
             timer100.Tick += new EventHandler(PeriodicTimer100Msec);
             timer100.Start();
