@@ -169,8 +169,9 @@ namespace CommServerStandIn
         {
             uint address = uint.Parse(p[2], NumberStyles.HexNumber);
             int length = p[3].Length / 2;
+            // like the firmware, it acknowledges and drops a write outside its memory
             if (address + (ulong)length > (ulong)Memory.Length)
-                return "ERR address out of range";
+                return "OK";
             for (int i = 0; i < length; i++)
                 Memory[address + i] = byte.Parse(p[3].Substring(2 * i, 2), NumberStyles.HexNumber);
 

@@ -1,30 +1,221 @@
 using System;
+using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Windows.Forms;
 using CommServerStandIn;
 using Xunit;
 
 namespace ECULogger.Tests
 {
     /// <summary>
-    /// The ECU link against the comm-server stand-in, hosted in the test on the default port with
-    /// the sample image.
+    /// The ECU link and the ECU jobs against the comm-server stand-in, hosted in the test on the
+    /// default port with the sample image and the sample database.
     /// </summary>
     public class EcuLinkTests : IDisposable
     {
         const int CanId = 0x7E0;
-        readonly CommServer m_server = StartServer();
+        const uint DataBegin = 0x00013004, DataEnd = 0x00013008;
+        static readonly string Sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Databases", "SampleLogger.xml");
+        readonly CommServer m_server = new CommServer(Path.Combine(CommServer.Folder, "ecu-image.txt"));
 
-        static CommServer StartServer()
+        public EcuLinkTests()
         {
-            CommServer server = new CommServer(Path.Combine(CommServer.Folder, "ecu-image.txt"));
-            server.Start(CEcbClient.DefaultPort);
-            return server;
+            m_server.Start(CEcbClient.DefaultPort);
         }
 
         public void Dispose()
         {
             m_server.Stop();
+        }
+
+        uint Pointer(uint address)
+        {
+            return (uint)(m_server.Memory[address] << 24 | m_server.Memory[address + 1] << 16 | m_server.Memory[address + 2] << 8 | m_server.Memory[address + 3]);
+        }
+
+        // pumps the form's message loop (its 100 ms timer and the jobs' completions) until done
+        static void Pump(Func<bool> done)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(sw.ElapsedMilliseconds < 20000, "timed out");
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(5);
+            }
+        }
+
+        // answers the modal boxes as a user would, from the message loop they run: clicks the
+        // given button where there is one, else closes the box (file dialogs, export dialog)
+        static Timer Answer(string button)
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => !(f is CMainForm)).ToArray())
+                {
+                    Button b = open.Controls.OfType<Button>().FirstOrDefault(c => c.Text == button);
+                    if (b != null)
+                        b.PerformClick();
+                    else
+                        open.Close();
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        static string Status(CMainForm form)
+        {
+            return FormAccess.Get<Label>(form, "txtStatusMsg").Text;
+        }
+
+        // a form with the sample database, on standby when asked, closed as the user closes it
+        // (the jobs finish first, the configuration is not saved)
+        static void WithForm(bool standby, Action<CMainForm> test)
+        {
+            CMainForm form = new CMainForm();
+            try
+            {
+                FormAccess.Call(form, "LoadDeviceDatabase", Sample);
+                if (standby)
+                    Pump(() => FormAccess.Get<ecustate_t>(form, "m_ecustate") == ecustate_t.ECU_STANDBY);
+                test(form);
+            }
+            finally
+            {
+                using (Timer boxes = Answer("No"))
+                    FormAccess.Call(form, "CMainForm_FormClosed", form, new FormClosedEventArgs(CloseReason.UserClosing));
+                form.Dispose();
+            }
+        }
+
+        // runs a job from its button or key and waits until the form releases the ECU
+        static void Run(CMainForm form, string answer, string handler, params object[] args)
+        {
+            using (Timer boxes = Answer(answer))
+            {
+                FormAccess.Call(form, handler, args);
+                Pump(() => !FormAccess.Get<bool>(form, "m_bDataTransferECU"));
+            }
+        }
+
+        // Ctrl+R once the read button is enabled again
+        static void ReadConfigKey(CMainForm form, string answer)
+        {
+            Pump(() => FormAccess.Get<Button>(form, "btnReadECUConfig").Enabled);
+            Run(form, answer, "OnKeyDownMainForm", form, new KeyEventArgs(Keys.Control | Keys.R));
+        }
+
+        static string[] Channels(CMainForm form)
+        {
+            CConfigurationFile config = FormAccess.Get<CConfigurationFile>(form, "m_configfile");
+            return Enumerable.Range(0, config.GetNrOfChannels()).Select(i => config.GetChannel(i)).Select(c => c.channelName + " " + c.selectedSpeed + (c.zeroflag ? " zero" : "")).ToArray();
+        }
+
+        [Fact]
+        public void StatusLineFollowsTheLinkToStandby()
+        {
+            m_server.Stop();
+            WithForm(false, form =>
+            {
+                Pump(() => Status(form) == strings.txtStatusCommServerOffline);
+                m_server.InterfaceOn = false;
+                m_server.Start(CEcbClient.DefaultPort);
+                Pump(() => Status(form) == strings.txtStatusInterfaceMissing);
+                m_server.InterfaceOn = true;
+                m_server.EcuOn = false;
+                Pump(() => Status(form) == strings.txtStatusNoECU);
+                m_server.EcuOn = true;
+
+                // 1044416 free bytes / 416 bytes a frame = 2510 frames of 640 ms
+                Pump(() => Status(form) == strings.txtStatusStandbyLogger + " (" + strings.txtStatusRemaingCaptureTime + ": 00:26:46)");
+                Assert.Equal("ECU: EURO8", FormAccess.Get<Label>(form, "txtDeviceEcuType").Text);
+                Assert.Equal(strings.txtEcuTypeVerificationOK, FormAccess.Get<Label>(form, "txtEcuTypeVerification").Text);
+            });
+        }
+
+        [Fact]
+        public void ReadConfigGivesTheImageConfiguration()
+        {
+            WithForm(true, form =>
+            {
+                ReadConfigKey(form, "OK");
+
+                Assert.Equal(strings.txtStatusReadConfigOK, Status(form));
+                Assert.Equal("EFI EURO8 LOGGER 2.10", FormAccess.Get<CECUConfiguration>(form, "m_ecuconfigfile").GetFirmwareName());
+                Assert.Equal(new[] { "EngineSpeed 10", "ThrottlePosition 10", "LambdaBank1 10", "CoolantTemp 20", "OilPressure 20 zero" }, Channels(form));
+
+                // the live zero value of OilPressure: raw 12 / 100
+                CConfigurationFile config = FormAccess.Get<CConfigurationFile>(form, "m_configfile");
+                Pump(() => config.GetOffsetCorrectableChannel(0).zeroconst == 0.12f);
+            });
+        }
+
+        [Fact]
+        public void WriteConfigThenReadConfigGivesItBack()
+        {
+            m_server.GrantPermission("CHANGECONFIG");
+            WithForm(true, form =>
+            {
+                ReadConfigKey(form, "OK");
+                CConfigurationFile config = FormAccess.Get<CConfigurationFile>(form, "m_configfile");
+                CDeviceXML db = FormAccess.Get<CDeviceXML>(form, "m_devicedatabase");
+                Assert.True(config.AddChannel(CConfigurationFile.FromDatabaseChannel(db.GetChannel(5), true), 32, 16));  // VehicleSpeed, 20 ms
+                Assert.True(config.UpdateSelectedChannelLoggingSpeed(0, 5, 16));   // EngineSpeed to 200 Hz
+                string[] written = Channels(form);
+
+                Run(form, "OK", "ClickedBtnWriteECUConfig", form, EventArgs.Empty);
+                Assert.Equal(strings.txtStatusWriteConfigOK, Status(form));
+                // writing clears the log
+                Assert.Equal(Pointer(DataBegin), Pointer(DataEnd));
+
+                ReadConfigKey(form, "No");
+                Assert.Equal(strings.txtStatusReadConfigOK, Status(form));
+                Assert.Equal(written, Channels(form));
+            });
+        }
+
+        [Fact]
+        public void DownloadForwardAndReverseThenEraseEmptiesTheLog()
+        {
+            m_server.GrantPermission("DOWNLOAD");
+            byte[] logged = m_server.Memory.Skip((int)Pointer(DataBegin)).Take((int)(Pointer(DataEnd) - Pointer(DataBegin))).ToArray();
+            WithForm(true, form =>
+            {
+                string dumps = FormAccess.Get<UserSettings>(form, "m_usersettings").getStoragePathDumpFile();
+                foreach (bool reverse in new[] { false, true })
+                {
+                    foreach (string old in Directory.GetFiles(dumps, "dump_*.bin"))
+                        File.Delete(old);
+                    // no erase after the forward download, erase after the reverse one
+                    Run(form, reverse ? "Yes" : "No", reverse ? "ClickedBtnReadDataReverse" : "ClickedBtnReadData", form, EventArgs.Empty);
+
+                    (byte[] data, int start, int end, bool reversed, DateTime time) = new CECUConfiguration(null, Encoding.GetEncoding(1252)).LoadECUConfigDump(Directory.GetFiles(dumps, "dump_*.bin").Single());
+                    Assert.Equal(logged, data.Skip(start).Take(end - start));
+                    Assert.Equal(reverse, reversed);
+                }
+                Assert.Equal(Pointer(DataBegin), Pointer(DataEnd));
+                Assert.Equal(255, m_server.Memory[0x00013003]);
+            });
+        }
+
+        [Fact]
+        public void WithoutPermissionWriteAndDownloadStopAtTheMessage()
+        {
+            byte[] memory = m_server.Memory.ToArray();
+            WithForm(true, form =>
+            {
+                Run(form, "OK", "ClickedBtnWriteECUConfig", form, EventArgs.Empty);
+                Assert.Equal(strings.txtStatusWriteConfigErr, Status(form));
+                Run(form, "OK", "ClickedBtnReadData", form, EventArgs.Empty);
+                Assert.Equal(strings.txtStatusReadLoggerDataErr, Status(form));
+            });
+            // the logger was neither stopped nor written
+            Assert.Equal(memory, m_server.Memory);
         }
 
         [Fact]
@@ -56,23 +247,9 @@ namespace ECULogger.Tests
             Assert.Throws<ApplicationException>(() => client.readBYTEFromECU(CanId, 0x00013001));
 
             m_server.EcuOn = true;
-            m_server.InterfaceOn = false;
-            Assert.False(client.IsInterfaceConnected());
-            Assert.Equal(uint.MaxValue, client.GetStaticTableAddress(CanId).Item1);
-
-            m_server.InterfaceOn = true;
             Assert.Equal((0x00010000u, 0), client.GetStaticTableAddress(CanId));
             // another CAN id gets no answer
             Assert.Equal(uint.MaxValue, client.GetStaticTableAddress(0x7E1).Item1);
-        }
-
-        [Fact]
-        public void PermissionIsRefusedUntilTheTestGrantsIt()
-        {
-            CEcbClient client = new CEcbClient();
-            Assert.Equal(CEcbClient.LoggerAuthorisations_t.NO_PERMISSION, client.getInterfaceLoggerPermissions());
-            m_server.GrantPermission("DOWNLOAD");
-            Assert.Equal(CEcbClient.LoggerAuthorisations_t.DATADOWNLOAD_PERMISSION, client.getInterfaceLoggerPermissions());
         }
 
         [Fact]
