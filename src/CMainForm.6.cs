@@ -201,6 +201,11 @@ namespace ECULogger
                             ((!m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian())));
                         runstate_address = return_value;
                         logDebugMsg(string.Format("ECU static table read - run logger state: 0x{0:x8} (table index: {1}) {2} bytes", runstate_address, index_pointer, return_size) + ((readretries > 0) ? string.Format(" ({0} read retries)", readretries) : ""));
+
+                        // the erase offered after the download writes the clear command
+                        index_pointer = m_devicedatabase.getDataloggerAddrLoggerClearCmd();
+                        (clearlogger_address, return_size, readretries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_table, index_pointer,
+                            ((!m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian())));
                     }
                     else
                     {
@@ -225,6 +230,7 @@ namespace ECULogger
                         dataend_address = m_devicedatabase.getDataloggerAddrDataEnd();
                         stoplogger_address = m_devicedatabase.getDataloggerAddrLoggerStopCmd();
                         runstate_address = m_devicedatabase.getDataloggerAddrLoggerRunState();
+                        clearlogger_address = m_devicedatabase.getDataloggerAddrLoggerClearCmd();
                     }
                 }
 

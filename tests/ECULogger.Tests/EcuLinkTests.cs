@@ -180,24 +180,38 @@ namespace ECULogger.Tests
         }
 
         [Fact]
-        public void DownloadForwardAndReverseThenEraseEmptiesTheLog()
+        public void ReverseAndPitlaneDownloadsLeaveTheLogInTheDumpThenEraseEmptiesIt()
         {
             m_server.GrantPermission("DOWNLOAD");
             byte[] logged = m_server.Memory.Skip((int)Pointer(DataBegin)).Take((int)(Pointer(DataEnd) - Pointer(DataBegin))).ToArray();
             WithForm(true, form =>
             {
                 string dumps = FormAccess.Get<UserSettings>(form, "m_usersettings").getStoragePathDumpFile();
-                foreach (bool reverse in new[] { false, true })
+                Action<bool> checkDump = reverse =>
                 {
-                    foreach (string old in Directory.GetFiles(dumps, "dump_*.bin"))
-                        File.Delete(old);
-                    // no erase after the forward download, erase after the reverse one
-                    Run(form, reverse ? "Yes" : "No", reverse ? "ClickedBtnReadDataReverse" : "ClickedBtnReadData", form, EventArgs.Empty);
-
-                    (byte[] data, int start, int end, bool reversed, DateTime time) = new CECUConfiguration(null, Encoding.GetEncoding(1252)).LoadECUConfigDump(Directory.GetFiles(dumps, "dump_*.bin").Single());
+                    string dump = Directory.GetFiles(dumps, "dump_*.bin").Single();
+                    (byte[] data, int start, int end, bool reversed, DateTime time) = new CECUConfiguration(null, Encoding.GetEncoding(1252)).LoadECUConfigDump(dump);
                     Assert.Equal(logged, data.Skip(start).Take(end - start));
                     Assert.Equal(reverse, reversed);
+                    File.Delete(dump);
+                };
+
+                // newest first ("R"), no erase
+                Run(form, "No", "ClickedBtnReadDataReverse", form, EventArgs.Empty);
+                checkDump(true);
+
+                // pit-lane mode (Ctrl+P) waits for the ECU, then downloads forward and erases
+                m_server.EcuOn = false;
+                Pump(() => Status(form) == strings.txtStatusNoECU);
+                using (Timer boxes = Answer("Yes"))
+                {
+                    FormAccess.Call(form, "OnKeyDownMainForm", form, new KeyEventArgs(Keys.Control | Keys.P));
+                    Pump(() => Status(form) == strings.txtStatusPitlaneMode);
+                    m_server.EcuOn = true;
+                    Pump(() => Directory.GetFiles(dumps, "dump_*.bin").Any() && !FormAccess.Get<bool>(form, "m_bDataTransferECU"));
                 }
+                Assert.False(FormAccess.Get<bool>(form, "m_bPitlaneModeActive"));
+                checkDump(false);
                 Assert.Equal(Pointer(DataBegin), Pointer(DataEnd));
                 Assert.Equal(255, m_server.Memory[0x00013003]);
             });
