@@ -124,7 +124,7 @@ namespace CommServerStandIn
         /// <summary>
         /// The answer line to one request line.
         /// </summary>
-        public string Answer(string line)
+        private string Answer(string line)
         {
             string[] p = line.Split(' ');
             try
