@@ -136,17 +136,15 @@ namespace ECULogger
                                 {
                                     short signedValue;
                                     (signedValue, tmp) = m_ecbclient.readSHORTFromECU(database_canaddr_transmit, channel.channelAddress, !m_devicedatabase.isMicrochipLittleEndian());
-                                    // For example, a raw value of 100 with gain1 2, offset1 10,
-                                    // gain2 0 and offset2 4 gives (200 + 10) / 4 = 52.5. A zero
-                                    // denominator gives infinity or NaN in float rather than an
-                                    // exception.
-                                    zeroconst = (channel.gain1 * signedValue + channel.offset1) / (channel.gain2 * signedValue + channel.offset2);
+                                    // The zero constant is kept raw: the list and the export
+                                    // apply the channel scaling to it.
+                                    zeroconst = signedValue;
                                 }
                                 else
                                 {
                                     UInt16 unsignedValue;
                                     (unsignedValue, tmp) = m_ecbclient.readUSHORTFromECU(database_canaddr_transmit, channel.channelAddress, !m_devicedatabase.isMicrochipLittleEndian());
-                                    zeroconst = (channel.gain1 * unsignedValue + channel.offset1) / (channel.gain2 * unsignedValue + channel.offset2);
+                                    zeroconst = unsignedValue;
                                 }
                             }
                             else
@@ -155,13 +153,13 @@ namespace ECULogger
                                 {
                                     sbyte signedValue8;
                                     (signedValue8, tmp) = m_ecbclient.readSBYTEFromECU(database_canaddr_transmit, channel.channelAddress);
-                                    zeroconst = (channel.gain1 * signedValue8 + channel.offset1) / (channel.gain2 * signedValue8 + channel.offset2);
+                                    zeroconst = signedValue8;
                                 }
                                 else
                                 {
                                     byte unsignedValue8;
                                     (unsignedValue8, tmp) = m_ecbclient.readBYTEFromECU(database_canaddr_transmit, channel.channelAddress);
-                                    zeroconst = (channel.gain1 * unsignedValue8 + channel.offset1) / (channel.gain2 * unsignedValue8 + channel.offset2);
+                                    zeroconst = unsignedValue8;
                                 }
                             }
                             // A true result sets bit 8 of the result, so the window redraws the

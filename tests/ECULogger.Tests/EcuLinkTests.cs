@@ -149,9 +149,10 @@ namespace ECULogger.Tests
                 Assert.Equal("EFI EURO8 LOGGER 2.10", FormAccess.Get<CECUConfiguration>(form, "m_ecuconfigfile").GetFirmwareName());
                 Assert.Equal(new[] { "EngineSpeed 10", "ThrottlePosition 10", "LambdaBank1 10", "CoolantTemp 20", "OilPressure 20 zero" }, Channels(form));
 
-                // the live zero value of OilPressure: raw 12 / 100
+                // the live zero value of OilPressure is kept raw (12) and shown scaled: 12 / 100
                 CConfigurationFile config = FormAccess.Get<CConfigurationFile>(form, "m_configfile");
-                Pump(() => config.GetOffsetCorrectableChannel(0).zeroconst == 0.12f);
+                ListView offsetlist = FormAccess.Get<ListView>(form, "lstViewOffsetCorrChannels");
+                Pump(() => config.GetOffsetCorrectableChannel(0).zeroconst == 12f && offsetlist.Items[0].SubItems[2].Text == String.Format("{0}", 0.12f));
             });
         }
 
