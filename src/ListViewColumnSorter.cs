@@ -21,6 +21,23 @@ namespace ECULogger
         public SortOrder Order { get; set; } = SortOrder.None;
 
         /// <summary>
+        /// A click on a column header: ascending by that column, or descending when that column
+        /// is already ascending.
+        /// </summary>
+        public void ClickColumn(int column)
+        {
+            if (column == SortColumn && Order == SortOrder.Ascending)
+            {
+                Order = SortOrder.Descending;
+            }
+            else
+            {
+                SortColumn = column;
+                Order = SortOrder.Ascending;
+            }
+        }
+
+        /// <summary>
         /// Texts that start with a number ("12", "1.5 Hz") compare by that number when both do,
         /// any other texts compare alphabetically, ignoring case.
         /// </summary>

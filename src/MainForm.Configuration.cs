@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -172,50 +171,25 @@ namespace ECULogger
 
         private void OnClickColumnLstSelectedChannels(object sender, ColumnClickEventArgs e)
         {
-            SortConfigChannels(lstViewSelectedChannels, false, e.Column);
+            SortConfigChannels(lstViewSelectedChannels, sorterListSelChannels, false, e.Column);
         }
 
         private void OnClickColumnLstOffsetCorrChannels(object sender, ColumnClickEventArgs e)
         {
-            SortConfigChannels(lstViewOffsetCorrChannels, true, e.Column);
+            SortConfigChannels(lstViewOffsetCorrChannels, sorterListCorrChannels, true, e.Column);
         }
 
         /// <summary>
-        /// Sorts the configuration list shown in the list view by a column, ascending, or
-        /// descending when it is already ascending, so row i stays channel i.
+        /// Sorts a configuration list by the clicked column through its sorter (a second click
+        /// reverses). The configuration itself is reordered, so row i stays channel i.
         /// </summary>
-        private void SortConfigChannels(ListView list, bool offsetCorrectable, int column)
+        private void SortConfigChannels(ListView list, ListViewColumnSorter sorter, bool offsetCorrectable, int column)
         {
-            Comparison<int> compare = (a, b) => CompareListColumn(list.Items[a], list.Items[b], column);
-            int[] rows = Enumerable.Range(0, list.Items.Count).ToArray();
-            bool ascending = rows.Skip(1).All(k => compare(k - 1, k) <= 0);
-            var comparer = Comparer<int>.Create(compare);
-            int[] order = (ascending ? rows.OrderByDescending(k => k, comparer) : rows.OrderBy(k => k, comparer)).ToArray();
+            sorter.ClickColumn(column);
+            int[] order = Enumerable.Range(0, list.Items.Count)
+                .OrderBy(k => list.Items[k], Comparer<ListViewItem>.Create((x, y) => sorter.Compare(x, y))).ToArray();
             m_configfile.ReorderChannels(offsetCorrectable, order);
             RefreshConfigChannels();
-        }
-
-        // the icon column by icon, numbers (speeds, zero values) as numbers, else text
-        private static int CompareListColumn(ListViewItem x, ListViewItem y, int column)
-        {
-            if (column == 0)
-            {
-                return x.ImageIndex.CompareTo(y.ImageIndex);
-            }
-            string textX = x.SubItems[column].Text;
-            string textY = y.SubItems[column].Text;
-            float numX, numY;
-            bool isNumX = float.TryParse(textX.Split(' ')[0], NumberStyles.Float, CultureInfo.CurrentCulture, out numX);
-            bool isNumY = float.TryParse(textY.Split(' ')[0], NumberStyles.Float, CultureInfo.CurrentCulture, out numY);
-            if (isNumX && isNumY)
-            {
-                return numX.CompareTo(numY);
-            }
-            if (isNumX != isNumY)
-            {
-                return isNumX ? -1 : 1;
-            }
-            return String.Compare(textX, textY, StringComparison.CurrentCulture);
         }
     }
 }

@@ -213,16 +213,7 @@ namespace ECULogger
 
         private void OnClickColumnLstChannels(object sender, ColumnClickEventArgs e)
         {
-            // a second click on the same column reverses the order
-            if (e.Column == sorterListChannels.SortColumn && sorterListChannels.Order == SortOrder.Ascending)
-            {
-                sorterListChannels.Order = SortOrder.Descending;
-            }
-            else
-            {
-                sorterListChannels.SortColumn = e.Column;
-                sorterListChannels.Order = SortOrder.Ascending;
-            }
+            sorterListChannels.ClickColumn(e.Column);
             LoadDeviceChannels();
             UpdateGUIElements();
         }
