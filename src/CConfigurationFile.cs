@@ -460,10 +460,9 @@ namespace ECULogger
         public bool IsModified() { return m_modified; }
         public void SetAsUnmodified() { m_modified = false; }
 
-        // ---- issue 5: a configuration rebuilt from the ECU's logger configuration ----
+        // for a configuration rebuilt from the ECU's logger configuration
         public void SetFirmwareName(string firmwareName) { m_firmwareName = firmwareName ?? ""; }
         public void SetLapTable(uint[][] lapTable) { m_lapTable = lapTable; }
-        // ---- end issue 5 ----
 
         /// <summary>
         /// Writes the configuration as an .spt file (format at the top of the class) and marks it

@@ -31,35 +31,6 @@ namespace ECULogger
             m_lastModifiedDatabase = File.GetLastWriteTime(path);
             logDebugMsg(String.Format("device database loaded: {0} ({1} channels, ECU type {2})", path, m_devicedatabase.GetNrOfChannels(), m_devicedatabase.GetDatabaseEcuType()));
 
-            // same texts as the periodic timer shows once connected
-            switch (m_devicedatabase.GetDatabaseEcuType())
-            {
-                case ecutype_t.euro2plus:
-                    txtDatabaseEcuType.Text = "Database: EURO2 PLUS";
-                    break;
-                case ecutype_t.euro4:
-                    txtDatabaseEcuType.Text = "Database: EURO4";
-                    break;
-                case ecutype_t.euro5:
-                    txtDatabaseEcuType.Text = "Database: EURO5";
-                    break;
-                case ecutype_t.euro6_12:
-                    txtDatabaseEcuType.Text = "Database: EURO6/12";
-                    break;
-                case ecutype_t.euro8:
-                    txtDatabaseEcuType.Text = "Database: EURO8";
-                    break;
-                case ecutype_t.euro8plus:
-                    txtDatabaseEcuType.Text = "Database: EURO8 PLUS";
-                    break;
-                case ecutype_t.efr18:
-                    txtDatabaseEcuType.Text = "Database: EURO12 (EFR18)";
-                    break;
-                default:
-                    txtDatabaseEcuType.Text = "Database: " + strings.txtUnknownType;
-                    break;
-            }
-
             LoadDeviceChannels();
             return true;
         }

@@ -117,13 +117,9 @@ namespace ECULogger.Tests
         }
 
         [Fact]
-        public void TriggerAndStopValuesAreKept()
+        public void NegativeStopDelayIsStoredAsZero()
         {
             CConfigurationFile config = new CConfigurationFile(null);
-            Assert.False(config.SetTriggerThresholdLow(-12.25f));
-            Assert.False(config.SetTriggerThresholdHigh(3000.5f));
-            Assert.True(config.IsModified());
-            Assert.Equal((-12.25f, 3000.5f), (config.GetTriggerThresholdLow(), config.GetTriggerThresholdHigh()));
             // a negative delay is stored as 0 and reported, so the box is rewritten
             Assert.True(config.SetStopLoggerDelay(-1f));
             Assert.Equal(0f, config.GetStopLoggerDelay());

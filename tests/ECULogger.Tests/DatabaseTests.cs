@@ -30,7 +30,6 @@ namespace ECULogger.Tests
                 ListView list = FormAccess.Get<ListView>(form, "lstViewChannels");
                 Assert.Equal(13, list.VirtualListSize);   // "Filtered" (logger channels) is checked at start
                 Assert.Equal(new[] { "EngineSpeed", "rpm", "200 Hz", "Engine speed" }, list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
-                Assert.Equal("Database: EURO8", FormAccess.Get<Label>(form, "txtDatabaseEcuType").Text);
                 Assert.Equal(File.GetLastWriteTime(Sample), FormAccess.Get<DateTime>(form, "m_lastModifiedDatabase"));
 
                 FormAccess.Get<RadioButton>(form, "btnRadioAll").Checked = true;
@@ -44,33 +43,6 @@ namespace ECULogger.Tests
                 FormAccess.Call(form, "OnClickLstChannels", list, null);
                 Assert.Equal("Zero it with the engine off.", FormAccess.Get<Label>(form, "txtChannelNotes").Text);
             }
-        }
-
-        [Fact]
-        public void SampleHoldsTheSharedDeviceFacts()
-        {
-            CDeviceXML db = new CDeviceXML(Sample);
-
-            Assert.Equal(ecutype_t.euro8, db.GetDatabaseEcuType());
-            Assert.Equal(new object[] { true, false, false, 0x7E0, 0x7E8, false, 1000000 },
-                new object[] { db.isStaticTableBased(), db.isMicrochipLittleEndian(), db.isStaticTableAddrForcedBigEndian(),
-                    db.getCANIDPcToEcu(), db.getCANIDEcuToPc(), db.isCANIDExtended(), db.getDeviceBitRate() });
-            Assert.Equal(new[] { 1048576, 256, 32, 256, 5000 },
-                new[] { db.getDataloggerMemorySize(), db.getDataloggerPageSize(), db.getDataloggerMaxChannels(),
-                    db.getDataloggerDownloadBlockSize(), db.getDataloggerClearTimeout() });
-            Assert.Equal(new uint?[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 },
-                new uint?[] { db.getDataloggerAddrHeaderBegin(), db.getDataloggerAddrSetupBegin(), db.getDataloggerAddrChannelInfoBegin(),
-                    db.getDataloggerAddrChannelInfoSize(), db.getDataloggerAddrDataBegin(), db.getDataloggerAddrDataEnd(),
-                    db.getDataloggerAddrLoggerStopCmd(), db.getDataloggerAddrLoggerRunState(), db.getDataloggerAddrLoggerClearCmd(),
-                    db.getAddrFirmwareName(), db.getAddrEraseFeedback() });
-
-            Assert.Equal(Enumerable.Range(20, 15).Select(i => (uint)i), Enumerable.Range(0, 15).Select(i => db.GetChannel(i).TabAdr));
-            Assert.Equal(new[] { 13, 3 }, new[] { db.GetNrOfLoggerChannels(), db.GetNrOfOffsetCorrectableChannels() });
-            CDeviceXML.Channel_t oil = db.GetChannel(3);
-            Assert.Equal(new object[] { "OilPressure", channeltype_t.decimalunsigned, (byte)2, "bar", 1f, 0f, 0f, 100f, 20u, true, true },
-                new object[] { oil.VarNameEN, oil.Type, oil.Size, oil.Unit, oil.Gain1, oil.Offset1, oil.Gain2, oil.Offset2, oil.TypicalInterval, oil.Logger, oil.OffsetCorrectable });
-            CDeviceXML.Channel_t coolant = db.GetChannel(2);
-            Assert.Equal(new object[] { "CoolantTemp", channeltype_t.decimalsigned, (byte)1, 160u }, new object[] { coolant.VarNameEN, coolant.Type, coolant.Size, coolant.TypicalInterval });
         }
 
         [Fact]

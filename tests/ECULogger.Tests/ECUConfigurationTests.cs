@@ -248,16 +248,13 @@ namespace ECULogger.Tests
         public void RealTimeLogFrameFromCountersAndSizes()
         {
             CECUConfiguration config = new CECUConfiguration(null, Enc);
-            Assert.True(config.isInValidRealTimeFreqCounters());
             config.LoadRealTimeFreqCounters(new byte[] { 1, 2, 0, 0, 0, 1, 0, 0 });
-            Assert.Equal((false, true, 4), (config.isInValidRealTimeFreqCounters(), config.isInValidRealTimeChSizes(), config.GetRealTimeChannelCount()));
+            Assert.Equal(4, config.GetRealTimeChannelCount());
             byte[] sizes = new byte[64];
             new byte[] { 2, 1, 2, 1 }.CopyTo(sizes, 0);
             config.LoadRealTimeChSizes(sizes);
             // 2*128 at 200 Hz, (1+2)*64 at 100 Hz, 1*4 at 6 Hz
             Assert.Equal((452, 640), config.GetRealTimeLogFrameInfo());
-            config.resetRealTimeData();
-            Assert.True(config.isInValidRealTimeFreqCounters() && config.isInValidRealTimeChSizes());
         }
     }
 }

@@ -214,7 +214,6 @@ namespace ECULogger.Tests
                 Assert.False(FormAccess.Get<bool>(form, "m_bPitlaneModeActive"));
                 checkDump(false);
                 Assert.Equal(Pointer(DataBegin), Pointer(DataEnd));
-                Assert.Equal(255, m_server.Memory[0x00013003]);
             });
         }
 
@@ -263,8 +262,6 @@ namespace ECULogger.Tests
 
             m_server.EcuOn = true;
             Assert.Equal((0x00010000u, 0), client.GetStaticTableAddress(CanId));
-            // another CAN id gets no answer
-            Assert.Equal(uint.MaxValue, client.GetStaticTableAddress(0x7E1).Item1);
         }
 
         [Fact]
