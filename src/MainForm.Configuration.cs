@@ -49,6 +49,9 @@ namespace ECULogger
                 lstViewOffsetCorrChannels.Items.Add(item);
             }
             lstViewOffsetCorrChannels.EndUpdate();
+            // while the list is collapsed, its title carries the count
+            if (mCollapsedOffsetCorrChannels)
+                txtTitleOffsetCorrChannels.Text = String.Format("{0}: {1}", ECULogger.strings.txtOffsetCorrChannels, m_configfile.GetNrOfOffsetCorrChannels().ToString());
 
             // trigger channel items follow GetChannel order
             cmbTriggerMode.SelectedIndex = (int)m_configfile.GetTriggerMode();

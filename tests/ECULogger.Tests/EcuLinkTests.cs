@@ -148,6 +148,8 @@ namespace ECULogger.Tests
                 Assert.Equal(strings.txtStatusReadConfigOK, Status(form));
                 Assert.Equal("EFI EURO8 LOGGER 2.10", FormAccess.Get<CECUConfiguration>(form, "m_ecuconfigfile").GetFirmwareName());
                 Assert.Equal(new[] { "EngineSpeed 10", "ThrottlePosition 10", "LambdaBank1 10", "CoolantTemp 20", "OilPressure 20 zero" }, Channels(form));
+                // the offset-correctable list starts collapsed, its title carries the count
+                Assert.Equal(strings.txtOffsetCorrChannels + ": 1", FormAccess.Get<Label>(form, "txtTitleOffsetCorrChannels").Text);
 
                 // the live zero value of OilPressure is kept raw (12) and shown scaled: 12 / 100
                 CConfigurationFile config = FormAccess.Get<CConfigurationFile>(form, "m_configfile");
