@@ -16,6 +16,14 @@ namespace ECULogger
         /// </summary>
         private void LoadECUConfigChannels()
         {
+            // A running periodic job writes addresses and live zero values into m_configfile, so
+            // it finishes before m_configfile is replaced. The download job has waited already,
+            // so there the loop ends at once.
+            while (m_ecujob_connection.IsBusy || m_ecujob_periodic.IsBusy)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Yield();
+            }
             bool statictable = m_devicedatabase == null || m_devicedatabase.isStaticTableBased();
             CConfigurationFile configfile = new CConfigurationFile(m_tempfile);
             if (m_devicedatabase != null)

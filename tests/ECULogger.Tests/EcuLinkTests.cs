@@ -159,6 +159,42 @@ namespace ECULogger.Tests
         }
 
         [Fact]
+        public void LoadingAConfigurationWaitsForTheRunningPeriodicJob()
+        {
+            WithForm(true, form =>
+            {
+                ReadConfigKey(form, "OK");
+                BackgroundWorker periodic = FormAccess.Get<BackgroundWorker>(form, "m_ecujob_periodic");
+                BackgroundWorker connection = FormAccess.Get<BackgroundWorker>(form, "m_ecujob_connection");
+                CConfigurationFile live = FormAccess.Get<CConfigurationFile>(form, "m_configfile");
+                Pump(() => live.GetOffsetCorrectableChannel(0).zeroconst == 12f && !periodic.IsBusy && !connection.IsBusy);
+
+                // a periodic job held at its live zero read (the stand-in answers under a lock on
+                // its memory) while the stored configuration, zero constant 0, is loaded again
+                FormAccess.Set(form, "m_bDataTransferECU", true);
+                bool held = true;
+                Action release = () => { if (held) { held = false; System.Threading.Monitor.Exit(m_server.Memory); } };
+                System.Threading.Monitor.Enter(m_server.Memory);
+                using (Timer timer = new Timer { Interval = 200 })
+                {
+                    try
+                    {
+                        periodic.RunWorkerAsync(false);
+                        timer.Tick += (s, e) => release();
+                        timer.Start();
+                        FormAccess.Call(form, "LoadECUConfigChannels");
+                    }
+                    finally
+                    {
+                        release();
+                    }
+                }
+                Pump(() => !periodic.IsBusy);
+                Assert.Equal(0f, FormAccess.Get<CConfigurationFile>(form, "m_configfile").GetOffsetCorrectableChannel(0).zeroconst);
+            });
+        }
+
+        [Fact]
         public void WriteConfigThenReadConfigGivesItBack()
         {
             m_server.GrantPermission("CHANGECONFIG");
