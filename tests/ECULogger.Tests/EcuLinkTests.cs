@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
@@ -93,21 +94,35 @@ namespace ECULogger.Tests
             }
         }
 
-        // runs a job from its button or key and waits until the form releases the ECU
-        static void Run(CMainForm form, string answer, string handler, params object[] args)
+        // runs a job from its button or key and waits until the form releases the ECU; gives the
+        // texts the status line showed meanwhile, as the timer's next tick may already have
+        // replaced the job's own by the logger's state
+        static List<string> Run(CMainForm form, string answer, string handler, params object[] args)
         {
-            using (Timer boxes = Answer(answer))
+            Label status = FormAccess.Get<Label>(form, "txtStatusMsg");
+            List<string> shown = new List<string>();
+            EventHandler collect = (s, e) => shown.Add(status.Text);
+            status.TextChanged += collect;
+            try
             {
-                FormAccess.Call(form, handler, args);
-                Pump(() => !FormAccess.Get<bool>(form, "m_bDataTransferECU"));
+                using (Timer boxes = Answer(answer))
+                {
+                    FormAccess.Call(form, handler, args);
+                    Pump(() => !FormAccess.Get<bool>(form, "m_bDataTransferECU"));
+                }
             }
+            finally
+            {
+                status.TextChanged -= collect;
+            }
+            return shown;
         }
 
         // Ctrl+R once the read button is enabled again
-        static void ReadConfigKey(CMainForm form, string answer)
+        static List<string> ReadConfigKey(CMainForm form, string answer)
         {
             Pump(() => FormAccess.Get<Button>(form, "btnReadECUConfig").Enabled);
-            Run(form, answer, "OnKeyDownMainForm", form, new KeyEventArgs(Keys.Control | Keys.R));
+            return Run(form, answer, "OnKeyDownMainForm", form, new KeyEventArgs(Keys.Control | Keys.R));
         }
 
         static string[] Channels(CMainForm form)
@@ -143,9 +158,7 @@ namespace ECULogger.Tests
         {
             WithForm(true, form =>
             {
-                ReadConfigKey(form, "OK");
-
-                Assert.Equal(strings.txtStatusReadConfigOK, Status(form));
+                Assert.Contains(strings.txtStatusReadConfigOK, ReadConfigKey(form, "OK"));
                 Assert.Equal("EFI EURO8 LOGGER 2.10", FormAccess.Get<CECUConfiguration>(form, "m_ecuconfigfile").GetFirmwareName());
                 Assert.Equal(new[] { "EngineSpeed 10", "ThrottlePosition 10", "LambdaBank1 10", "CoolantTemp 20", "OilPressure 20 zero" }, Channels(form));
                 // the offset-correctable list starts collapsed, its title carries the count
@@ -207,13 +220,11 @@ namespace ECULogger.Tests
                 Assert.True(config.UpdateSelectedChannelLoggingSpeed(0, 5, 16));   // EngineSpeed to 200 Hz
                 string[] written = Channels(form);
 
-                Run(form, "OK", "ClickedBtnWriteECUConfig", form, EventArgs.Empty);
-                Assert.Equal(strings.txtStatusWriteConfigOK, Status(form));
+                Assert.Contains(strings.txtStatusWriteConfigOK, Run(form, "OK", "ClickedBtnWriteECUConfig", form, EventArgs.Empty));
                 // writing clears the log
                 Assert.Equal(Pointer(DataBegin), Pointer(DataEnd));
 
-                ReadConfigKey(form, "No");
-                Assert.Equal(strings.txtStatusReadConfigOK, Status(form));
+                Assert.Contains(strings.txtStatusReadConfigOK, ReadConfigKey(form, "No"));
                 Assert.Equal(written, Channels(form));
             });
         }
@@ -261,10 +272,8 @@ namespace ECULogger.Tests
             byte[] memory = m_server.Memory.ToArray();
             WithForm(true, form =>
             {
-                Run(form, "OK", "ClickedBtnWriteECUConfig", form, EventArgs.Empty);
-                Assert.Equal(strings.txtStatusWriteConfigErr, Status(form));
-                Run(form, "OK", "ClickedBtnReadData", form, EventArgs.Empty);
-                Assert.Equal(strings.txtStatusReadLoggerDataErr, Status(form));
+                Assert.Contains(strings.txtStatusWriteConfigErr, Run(form, "OK", "ClickedBtnWriteECUConfig", form, EventArgs.Empty));
+                Assert.Contains(strings.txtStatusReadLoggerDataErr, Run(form, "OK", "ClickedBtnReadData", form, EventArgs.Empty));
             });
             // the logger was neither stopped nor written
             Assert.Equal(memory, m_server.Memory);
