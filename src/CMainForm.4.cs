@@ -393,6 +393,7 @@ namespace ECULogger
 		}
 
 		private void ecuJobConnection_DoWork(System.Object sender, DoWorkEventArgs e) {
+            e.Result = false;
             try
             {
                 // get the address of the static table according to the database all knows where the static table is located in memory
@@ -429,9 +430,8 @@ namespace ECULogger
 
 		private void ecuJobConnection_RunWorkerCompleted(System.Object sender, RunWorkerCompletedEventArgs e) {
 
-			// e.Result is cast without a null check, so every DoWork path that can reach here with
-			// pit-lane mode active must set it. When the address was already known, DoWork sets no
-			// result.
+			// DoWork sets a result on every path: true only when this run found the static table
+			// address.
 			if ((m_bPitlaneModeActive == true) && (bool)e.Result)
 			{
 				//start data download only after connection is established with ECU

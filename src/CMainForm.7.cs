@@ -245,7 +245,7 @@ namespace ECULogger
                     m_loggeddata_datetime = DateTime.Now;
 
                     // prepare to write the log data dump file
-                    FileStream fs;
+                    FileStream fs = null;
                     try
                     {
                         // prepare same timestamp for both configuration and data
@@ -286,7 +286,13 @@ namespace ECULogger
                         // write the configuration block
                         fs.Write(eculoggerconfig, 0, eculoggerconfig.Length);
                     }
-                    catch (IOException) { fs = null; logDebugMsg("ERROR writing configuration to log data dump file"); }
+                    catch (IOException)
+                    {
+                        // a file that opened is closed first; its close may fail the same way
+                        try { if (fs != null) fs.Close(); } catch (IOException) { }
+                        fs = null;
+                        logDebugMsg("ERROR writing configuration to log data dump file");
+                    }
                     catch (UnauthorizedAccessException) { fs = null; logDebugMsg("Access Denied creating log data dump file"); }
 
                     // computer blocksize based on user settings
@@ -396,15 +402,27 @@ namespace ECULogger
                     int datasize = m_loggeddata_end - m_loggeddata_start;
                     BinaryPrimitives.WriteInt32BigEndian(int_buffer, datasize);
 
-                    // write log data
-                    if (fs != null) fs.Write(int_buffer, 0, 4);
-                    // The data is copied out of the span into a new array because FileStream.Write
-                    // on this framework takes an array.
-                    if (fs != null) fs.Write(m_loggeddata.AsSpan(m_loggeddata_start, datasize).ToArray(), 0, datasize);
-                    if (fs != null) fs.Close();
+                    // write log data; the file is closed even when a write fails (disk full),
+                    // and the failure ends the download with its error below
+                    try
+                    {
+                        if (fs != null) fs.Write(int_buffer, 0, 4);
+                        // The data is copied out of the span into a new array because FileStream.Write
+                        // on this framework takes an array.
+                        if (fs != null) fs.Write(m_loggeddata.AsSpan(m_loggeddata_start, datasize).ToArray(), 0, datasize);
+                    }
+                    finally
+                    {
+                        if (fs != null) fs.Close();
+                    }
                 }
             }
             catch (ApplicationException ex)
+            {
+                logDebugMsg(ex.Message);
+                errstr = ex.Message;
+            }
+            catch (IOException ex)
             {
                 logDebugMsg(ex.Message);
                 errstr = ex.Message;
@@ -706,8 +724,7 @@ namespace ECULogger
                         break;
                     }
 
-                    // This cancel check watches the write-config worker, not this erase job.
-                    if (m_ecujob_writeconfig.CancellationPending == true)
+                    if (m_ecujob_erasemem.CancellationPending == true)
                     {
                         errstr = strings.txtErrAbortLoggerClear;
                         e.Cancel = true;
@@ -747,7 +764,7 @@ namespace ECULogger
         private void ecuJobEraseMem_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // process operation result
-            string errstr = (string)e.Result;
+            string errstr = e.Cancelled ? strings.txtErrAbortLoggerClear : (string)e.Result;
             if (!string.IsNullOrEmpty(errstr))
             {
                 txtStatusMsg.Text = strings.txtStatusPrepClearECUErr;

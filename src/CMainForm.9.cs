@@ -221,6 +221,7 @@ namespace ECULogger
                     m_configfile.UpdateSelectedChannelLoggingSpeed(listItem.Index, dlgFreqForm.GetSelectedFrequency(), maxPossibleFreq);
                     logDebugMsg(String.Format("channel {0} changed interval to: {1} msec", ch.channelName, dlgFreqForm.GetSelectedFrequency()));
                 }
+                dlgFreqForm.Dispose();
                 // This runs even when the dialog is cancelled, so the displayed rates are
                 // refreshed either way.
                 UpdateGUIloggingSpeed(true);
@@ -243,6 +244,7 @@ namespace ECULogger
                     m_configfile.UpdateOffsetCorrChannelLoggingSpeed(listItem.Index, dlgFreqForm.GetSelectedFrequency(), maxPossibleFreq);
                     logDebugMsg(String.Format("channel {0} changed interval to: {1} msec", ch.channelName, dlgFreqForm.GetSelectedFrequency()));
                 }
+                dlgFreqForm.Dispose();
                 UpdateGUIloggingSpeed(true);
                 UpdateGUIElements();
             }

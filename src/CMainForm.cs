@@ -417,9 +417,9 @@ namespace ECULogger
                 // Index 0 is taken as the most recent device. When no database is loaded, nothing
                 // is selected.
                 this.cmbDeviceDatabase.SelectedIndex = (m_devicedatabase != null) ? 0 : -1;
-                m_bUpdatingDeviceDatabase = false;
             }
             else { logDebugMsg("no database found to select"); }
+            m_bUpdatingDeviceDatabase = false;
 
 
             //Channel Icons

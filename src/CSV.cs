@@ -48,7 +48,7 @@ namespace ECULogger
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
-                throw new ApplicationException(ex.Message, ex);
+                throw fail(ex);
             }
         }
 
@@ -87,8 +87,21 @@ namespace ECULogger
             }
             catch (IOException ex)
             {
-                throw new ApplicationException(ex.Message, ex);
+                throw fail(ex);
             }
+        }
+
+        // closes the file and turns an I/O failure into the exception the export catches
+        private ApplicationException fail(Exception ex)
+        {
+            try
+            {
+                m_writer?.Dispose();
+            }
+            catch (IOException)
+            {
+            }
+            return new ApplicationException(ex.Message, ex);
         }
 
         private void writeRow()
@@ -99,7 +112,7 @@ namespace ECULogger
             }
             catch (IOException ex)
             {
-                throw new ApplicationException(ex.Message, ex);
+                throw fail(ex);
             }
         }
     }

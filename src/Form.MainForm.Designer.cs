@@ -906,7 +906,7 @@ namespace ECULogger
             // tableLayoutPanel5
             // 
             resources.ApplyResources(this.tableLayoutPanel5, "tableLayoutPanel5");
-            this.tableLayoutPanel5.Controls.Add(this.txtEcuTypeVerification, 0, 0);
+            this.tableLayoutPanel5.Controls.Add(this.txtEcuTypeVerification, 1, 0);
             this.tableLayoutPanel5.Controls.Add(this.txtDatabaseEcuType, 0, 0);
             this.tableLayoutPanel5.Controls.Add(this.txtDeviceEcuType, 2, 0);
             this.tableLayoutPanel5.Name = "tableLayoutPanel5";

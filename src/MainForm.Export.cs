@@ -78,7 +78,7 @@ namespace ECULogger
 
                if (_200Hz_channel.gain2 == 0 && _200Hz_channel.offset2 == 1)
                {
-                  if (_200Hz_channel.gain1 == 1 && _200Hz_channel.offset2 == 0)
+                  if (_200Hz_channel.gain1 == 1 && _200Hz_channel.offset1 == 0)
                   {
                      conversiontype = MDF.conversiontype_t.onetoone;
                   }
@@ -186,7 +186,7 @@ namespace ECULogger
 
                if (_100Hz_channel.gain2 == 0 && _100Hz_channel.offset2 == 1)
                {
-                  if (_100Hz_channel.gain1 == 1 && _100Hz_channel.offset2 == 0)
+                  if (_100Hz_channel.gain1 == 1 && _100Hz_channel.offset1 == 0)
                   {
                      conversiontype = MDF.conversiontype_t.onetoone;
                   }
@@ -275,7 +275,7 @@ namespace ECULogger
 
                if (_50Hz_channel.gain2 == 0 && _50Hz_channel.offset2 == 1)
                {
-                  if (_50Hz_channel.gain1 == 1 && _50Hz_channel.offset2 == 0)
+                  if (_50Hz_channel.gain1 == 1 && _50Hz_channel.offset1 == 0)
                   {
                      conversiontype = MDF.conversiontype_t.onetoone;
                   }
@@ -365,7 +365,7 @@ namespace ECULogger
 
                if (_25Hz_channel.gain2 == 0 && _25Hz_channel.offset2 == 1)
                {
-                  if (_25Hz_channel.gain1 == 1 && _25Hz_channel.offset2 == 0)
+                  if (_25Hz_channel.gain1 == 1 && _25Hz_channel.offset1 == 0)
                   {
                      conversiontype = MDF.conversiontype_t.onetoone;
                   }
@@ -454,7 +454,7 @@ namespace ECULogger
 
                if (_12Hz_channel.gain2 == 0 && _12Hz_channel.offset2 == 1)
                {
-                  if (_12Hz_channel.gain1 == 1 && _12Hz_channel.offset2 == 0)
+                  if (_12Hz_channel.gain1 == 1 && _12Hz_channel.offset1 == 0)
                   {
                      conversiontype = MDF.conversiontype_t.onetoone;
                   }
@@ -543,7 +543,7 @@ namespace ECULogger
 
                if (_6Hz_channel.gain2 == 0 && _6Hz_channel.offset2 == 1)
                {
-                  if (_6Hz_channel.gain1 == 1 && _6Hz_channel.offset2 == 0)
+                  if (_6Hz_channel.gain1 == 1 && _6Hz_channel.offset1 == 0)
                   {
                      conversiontype = MDF.conversiontype_t.onetoone;
                   }
@@ -632,7 +632,7 @@ namespace ECULogger
 
                if (_3Hz_channel.gain2 == 0 && _3Hz_channel.offset2 == 1)
                {
-                  if (_3Hz_channel.gain1 == 1 && _3Hz_channel.offset2 == 0)
+                  if (_3Hz_channel.gain1 == 1 && _3Hz_channel.offset1 == 0)
                   {
                      conversiontype = MDF.conversiontype_t.onetoone;
                   }
@@ -722,7 +722,7 @@ namespace ECULogger
 
                if (_1Hz_channel.gain2 == 0 && _1Hz_channel.offset2 == 1)
                {
-                  if (_1Hz_channel.gain1 == 1 && _1Hz_channel.offset2 == 0)
+                  if (_1Hz_channel.gain1 == 1 && _1Hz_channel.offset1 == 0)
                   {
                      conversiontype = MDF.conversiontype_t.onetoone;
                   }

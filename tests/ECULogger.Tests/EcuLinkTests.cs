@@ -267,6 +267,30 @@ namespace ECULogger.Tests
         }
 
         [Fact]
+        public void FullDiskEndsTheDownloadWithTheError()
+        {
+            m_server.GrantPermission("DOWNLOAD");
+            WithForm(true, form =>
+            {
+                // every dump name of the next minute leads to a full disk
+                string dumps = FormAccess.Get<UserSettings>(form, "m_usersettings").getStoragePathDumpFile();
+                DateTime now = DateTime.Now;
+                string[] names = Enumerable.Range(-2, 62).Select(s => Path.Combine(dumps, string.Format("dump_{0:yyyyMMdd_HHmmss}.bin", now.AddSeconds(s)))).ToArray();
+                try
+                {
+                    foreach (string name in names)
+                        Process.Start("ln", "-s /dev/full " + name).WaitForExit();
+                    Assert.Contains(strings.txtStatusReadLoggerDataErr, Run(form, "OK", "ClickedBtnReadData", form, EventArgs.Empty));
+                }
+                finally
+                {
+                    foreach (string name in names)
+                        File.Delete(name);
+                }
+            });
+        }
+
+        [Fact]
         public void WithoutPermissionWriteAndDownloadStopAtTheMessage()
         {
             byte[] memory = m_server.Memory.ToArray();
