@@ -48,7 +48,7 @@ namespace ECULogger
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
-                throw fail(ex);
+                throw MDF.fail(m_writer, ex);
             }
         }
 
@@ -87,21 +87,8 @@ namespace ECULogger
             }
             catch (IOException ex)
             {
-                throw fail(ex);
+                throw MDF.fail(m_writer, ex);
             }
-        }
-
-        // closes the file and turns an I/O failure into the exception the export catches
-        private ApplicationException fail(Exception ex)
-        {
-            try
-            {
-                m_writer?.Dispose();
-            }
-            catch (IOException)
-            {
-            }
-            return new ApplicationException(ex.Message, ex);
         }
 
         private void writeRow()
@@ -112,7 +99,7 @@ namespace ECULogger
             }
             catch (IOException ex)
             {
-                throw fail(ex);
+                throw MDF.fail(m_writer, ex);
             }
         }
     }

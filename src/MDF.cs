@@ -259,7 +259,7 @@ namespace ECULogger
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
-                throw fail(ex);
+                throw fail(m_file, ex);
             }
         }
 
@@ -270,7 +270,7 @@ namespace ECULogger
         {
             if (recordIndex >= m_maxrecords[group])
             {
-                throw fail(new IOException(string.Format("MDF data block of group {0} is full ({1} records)", group, m_maxrecords[group])));
+                throw fail(m_file, new IOException(string.Format("MDF data block of group {0} is full ({1} records)", group, m_maxrecords[group])));
             }
             try
             {
@@ -280,7 +280,7 @@ namespace ECULogger
             }
             catch (IOException ex)
             {
-                throw fail(ex);
+                throw fail(m_file, ex);
             }
         }
 
@@ -296,7 +296,7 @@ namespace ECULogger
             }
             catch (IOException ex)
             {
-                throw fail(ex);
+                throw fail(m_file, ex);
             }
         }
 
@@ -332,7 +332,7 @@ namespace ECULogger
             }
             catch (IOException ex)
             {
-                throw fail(ex);
+                throw fail(m_file, ex);
             }
         }
 
@@ -344,16 +344,17 @@ namespace ECULogger
             }
             catch (IOException ex)
             {
-                throw fail(ex);
+                throw fail(m_file, ex);
             }
         }
 
-        // closes the file and turns an I/O failure into the exception the export catches
-        private ApplicationException fail(Exception ex)
+        // closes the file and turns an I/O failure into the exception the export catches; the
+        // 2D and CSV writers use it too
+        internal static ApplicationException fail(IDisposable file, Exception ex)
         {
             try
             {
-                m_file?.Dispose();
+                file?.Dispose();
             }
             catch (IOException)
             {

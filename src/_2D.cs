@@ -59,7 +59,7 @@ namespace ECULogger
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
-                throw fail(ex);
+                throw MDF.fail(m_writer, ex);
             }
         }
 
@@ -96,21 +96,8 @@ namespace ECULogger
             }
             catch (IOException ex)
             {
-                throw fail(ex);
+                throw MDF.fail(m_writer, ex);
             }
-        }
-
-        // closes the file and turns an I/O failure into the exception the export catches
-        private ApplicationException fail(Exception ex)
-        {
-            try
-            {
-                m_writer?.Dispose();
-            }
-            catch (IOException)
-            {
-            }
-            return new ApplicationException(ex.Message, ex);
         }
 
         // keyword and fields, tab separated; floats in round-trip form
@@ -127,7 +114,7 @@ namespace ECULogger
             }
             catch (IOException ex)
             {
-                throw fail(ex);
+                throw MDF.fail(m_writer, ex);
             }
         }
     }
