@@ -35,7 +35,7 @@ namespace ECULogger
         // - Laps, 832 bytes: 208 u32 entries; lap end times in ms since the log start, ascending;
         //   0xFFFFFFFF closes a run; an entry 0 (or the end of the block) ends the table. A
         //   configuration with no laps is all zero.
-        // - Dump file (written by CMainForm.7 ecuJobReadData_DoWork; read by LoadECUConfigDump):
+        // - Dump file (written by ecuJobReadData_DoWork; read by LoadECUConfigDump):
         //   see that code; the configuration block from SaveECUConfigDump(maxChannels) is header +
         //   setup + channel info (records + CRC) + laps + flash start pointer (u32) + flash end
         //   pointer (u32) + stop-logger state (1 byte).
