@@ -89,6 +89,10 @@ namespace ECULogger
         private const int DataFreq3Hz = 64;
         private const int DataFreq1Hz = 128;
 
+        // channel count of a logger configuration when the database gives none; each rate may
+        // hold half of it
+        private const int DefaultMaxChannels = 64;
+
         /// <summary>
         /// These are Win32 header control bits: HDF_STRING is 0x4000, HDF_SORTUP 0x400 and
         /// HDF_SORTDOWN 0x200.

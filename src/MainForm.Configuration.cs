@@ -113,8 +113,8 @@ namespace ECULogger
 
         private void ClickedBtnAddChannel(object sender, EventArgs e)
         {
-            uint maxchannels = (uint)(database_maxchannels > 0 ? database_maxchannels : DataFreq3Hz);
-            uint maxbytes = (uint)(database_maxchannels > 0 ? database_maxchannels / 2 : DataFreq6Hz);
+            uint maxchannels = (uint)(database_maxchannels > 0 ? database_maxchannels : DefaultMaxChannels);
+            uint maxbytes = (uint)(database_maxchannels > 0 ? database_maxchannels / 2 : DefaultMaxChannels / 2);
             foreach (int idx in lstViewChannels.SelectedIndices)
             {
                 // the database list keeps the channel of each row in its Tag

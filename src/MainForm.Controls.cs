@@ -207,18 +207,18 @@ namespace ECULogger
             if (listItem != null)
             {
                 CConfigurationFile.channelinfo_t ch = m_configfile.GetSelectedChannel(listItem.Index);
-                uint maxPossibleFreq;
+                uint maxperrate;
                 // Channels already at a rate count against this cap, and the dialog gets a flag
                 // per rate saying it is full. Example: database_maxchannels = 40 gives a cap of 20
-                // channels per rate; 0 or less falls back to DataFreq6Hz.
-                maxPossibleFreq = (uint)((database_maxchannels > 0) ? database_maxchannels / 2 : DataFreq6Hz);
-                ChannelFreqForm dlgFreqForm = new ChannelFreqForm(ch.selectedSpeed, ch.typicalSpeed, m_configfile.Get200HzCount() >= maxPossibleFreq, m_configfile.Get100HzCount() >= maxPossibleFreq, m_configfile.Get50HzCount() >= maxPossibleFreq, m_configfile.Get25HzCount() >= maxPossibleFreq, m_configfile.Get12HzCount() >= maxPossibleFreq, m_configfile.Get6HzCount() >= maxPossibleFreq, m_configfile.Get3HzCount() >= maxPossibleFreq, m_configfile.Get1HzCount() >= maxPossibleFreq);
+                // channels per rate; 0 or less falls back to DefaultMaxChannels / 2.
+                maxperrate = (uint)((database_maxchannels > 0) ? database_maxchannels / 2 : DefaultMaxChannels / 2);
+                ChannelFreqForm dlgFreqForm = new ChannelFreqForm(ch.selectedSpeed, ch.typicalSpeed, m_configfile.Get200HzCount() >= maxperrate, m_configfile.Get100HzCount() >= maxperrate, m_configfile.Get50HzCount() >= maxperrate, m_configfile.Get25HzCount() >= maxperrate, m_configfile.Get12HzCount() >= maxperrate, m_configfile.Get6HzCount() >= maxperrate, m_configfile.Get3HzCount() >= maxperrate, m_configfile.Get1HzCount() >= maxperrate);
                 dlgFreqForm.StartPosition = FormStartPosition.CenterParent;
                 if (dlgFreqForm.ShowDialog(this) == DialogResult.OK)
                 {
-                    // maxPossibleFreq is passed along so the config can enforce the per-rate cap
+                    // maxperrate is passed along so the config can enforce the per-rate cap
                     // that the dialog shows as flags.
-                    m_configfile.UpdateSelectedChannelLoggingSpeed(listItem.Index, dlgFreqForm.GetSelectedFrequency(), maxPossibleFreq);
+                    m_configfile.UpdateSelectedChannelLoggingSpeed(listItem.Index, dlgFreqForm.GetSelectedFrequency(), maxperrate);
                     logDebugMsg(String.Format("channel {0} changed interval to: {1} msec", ch.channelName, dlgFreqForm.GetSelectedFrequency()));
                 }
                 dlgFreqForm.Dispose();
@@ -235,13 +235,13 @@ namespace ECULogger
             if (listItem != null)
             {
                 CConfigurationFile.channelinfo_t ch = m_configfile.GetOffsetCorrectableChannel(listItem.Index);
-                uint maxPossibleFreq;
-                maxPossibleFreq = (uint)((database_maxchannels > 0) ? database_maxchannels / 2 : DataFreq6Hz);
-                ChannelFreqForm dlgFreqForm = new ChannelFreqForm(ch.selectedSpeed, ch.typicalSpeed, m_configfile.Get200HzCount() >= maxPossibleFreq, m_configfile.Get100HzCount() >= maxPossibleFreq, m_configfile.Get50HzCount() >= maxPossibleFreq, m_configfile.Get25HzCount() >= maxPossibleFreq, m_configfile.Get12HzCount() >= maxPossibleFreq, m_configfile.Get6HzCount() >= maxPossibleFreq, m_configfile.Get3HzCount() >= maxPossibleFreq, m_configfile.Get1HzCount() >= maxPossibleFreq);
+                uint maxperrate;
+                maxperrate = (uint)((database_maxchannels > 0) ? database_maxchannels / 2 : DefaultMaxChannels / 2);
+                ChannelFreqForm dlgFreqForm = new ChannelFreqForm(ch.selectedSpeed, ch.typicalSpeed, m_configfile.Get200HzCount() >= maxperrate, m_configfile.Get100HzCount() >= maxperrate, m_configfile.Get50HzCount() >= maxperrate, m_configfile.Get25HzCount() >= maxperrate, m_configfile.Get12HzCount() >= maxperrate, m_configfile.Get6HzCount() >= maxperrate, m_configfile.Get3HzCount() >= maxperrate, m_configfile.Get1HzCount() >= maxperrate);
                 dlgFreqForm.StartPosition = FormStartPosition.CenterParent;
                 if (dlgFreqForm.ShowDialog(this) == DialogResult.OK)
                 {
-                    m_configfile.UpdateOffsetCorrChannelLoggingSpeed(listItem.Index, dlgFreqForm.GetSelectedFrequency(), maxPossibleFreq);
+                    m_configfile.UpdateOffsetCorrChannelLoggingSpeed(listItem.Index, dlgFreqForm.GetSelectedFrequency(), maxperrate);
                     logDebugMsg(String.Format("channel {0} changed interval to: {1} msec", ch.channelName, dlgFreqForm.GetSelectedFrequency()));
                 }
                 dlgFreqForm.Dispose();
@@ -252,8 +252,8 @@ namespace ECULogger
 
         private void OnKeyDownSelectedChannels(object sender, KeyEventArgs e)
         {
-            uint maxPossibleFreq;
-            maxPossibleFreq = (uint)((database_maxchannels > 0) ? database_maxchannels / 2 : DataFreq6Hz);
+            uint maxperrate;
+            maxperrate = (uint)((database_maxchannels > 0) ? database_maxchannels / 2 : DefaultMaxChannels / 2);
             // Left means faster, a shorter interval in msec, and Right means slower.
             if (e.KeyCode == Keys.Left)
             {
@@ -262,7 +262,7 @@ namespace ECULogger
                 {
                     // Each selected channel is stepped on its own, so channels at different rates
                     // each move one step, and each is checked against the cap.
-                    m_configfile.UpdateSelectedChannelLoggingSpeedUp(idx, maxPossibleFreq);
+                    m_configfile.UpdateSelectedChannelLoggingSpeedUp(idx, maxperrate);
                     CConfigurationFile.channelinfo_t ch = m_configfile.GetSelectedChannel(idx);
                     logDebugMsg(String.Format("channel {0} increase speed to {1} msec", ch.channelName, ch.selectedSpeed));
                     UpdateGUIloggingSpeed(true);
@@ -275,7 +275,7 @@ namespace ECULogger
                 // decrease logging speed of selected channels ...
                 foreach (int idx in lstViewSelectedChannels.SelectedIndices)
                 {
-                    m_configfile.UpdateSelectedChannelLoggingSpeedDown(idx, maxPossibleFreq);
+                    m_configfile.UpdateSelectedChannelLoggingSpeedDown(idx, maxperrate);
                     CConfigurationFile.channelinfo_t ch = m_configfile.GetSelectedChannel(idx);
                     logDebugMsg(String.Format("channel {0} decrease speed to {1} msec", ch.channelName, ch.selectedSpeed));
                     UpdateGUIloggingSpeed(true);
@@ -306,14 +306,14 @@ namespace ECULogger
 
         private void OnKeyDownOffsetCorrectableChannels(object sender, KeyEventArgs e)
         {
-            uint maxPossibleFreq;
-            maxPossibleFreq = (uint)((database_maxchannels > 0) ? database_maxchannels / 2 : DataFreq6Hz);
+            uint maxperrate;
+            maxperrate = (uint)((database_maxchannels > 0) ? database_maxchannels / 2 : DefaultMaxChannels / 2);
             if (e.KeyCode == Keys.Left)
             {
                 // increase logging speed of selected channels ...
                 foreach (int idx in lstViewOffsetCorrChannels.SelectedIndices)
                 {
-                    m_configfile.UpdateOffsetCorrChannelLoggingSpeedUp(idx, maxPossibleFreq);
+                    m_configfile.UpdateOffsetCorrChannelLoggingSpeedUp(idx, maxperrate);
                     CConfigurationFile.channelinfo_t ch = m_configfile.GetOffsetCorrectableChannel(idx);
                     logDebugMsg(String.Format("channel {0} increase speed to {1} msec", ch.channelName, ch.selectedSpeed));
                     // Unlike the selected-channels list, UpdateGUIElements is not called here
@@ -327,7 +327,7 @@ namespace ECULogger
                 // decrease logging speed of selected channels ...
                 foreach (int idx in lstViewOffsetCorrChannels.SelectedIndices)
                 {
-                    m_configfile.UpdateOffsetCorrChannelLoggingSpeedDown(idx, maxPossibleFreq);
+                    m_configfile.UpdateOffsetCorrChannelLoggingSpeedDown(idx, maxperrate);
                     CConfigurationFile.channelinfo_t ch = m_configfile.GetOffsetCorrectableChannel(idx);
                     logDebugMsg(String.Format("channel {0} decrease speed to {1} msec", ch.channelName, ch.selectedSpeed));
                     UpdateGUIloggingSpeed(true);

@@ -16,9 +16,9 @@ namespace ECULogger
 		private void ClickedBtnWriteECUConfig(System.Object sender, System.EventArgs e)
 		{
             // The slot count comes from the database when it is positive; zero or a negative value
-            // falls back to the 3 Hz default. This count also becomes maxChannels for the write
+            // falls back to DefaultMaxChannels. This count also becomes maxChannels for the write
             // job.
-            int ixdatafreq = database_maxchannels > 0 ? database_maxchannels : DataFreq3Hz;
+            int maxchannels = database_maxchannels > 0 ? database_maxchannels : DefaultMaxChannels;
 			System.Diagnostics.Stopwatch time_out;
 
 			//save the logger configuration in the ECU
@@ -28,7 +28,7 @@ namespace ECULogger
             // Default channel info size used when the database gives no size address: 55 bytes per
             // channel slot. For example, with 20 slots this is 1100 bytes. The cast to short wraps
             // if the slot count exceeds 595, because 596 times 55 is larger than 32767.
-            short sizeof_channel_info = (short)(55 * ixdatafreq); // 3Hz
+            short sizeof_channel_info = (short)(55 * maxchannels);
 			String error = String.Empty;
 
             // Marks a transfer as active before any waiting starts. It is cleared only on the
@@ -318,7 +318,7 @@ namespace ECULogger
 
 				argEcuJobWriteConfig arg;
 				arg.addrSetup = configsetup_address;
-				arg.maxChannels = ixdatafreq;
+				arg.maxChannels = maxchannels;
 				arg.addrChannelInfo = channelinfo_address;
                 arg.sizeChannelInfo = sizeof_channel_info;
 				arg.addrClearLoggerCmd = clearlogger_address;

@@ -18,9 +18,9 @@ namespace ECULogger
         /// </summary>
         private void ReadLoggerData(bool reverse)
         {
-            // Falls back to DataFreq3Hz when the database gives no positive channel count; this
+            // Falls back to DefaultMaxChannels when the database gives no positive channel count; this
             // number also sizes the default channel info block below.
-            int channelinfo_maxchannels = (database_maxchannels > 0) ? database_maxchannels : DataFreq3Hz; // variable given to parser for output array size
+            int channelinfo_maxchannels = (database_maxchannels > 0) ? database_maxchannels : DefaultMaxChannels; // variable given to parser for output array size
 
             uint addr_loggerconfigheader = 0; // ECU address of logger configuration header block
             // Default of 55 bytes per channel, used only when the database gives no address for
@@ -408,7 +408,7 @@ namespace ECULogger
         /// </summary>
         private void ecuJobReadConfig_DoWork(object sender, DoWorkEventArgs e)
         {
-            int channelinfo_maxchannels = (database_maxchannels > 0) ? database_maxchannels : DataFreq3Hz; // variable given to parser for output array size
+            int channelinfo_maxchannels = (database_maxchannels > 0) ? database_maxchannels : DefaultMaxChannels; // variable given to parser for output array size
 
             string in_cfg = string.Empty;
             int readretries = 0;

@@ -593,8 +593,8 @@ namespace ECULogger
 			// Uses the database channel limit, with half of it as the second limit. Example: a
 			// limit of 40 gives 40 and 20. Without a positive database value the limits are 64 and
 			// 32.
-			uint maxchannels_6Hz = (uint)(database_maxchannels > 0 ? database_maxchannels : DataFreq3Hz);
-			uint maxchannels_10Hz = (uint)(database_maxchannels > 0 ? (int)(database_maxchannels/2) : DataFreq6Hz);
+			uint maxchannels = (uint)(database_maxchannels > 0 ? database_maxchannels : DefaultMaxChannels);
+			uint maxbytes = (uint)(database_maxchannels > 0 ? database_maxchannels/2 : DefaultMaxChannels / 2);
 
 			if ((m_ecbclient != null) && (m_devicedatabase != null))
 			{
@@ -623,9 +623,9 @@ namespace ECULogger
 					btnReadDataPitlane.Enabled = true;
 				else
 					btnReadDataPitlane.Enabled = false;
-				// Writing needs a configuration that fits both channel limits, no running transfer
+				// Writing needs a configuration that fits the channel limit and the per-rate byte limit, no running transfer
 				// and an ECU that is not erasing.
-				if ((m_configfile.IsConfigurationValid(maxchannels_6Hz, maxchannels_10Hz)) && (m_bDataTransferECU == false) && ((m_ecustate == ecustate_t.ECU_RUNNING) || (m_ecustate == ecustate_t.ECU_STANDBY) || (m_ecustate == ecustate_t.ECU_UNKNOWNSTATE)))
+				if ((m_configfile.IsConfigurationValid(maxchannels, maxbytes)) && (m_bDataTransferECU == false) && ((m_ecustate == ecustate_t.ECU_RUNNING) || (m_ecustate == ecustate_t.ECU_STANDBY) || (m_ecustate == ecustate_t.ECU_UNKNOWNSTATE)))
 				    btnWriteECUConfig.Enabled = true;
 				else
 				    btnWriteECUConfig.Enabled = false;
@@ -647,7 +647,7 @@ namespace ECULogger
 				btnRadioOffsetCorrectable.Enabled = true;
 				// A channel can be added only while the configuration holds fewer channels than
 				// the larger limit.
-				if ((lstViewChannels.Enabled == true) && (lstViewChannels.SelectedIndices.Count > 0) && (m_configfile.GetNrOfChannels() < maxchannels_6Hz))
+				if ((lstViewChannels.Enabled == true) && (lstViewChannels.SelectedIndices.Count > 0) && (m_configfile.GetNrOfChannels() < maxchannels))
 				    btnAddChannel.Enabled = true;
 				else
 				    btnAddChannel.Enabled = false;
@@ -667,7 +667,7 @@ namespace ECULogger
 			btnNewConfigFile.Enabled = !m_bDataTransferECU;
 			btnLoadConfigFile.Enabled = !m_bDataTransferECU;
 			cmbLoggerConfigFile.Enabled = !m_bDataTransferECU;
-			if (m_configfile.IsConfigurationValid(maxchannels_6Hz, maxchannels_10Hz))
+			if (m_configfile.IsConfigurationValid(maxchannels, maxbytes))
 				btnSaveConfigFile.Enabled = true;
 			else
 				btnSaveConfigFile.Enabled = false;

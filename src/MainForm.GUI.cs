@@ -403,8 +403,8 @@ namespace ECULogger
 
         private void ClickedBtnReadECUConfig(object sender, EventArgs e)
         {
-            // Without a maximum from the database, DataFreq3Hz is used as the channel count.
-            int maxchannel = database_maxchannels > 0 ? database_maxchannels : DataFreq3Hz;
+            // Without a maximum from the database, DefaultMaxChannels is used as the channel count.
+            int maxchannel = database_maxchannels > 0 ? database_maxchannels : DefaultMaxChannels;
             uint addr_header = 0;
             uint addr_ch_info = 0;
             // Default channel-info size of 55 bytes per channel, used when the ECU does not report

@@ -26,8 +26,8 @@ namespace ECULogger
             uint datastart = 0;
             uint dataend = 0;
             // Half the database channel count when there is one, for example 10 channels gives 5.
-            // Otherwise DataFreq6Hz.
-            uint loggerSpeed = (database_maxchannels > 0 ? ((uint)database_maxchannels / 2) : (uint)DataFreq6Hz);
+            // Otherwise DefaultMaxChannels / 2.
+            uint maxbytes = (database_maxchannels > 0 ? ((uint)database_maxchannels / 2) : DefaultMaxChannels / 2);
 
             try
             {
@@ -104,7 +104,7 @@ namespace ECULogger
                             {
                                 // A true result sets bit 16 of the result, and the completed
                                 // handler then refreshes the logging speed.
-                                if (m_configfile.UpdateChannelAddress(i, channelAddress, 2, loggerSpeed))
+                                if (m_configfile.UpdateChannelAddress(i, channelAddress, 2, maxbytes))
                                 {
                                     //notify main form that the configuration file (containing sizes etc.) has been updated
                                     genericRetrievedData = true;
@@ -112,7 +112,7 @@ namespace ECULogger
                             }
                             else
                             {
-                                if (m_configfile.UpdateChannelAddress(i, channelAddress, len, loggerSpeed))
+                                if (m_configfile.UpdateChannelAddress(i, channelAddress, len, maxbytes))
                                 {
                                     //notify main form that the configuration file (containing sizes etc.) has been updated
                                     genericRetrievedData = true;
@@ -361,7 +361,7 @@ namespace ECULogger
                         else if (m_ecuconfigfile.isInValidRealTimeChSizes())
                         {
                             // read each channel size from memory per channel size of 1 byte
-                            byte[] ch_sizes = new byte[DataFreq3Hz];
+                            byte[] ch_sizes = new byte[DefaultMaxChannels];
                             nrChannels = m_ecuconfigfile.GetRealTimeChannelCount();
                             for (int i = 0; i < nrChannels; ++i)
                             {
@@ -369,14 +369,14 @@ namespace ECULogger
 
                                 // Channel records are 55 bytes apart with the size byte at offset
                                 // 24. Channel 0 reads at +24 and channel 2 at +134. The channel
-                                // count must not exceed DataFreq3Hz or ch_sizes overflows.
+                                // count must not exceed DefaultMaxChannels or ch_sizes overflows.
                                 tmp = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref tmpdata, 0, channelinfo_address + 24u + (uint)(i * 55), 1);
                                 ch_sizes[i] = tmpdata[0];
 
                                 logDebugMsg(String.Format("read channel {0} size of {1} bytes (1 byte data) from ECU mem addr 0x{2:x8}", i + 1, ch_sizes[i], channelinfo_address + 24u + (uint)(i * 55)) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
                             }
                             // Unused slots are loaded as size 0.
-                            for (int i = nrChannels; i < DataFreq3Hz; ++i)
+                            for (int i = nrChannels; i < DefaultMaxChannels; ++i)
                             {
                                 ch_sizes[i] = 0;
                             }
