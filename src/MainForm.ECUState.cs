@@ -131,22 +131,22 @@ namespace ECULogger
 		                                        {
 		                                            // Free memory divided by the frame size gives whole
 		                                            // frames. Times the frame time and divided by 1000
-		                                            // this gives seconds, despite the variable name.
+		                                            // this gives seconds.
 		                                            // Example: 8,388,608 bytes of memory with 388,608
 		                                            // used leaves 8,000,000. With 100-byte frames that
 		                                            // is 80,000 frames. At a frame time of 100 this
 		                                            // gives 8,000 s, shown as "02:13:20". The product is
 		                                            // formed in long so the multiplication cannot
 		                                            // overflow int.
-		                                            uint remainingms = (uint)(((long)((database_memorysize - logger_usedmemory) / logger_framesize) * logger_frametime) / 1000);
+		                                            uint remaining = (uint)(((long)((database_memorysize - logger_usedmemory) / logger_framesize) * logger_frametime) / 1000);
 		
 		                                            //Round all values
-		                                            uint remainingsec = (uint)(remainingms % 60); remainingms = (uint)(remainingms / 60);
-		                                            uint remainingmins = (uint)(remainingms % 60); remainingms = (uint)(remainingms / 60);
-		                                            uint remaininghours = (uint)(remainingms % 24); remainingms = (uint)(remainingms / 24);
+		                                            uint remainingsec = remaining % 60; remaining = remaining / 60;
+		                                            uint remainingmins = remaining % 60; remaining = remaining / 60;
+		                                            uint remaininghours = remaining % 24; remaining = remaining / 24;
 		                                            // Days have no upper limit and are shown only when
 		                                            // above zero.
-		                                            uint remainingdays = remainingms;
+		                                            uint remainingdays = remaining;
 		
 		                                            string timestring = (remainingdays > 0 ? string.Format("{0}d ", remainingdays) : "") +
 		                                                                 string.Format("{0:00}:{1:00}:{2:00}", remaininghours, remainingmins, remainingsec);
@@ -162,13 +162,13 @@ namespace ECULogger
 		                                        // state.
 		                                        if ((logger_framesize > 0) && (logger_frametime > 0) && (logger_usedmemory > -1))
 		                                        {
-		                                            uint remainingms = (uint)(((long)((database_memorysize - logger_usedmemory) / logger_framesize) * logger_frametime) / 1000);
+		                                            uint remaining = (uint)(((long)((database_memorysize - logger_usedmemory) / logger_framesize) * logger_frametime) / 1000);
 		
 		                                            //Round all values
-		                                            uint remainingsec = (uint)(remainingms % 60); remainingms = (uint)(remainingms / 60);
-		                                            uint remainingmins = (uint)(remainingms % 60); remainingms = (uint)(remainingms / 60);
-		                                            uint remaininghours = (uint)(remainingms % 24); remainingms = (uint)(remainingms / 24);
-		                                            uint remainingdays = remainingms;
+		                                            uint remainingsec = remaining % 60; remaining = remaining / 60;
+		                                            uint remainingmins = remaining % 60; remaining = remaining / 60;
+		                                            uint remaininghours = remaining % 24; remaining = remaining / 24;
+		                                            uint remainingdays = remaining;
 		
 		                                            string timestring = (remainingdays > 0 ? string.Format("{0}d ", remainingdays) : "") +
 		                                                                 string.Format("{0:00}:{1:00}:{2:00}", remaininghours, remainingmins, remainingsec);
@@ -278,7 +278,7 @@ namespace ECULogger
 		                                    // compared with the database type.
 		                                    if (device_ecutype != ecutype_t.unknown)
 		                                    {
-		                                    if (database_ecutype == (ecutype_t)device_ecutype)
+		                                    if (database_ecutype == device_ecutype)
 		                                    {
 		                                        txtEcuTypeVerification.Text = strings.txtEcuTypeVerificationOK;
 		                                        txtEcuTypeVerification.BackColor = Color.LightGreen;
@@ -548,12 +548,12 @@ namespace ECULogger
 			erasefeedback_address = uint.MaxValue;
 
 			// New arrays restore the starting histories, not just the indexes.
-			clearlogger_states = new byte[] {(byte)2, (byte)2, (byte)0, (byte)0, (byte)0};
+			clearlogger_states = new byte[] {2, 2, 0, 0, 0};
 			clearlogger_states_index = 0;
 			clearlogger_filtered = -1;
 			percentage_erased = -1;
 			prev_percentage_erased = -1;
-			runlogger_states = new byte[] {(byte)0, (byte)0, (byte)0, (byte)1, (byte)1};
+			runlogger_states = new byte[] {0, 0, 0, 1, 1};
 			runlogger_states_index = 0;
 			runlogger_filtered = -1;
 			logger_framesize = -1;
@@ -572,7 +572,7 @@ namespace ECULogger
 			{
 				ch = m_configfile.GetChannel(chidx);
 				// Keeps each channel's size but marks both of its addresses as unknown.
-				m_configfile.UpdateChannelAddress(chidx, uint.MaxValue, (byte)ch.channelSize, uint.MaxValue);
+				m_configfile.UpdateChannelAddress(chidx, uint.MaxValue, ch.channelSize, uint.MaxValue);
 			}
 
 			nrchannels = m_configfile.GetNrOfOffsetCorrChannels();
