@@ -29,36 +29,36 @@ namespace ECULogger
          int pagesize = database_pagesize;
          // bytes in the range to export, from m_loggeddata_start to m_loggeddata_end. It is used
          // only for the per-group record estimates below and for the final "processed" log line.
-         int framesize = m_loggeddata_end - m_loggeddata_start;
+         int exportsize = m_loggeddata_end - m_loggeddata_start;
 
          (uint logframesize, uint logframetime) = m_configfile.GetLogFrameSize();
 
          // logframetime is in ms and is printed in seconds. The ".00" format drops the leading
          // zero, so 500 prints as ".50" and 1500 as "1.50".
-         logDebugMsg(String.Format("logframe size is {0} bytes, duration of 1 frame is {1:.00} sec", logframesize, (float)logframetime / 1000f));
+         logDebugMsg(String.Format("logframe size is {0} bytes, duration of 1 frame is {1:.00} sec", logframesize, logframetime / 1000f));
 
          // group indices are packed. Each rate's index is the number of faster rates that have at
          // least one channel. Example: with channels only at 200Hz, 50Hz and 1Hz, the indices are
          // 200=0, 100=1, 50=1, 25=2, 12=2, 6=2, 3=2, 1=2, and the array has 3 entries.
-         int freq200offset = 0;
-         int freq100offset = freq200offset + (m_configfile.Get200HzCount() > 0 ? 1 : 0);
-         int freq50offset = freq100offset + (m_configfile.Get100HzCount() > 0 ? 1 : 0);
-         int freq25offset = freq50offset + (m_configfile.Get50HzCount() > 0 ? 1 : 0);
-         int freq12offset = freq25offset + (m_configfile.Get25HzCount() > 0 ? 1 : 0);
-         int freq6offset = freq12offset + (m_configfile.Get12HzCount() > 0 ? 1 : 0);
-         int freq3offset = freq6offset + (m_configfile.Get6HzCount() > 0 ? 1 : 0);
-         int freq1offset = freq3offset + (m_configfile.Get3HzCount() > 0 ? 1 : 0);
+         int freq200group = 0;
+         int freq100group = freq200group + (m_configfile.Get200HzCount() > 0 ? 1 : 0);
+         int freq50group = freq100group + (m_configfile.Get100HzCount() > 0 ? 1 : 0);
+         int freq25group = freq50group + (m_configfile.Get50HzCount() > 0 ? 1 : 0);
+         int freq12group = freq25group + (m_configfile.Get25HzCount() > 0 ? 1 : 0);
+         int freq6group = freq12group + (m_configfile.Get12HzCount() > 0 ? 1 : 0);
+         int freq3group = freq6group + (m_configfile.Get6HzCount() > 0 ? 1 : 0);
+         int freq1group = freq3group + (m_configfile.Get3HzCount() > 0 ? 1 : 0);
 
          // the length counts only rates with channels. A rate without channels shares its index
-         // with the next rate that has them, so nothing may be written under the offset of an
+         // with the next rate that has them, so nothing may be written under the index of an
          // empty rate. The record writes below select by packet size, not channel count, so they
          // rely on every group with a nonzero packet size also having channels.
-         MDF.freqgroupconfig_t[] freqgroupconfigs = new MDF.freqgroupconfig_t[freq1offset + (m_configfile.Get1HzCount() > 0 ? 1 : 0)];
+         MDF.freqgroupconfig_t[] freqgroupconfigs = new MDF.freqgroupconfig_t[freq1group + (m_configfile.Get1HzCount() > 0 ? 1 : 0)];
 
          // the eight rate blocks below differ only in the rate, the sample interval and the
          // ErrorPos rule at 25Hz, so a change to one must be made to all eight. After the channel
          // loop the group is sized as whole log frames rounded up, times the 200Hz samples per log
-         // frame, at 0.005 s per sample. Example: framesize 10000 and logframesize 4096 give
+         // frame, at 0.005 s per sample. Example: exportsize 10000 and logframesize 4096 give
          // (10000 + 4095) / 4096 = 3 log frames, and with 4 samples per log frame that is 12
          // records. This is only an estimate. The counts actually written are set at the end
          // through writeRecordCount.
@@ -109,8 +109,8 @@ namespace ECULogger
                   if (_200Hz_channel.channelType == channeltype_t.decimalsigned)
                   {
                      // signed channels convert zeroconst through Int32 first, so it enters the
-                     // product as a signed 32-bit integer. The unsigned branch converts it
-                     // straight to float.
+                     // product as a signed 32-bit integer. The unsigned branch uses it
+                     // directly, as the float it already is.
                      offset1 = _200Hz_channel.offset1 - (Int32)_200Hz_channel.zeroconst * _200Hz_channel.gain1;
                      // the second term gets the same shift, so both terms see the same shifted raw
                      // value.
@@ -120,8 +120,8 @@ namespace ECULogger
                   else
                   {
                      // same fold as the signed case, with zeroconst taken as a float value.
-                     offset1 = _200Hz_channel.offset1 - (float)_200Hz_channel.zeroconst * _200Hz_channel.gain1;
-                     offset2 = _200Hz_channel.offset2 - (float)_200Hz_channel.zeroconst * _200Hz_channel.gain2;
+                     offset1 = _200Hz_channel.offset1 - _200Hz_channel.zeroconst * _200Hz_channel.gain1;
+                     offset2 = _200Hz_channel.offset2 - _200Hz_channel.zeroconst * _200Hz_channel.gain2;
                   }
                }
                
@@ -166,7 +166,7 @@ namespace ECULogger
 
             // set up freqgroup config for 200Hz
 
-            freqgroupconfigs[freq200offset] = new MDF.freqgroupconfig_t(((framesize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame200HzSamples(), 0.005, datachannelconfigs);
+            freqgroupconfigs[freq200group] = new MDF.freqgroupconfig_t(((exportsize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame200HzSamples(), 0.005, datachannelconfigs);
          }
 
          // 100Hz group, sampled every 0.01 s. Same channel rules and record estimate as the 200Hz
@@ -214,8 +214,8 @@ namespace ECULogger
 
                   else
                   {
-                     offset1 = _100Hz_channel.offset1 - (float)_100Hz_channel.zeroconst * _100Hz_channel.gain1;
-                     offset2 = _100Hz_channel.offset2 - (float)_100Hz_channel.zeroconst * _100Hz_channel.gain2;
+                     offset1 = _100Hz_channel.offset1 - _100Hz_channel.zeroconst * _100Hz_channel.gain1;
+                     offset2 = _100Hz_channel.offset2 - _100Hz_channel.zeroconst * _100Hz_channel.gain2;
                   }
                }
 
@@ -256,7 +256,7 @@ namespace ECULogger
 
             // set up freqgroup config for 100Hz
 
-            freqgroupconfigs[freq100offset] = new MDF.freqgroupconfig_t(((framesize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame100HzSamples(), 0.01, datachannelconfigs);
+            freqgroupconfigs[freq100group] = new MDF.freqgroupconfig_t(((exportsize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame100HzSamples(), 0.01, datachannelconfigs);
          }
 
          // 50Hz group, sampled every 0.02 s. Same rules as above.
@@ -303,8 +303,8 @@ namespace ECULogger
 
                   else
                   {
-                     offset1 = _50Hz_channel.offset1 - (float)_50Hz_channel.zeroconst * _50Hz_channel.gain1;
-                     offset2 = _50Hz_channel.offset2 - (float)_50Hz_channel.zeroconst * _50Hz_channel.gain2;
+                     offset1 = _50Hz_channel.offset1 - _50Hz_channel.zeroconst * _50Hz_channel.gain1;
+                     offset2 = _50Hz_channel.offset2 - _50Hz_channel.zeroconst * _50Hz_channel.gain2;
                   }
                }
 
@@ -345,7 +345,7 @@ namespace ECULogger
 
             // set up freqgroup config for 50Hz
 
-            freqgroupconfigs[freq50offset] = new MDF.freqgroupconfig_t(((framesize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame50HzSamples(), 0.02, datachannelconfigs);
+            freqgroupconfigs[freq50group] = new MDF.freqgroupconfig_t(((exportsize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame50HzSamples(), 0.02, datachannelconfigs);
          }
 
          // 25Hz group, sampled every 0.04 s. Unlike the other rates, a channel whose name ends in
@@ -393,8 +393,8 @@ namespace ECULogger
 
                   else
                   {
-                     offset1 = _25Hz_channel.offset1 - (float)_25Hz_channel.zeroconst * _25Hz_channel.gain1;
-                     offset2 = _25Hz_channel.offset2 - (float)_25Hz_channel.zeroconst * _25Hz_channel.gain2;
+                     offset1 = _25Hz_channel.offset1 - _25Hz_channel.zeroconst * _25Hz_channel.gain1;
+                     offset2 = _25Hz_channel.offset2 - _25Hz_channel.zeroconst * _25Hz_channel.gain2;
                   }
                }
 
@@ -435,7 +435,7 @@ namespace ECULogger
 
             // set up freqgroup config for 25Hz
 
-            freqgroupconfigs[freq25offset] = new MDF.freqgroupconfig_t(((framesize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame25HzSamples(), 0.04, datachannelconfigs);
+            freqgroupconfigs[freq25group] = new MDF.freqgroupconfig_t(((exportsize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame25HzSamples(), 0.04, datachannelconfigs);
          }
 
          // sampled every 0.08 s, which is 12.5 samples per second.
@@ -482,8 +482,8 @@ namespace ECULogger
 
                   else
                   {
-                     offset1 = _12Hz_channel.offset1 - (float)_12Hz_channel.zeroconst * _12Hz_channel.gain1;
-                     offset2 = _12Hz_channel.offset2 - (float)_12Hz_channel.zeroconst * _12Hz_channel.gain2;
+                     offset1 = _12Hz_channel.offset1 - _12Hz_channel.zeroconst * _12Hz_channel.gain1;
+                     offset2 = _12Hz_channel.offset2 - _12Hz_channel.zeroconst * _12Hz_channel.gain2;
                   }
                }
 
@@ -524,7 +524,7 @@ namespace ECULogger
 
             // set up freqgroup config for 12Hz
 
-            freqgroupconfigs[freq12offset] = new MDF.freqgroupconfig_t(((framesize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame12HzSamples(), 0.08, datachannelconfigs);
+            freqgroupconfigs[freq12group] = new MDF.freqgroupconfig_t(((exportsize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame12HzSamples(), 0.08, datachannelconfigs);
          }
 
          // sampled every 0.16 s, which is 6.25 samples per second.
@@ -571,8 +571,8 @@ namespace ECULogger
 
                   else
                   {
-                     offset1 = _6Hz_channel.offset1 - (float)_6Hz_channel.zeroconst * _6Hz_channel.gain1;
-                     offset2 = _6Hz_channel.offset2 - (float)_6Hz_channel.zeroconst * _6Hz_channel.gain2;
+                     offset1 = _6Hz_channel.offset1 - _6Hz_channel.zeroconst * _6Hz_channel.gain1;
+                     offset2 = _6Hz_channel.offset2 - _6Hz_channel.zeroconst * _6Hz_channel.gain2;
                   }
                }
 
@@ -613,7 +613,7 @@ namespace ECULogger
 
             // set up freqgroup config for 6Hz
 
-            freqgroupconfigs[freq6offset] = new MDF.freqgroupconfig_t(((framesize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame6HzSamples(), 0.16, datachannelconfigs);
+            freqgroupconfigs[freq6group] = new MDF.freqgroupconfig_t(((exportsize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame6HzSamples(), 0.16, datachannelconfigs);
          }
 
          // sampled every 0.32 s, which is 3.125 samples per second.
@@ -660,8 +660,8 @@ namespace ECULogger
 
                   else
                   {
-                     offset1 = _3Hz_channel.offset1 - (float)_3Hz_channel.zeroconst * _3Hz_channel.gain1;
-                     offset2 = _3Hz_channel.offset2 - (float)_3Hz_channel.zeroconst * _3Hz_channel.gain2;
+                     offset1 = _3Hz_channel.offset1 - _3Hz_channel.zeroconst * _3Hz_channel.gain1;
+                     offset2 = _3Hz_channel.offset2 - _3Hz_channel.zeroconst * _3Hz_channel.gain2;
                   }
                }
 
@@ -702,7 +702,7 @@ namespace ECULogger
 
             // set up freqgroup config for 3Hz
 
-            freqgroupconfigs[freq3offset] = new MDF.freqgroupconfig_t(((framesize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame3HzSamples(), 0.32, datachannelconfigs);
+            freqgroupconfigs[freq3group] = new MDF.freqgroupconfig_t(((exportsize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame3HzSamples(), 0.32, datachannelconfigs);
          }
 
          // sampled every 0.64 s, which is 1.5625 samples per second. The intervals double from one
@@ -750,8 +750,8 @@ namespace ECULogger
 
                   else
                   {
-                     offset1 = _1Hz_channel.offset1 - (float)_1Hz_channel.zeroconst * _1Hz_channel.gain1;
-                     offset2 = _1Hz_channel.offset2 - (float)_1Hz_channel.zeroconst * _1Hz_channel.gain2;
+                     offset1 = _1Hz_channel.offset1 - _1Hz_channel.zeroconst * _1Hz_channel.gain1;
+                     offset2 = _1Hz_channel.offset2 - _1Hz_channel.zeroconst * _1Hz_channel.gain2;
                   }
                }
 
@@ -792,7 +792,7 @@ namespace ECULogger
 
             // set up freqgroup config for 1Hz
 
-            freqgroupconfigs[freq1offset] = new MDF.freqgroupconfig_t(((framesize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame1HzSamples(), 0.64, datachannelconfigs);
+            freqgroupconfigs[freq1group] = new MDF.freqgroupconfig_t(((exportsize + (int)logframesize - 1) / (int)logframesize) * (int)m_configfile.GetLogFrame1HzSamples(), 0.64, datachannelconfigs);
          }
 
          // progress starts at 0 before the output file is opened.
@@ -852,7 +852,7 @@ namespace ECULogger
                // current frame.
                int framecount = 0;
                // bytes consumed so far within the current run.
-               int datapacketcount = 0;
+               int runoffset = 0;
                // one bit per group, set once that group has been handled in the current frame.
                int state = 0;
                // uint.MaxValue means no packet has been seen yet in this frame. Otherwise it holds
@@ -919,14 +919,14 @@ namespace ECULogger
 
                         // a packet that would cross the end of the run is not consumed. The bytes
                         // left in the run are never read as data.
-                        if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get200HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get200HzSize();
+                           runoffset += (int)m_configfile.Get200HzSize();
 
                            // addtime ends as the smallest period among the groups present in this
                            // frame. With 200Hz present, every frame lasts 5 ms.
@@ -937,11 +937,11 @@ namespace ECULogger
                         }
 
                         // stops as soon as the start byte is reached, even mid-frame. state,
-                        // framecount, datapacketcount and addtime are kept, so the write loop
+                        // framecount, runoffset and addtime are kept, so the write loop
                         // resumes with the next group of this same frame. The packet that reaches
                         // or crosses the start counts as skipped, so output begins at the first
                         // packet boundary at or after m_loggeddata_start.
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -952,14 +952,14 @@ namespace ECULogger
                      {
                         state |= 2;
 
-                        if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get100HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get100HzSize();
+                           runoffset += (int)m_configfile.Get100HzSize();
 
                            if (addtime > 10)
                            {
@@ -967,7 +967,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -978,14 +978,14 @@ namespace ECULogger
                      {
                         state |= 4;
 
-                        if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get50HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get50HzSize();
+                           runoffset += (int)m_configfile.Get50HzSize();
 
                            if (addtime > 20)
                            {
@@ -993,7 +993,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1004,14 +1004,14 @@ namespace ECULogger
                      {
                         state |= 8;
 
-                        if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get25HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get25HzSize();
+                           runoffset += (int)m_configfile.Get25HzSize();
 
                            if (addtime > 40)
                            {
@@ -1019,7 +1019,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1030,14 +1030,14 @@ namespace ECULogger
                      {
                         state |= 16;
 
-                        if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get12HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get12HzSize();
+                           runoffset += (int)m_configfile.Get12HzSize();
 
                            if (addtime > 80)
                            {
@@ -1045,7 +1045,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1058,14 +1058,14 @@ namespace ECULogger
                      {
                         state |= DataFreq6Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get6HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get6HzSize();
+                           runoffset += (int)m_configfile.Get6HzSize();
 
                            if (addtime > 160)
                            {
@@ -1073,7 +1073,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1083,14 +1083,14 @@ namespace ECULogger
                      {
                         state |= DataFreq3Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get3HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get3HzSize();
+                           runoffset += (int)m_configfile.Get3HzSize();
 
                            if (addtime > 320)
                            {
@@ -1098,7 +1098,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1110,14 +1110,14 @@ namespace ECULogger
                      {
                         state |= DataFreq1Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get1HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get1HzSize();
+                           runoffset += (int)m_configfile.Get1HzSize();
 
                            if (addtime > 640)
                            {
@@ -1145,13 +1145,13 @@ namespace ECULogger
 
                      state = 0;
                   }
-                  while (processed + datapacketcount < m_loggeddata_start);
+                  while (processed + runoffset < m_loggeddata_start);
 
                   // the start lies inside this run. starttime excludes the unfinished frame, whose
                   // period is added once that frame completes in the write loop. The break skips
                   // currentrun++, so the write loop begins with this same run. It recomputes the
                   // same runsize, because processed and previoustime are unchanged.
-                  if (processed + datapacketcount >= m_loggeddata_start)
+                  if (processed + runoffset >= m_loggeddata_start)
                   {
                      starttime = endtime;
 
@@ -1174,7 +1174,7 @@ namespace ECULogger
 
                   // every run starts a fresh frame cycle at frame 0 with no packets consumed.
                   framecount = 0;
-                  datapacketcount = 0;
+                  runoffset = 0;
                   addtime = uint.MaxValue;
                   state = 0;
                }
@@ -1217,7 +1217,7 @@ namespace ECULogger
                      {
                         state |= 1;
 
-                        if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                         {
                            break;
                         }
@@ -1237,9 +1237,9 @@ namespace ECULogger
                            // array. AsSpan throws ArgumentOutOfRangeException if the packet runs
                            // past the buffer. That is not an ApplicationException, so the catch
                            // below does not handle it.
-                           mdffile.writeRecord(freq200offset, counter200Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get200HzSize()).ToArray());
+                           mdffile.writeRecord(freq200group, counter200Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get200HzSize()).ToArray());
                            counter200Hz++;
-                           datapacketcount += (int)m_configfile.Get200HzSize();
+                           runoffset += (int)m_configfile.Get200HzSize();
                         }
                      }
 
@@ -1247,7 +1247,7 @@ namespace ECULogger
                      {
                         state |= 2;
 
-                        if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                         {
                            break;
                         }
@@ -1261,9 +1261,9 @@ namespace ECULogger
 
                            // same stamp as the other packets of this frame, endtime plus the
                            // fastest period present.
-                           mdffile.writeRecord(freq100offset, counter100Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get100HzSize()).ToArray());
+                           mdffile.writeRecord(freq100group, counter100Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get100HzSize()).ToArray());
                            counter100Hz++;
-                           datapacketcount += (int)m_configfile.Get100HzSize();
+                           runoffset += (int)m_configfile.Get100HzSize();
                         }
                      }
 
@@ -1271,7 +1271,7 @@ namespace ECULogger
                      {
                         state |= 4;
 
-                        if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                         {
                            break;
                         }
@@ -1283,9 +1283,9 @@ namespace ECULogger
                               addtime = 20;
                            }
 
-                           mdffile.writeRecord(freq50offset, counter50Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get50HzSize()).ToArray());
+                           mdffile.writeRecord(freq50group, counter50Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get50HzSize()).ToArray());
                            counter50Hz++;
-                           datapacketcount += (int)m_configfile.Get50HzSize();
+                           runoffset += (int)m_configfile.Get50HzSize();
                         }
                      }
 
@@ -1293,7 +1293,7 @@ namespace ECULogger
                      {
                         state |= 8;
 
-                        if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                         {
                            break;
                         }
@@ -1305,9 +1305,9 @@ namespace ECULogger
                               addtime = 40;
                            }
 
-                           mdffile.writeRecord(freq25offset, counter25Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get25HzSize()).ToArray());
+                           mdffile.writeRecord(freq25group, counter25Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get25HzSize()).ToArray());
                            counter25Hz++;
-                           datapacketcount += (int)m_configfile.Get25HzSize();
+                           runoffset += (int)m_configfile.Get25HzSize();
                         }
                      }
 
@@ -1315,7 +1315,7 @@ namespace ECULogger
                      {
                         state |= 16;
 
-                        if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                         {
                            break;
                         }
@@ -1327,9 +1327,9 @@ namespace ECULogger
                               addtime = 80;
                            }
 
-                           mdffile.writeRecord(freq12offset, counter12Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get12HzSize()).ToArray());
+                           mdffile.writeRecord(freq12group, counter12Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get12HzSize()).ToArray());
                            counter12Hz++;
-                           datapacketcount += (int)m_configfile.Get12HzSize();
+                           runoffset += (int)m_configfile.Get12HzSize();
                         }
                      }
 
@@ -1337,7 +1337,7 @@ namespace ECULogger
                      {
                         state |= DataFreq6Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                         {
                            break;
                         }
@@ -1349,9 +1349,9 @@ namespace ECULogger
                               addtime = 160;
                            }
 
-                           mdffile.writeRecord(freq6offset, counter6Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get6HzSize()).ToArray());
+                           mdffile.writeRecord(freq6group, counter6Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get6HzSize()).ToArray());
                            counter6Hz++;
-                           datapacketcount += (int)m_configfile.Get6HzSize();
+                           runoffset += (int)m_configfile.Get6HzSize();
                         }
                      }
 
@@ -1359,7 +1359,7 @@ namespace ECULogger
                      {
                         state |= DataFreq3Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                         {
                            break;
                         }
@@ -1371,9 +1371,9 @@ namespace ECULogger
                               addtime = 320;
                            }
 
-                           mdffile.writeRecord(freq3offset, counter3Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get3HzSize()).ToArray());
+                           mdffile.writeRecord(freq3group, counter3Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get3HzSize()).ToArray());
                            counter3Hz++;
-                           datapacketcount += (int)m_configfile.Get3HzSize();
+                           runoffset += (int)m_configfile.Get3HzSize();
                         }
                      }
 
@@ -1381,7 +1381,7 @@ namespace ECULogger
                      {
                         state |= DataFreq1Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                         {
                            break;
                         }
@@ -1393,9 +1393,9 @@ namespace ECULogger
                               addtime = 640;
                            }
 
-                           mdffile.writeRecord(freq1offset, counter1Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get1HzSize()).ToArray());
+                           mdffile.writeRecord(freq1group, counter1Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get1HzSize()).ToArray());
                            counter1Hz++;
-                           datapacketcount += (int)m_configfile.Get1HzSize();
+                           runoffset += (int)m_configfile.Get1HzSize();
                         }
                      }
 
@@ -1419,7 +1419,7 @@ namespace ECULogger
 
                      // report progress
 
-                     currentprogress = (((processed + datapacketcount - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
+                     currentprogress = (((processed + runoffset - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
 
                      // the shift by 7 divides both sides by 128 before the multiply by 100, so the
                      // int product stays small. Example: 30,000,000 bytes × 100 would overflow
@@ -1446,7 +1446,7 @@ namespace ECULogger
                   // this run's last lap.
                   previoustime = laptimes[currentrun].Last();
                   framecount = 0;
-                  datapacketcount = 0;
+                  runoffset = 0;
                   addtime = uint.MaxValue;
                   state = 0;
                }
@@ -1485,14 +1485,14 @@ namespace ECULogger
                      {
                         state |= 1;
 
-                        if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get200HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get200HzSize();
+                           runoffset += (int)m_configfile.Get200HzSize();
 
                            if (addtime > 5)
                            {
@@ -1500,7 +1500,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1510,14 +1510,14 @@ namespace ECULogger
                      {
                         state |= 2;
 
-                        if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get100HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get100HzSize();
+                           runoffset += (int)m_configfile.Get100HzSize();
 
                            if (addtime > 10)
                            {
@@ -1525,7 +1525,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1535,14 +1535,14 @@ namespace ECULogger
                      {
                         state |= 4;
 
-                        if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get50HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get50HzSize();
+                           runoffset += (int)m_configfile.Get50HzSize();
 
                            if (addtime > 20)
                            {
@@ -1550,7 +1550,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1560,14 +1560,14 @@ namespace ECULogger
                      {
                         state |= 8;
 
-                        if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get25HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get25HzSize();
+                           runoffset += (int)m_configfile.Get25HzSize();
 
                            if (addtime > 40)
                            {
@@ -1575,7 +1575,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1585,14 +1585,14 @@ namespace ECULogger
                      {
                         state |= 16;
 
-                        if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get12HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get12HzSize();
+                           runoffset += (int)m_configfile.Get12HzSize();
 
                            if (addtime > 80)
                            {
@@ -1600,7 +1600,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1610,14 +1610,14 @@ namespace ECULogger
                      {
                         state |= DataFreq6Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get6HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get6HzSize();
+                           runoffset += (int)m_configfile.Get6HzSize();
 
                            if (addtime > 160)
                            {
@@ -1625,7 +1625,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1635,14 +1635,14 @@ namespace ECULogger
                      {
                         state |= DataFreq3Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get3HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get3HzSize();
+                           runoffset += (int)m_configfile.Get3HzSize();
 
                            if (addtime > 320)
                            {
@@ -1650,7 +1650,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -1660,14 +1660,14 @@ namespace ECULogger
                      {
                         state |= DataFreq1Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get1HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get1HzSize();
+                           runoffset += (int)m_configfile.Get1HzSize();
 
                            if (addtime > 640)
                            {
@@ -1693,10 +1693,10 @@ namespace ECULogger
 
                      state = 0;
                   }
-                  while (processed + datapacketcount < m_loggeddata_start);
+                  while (processed + runoffset < m_loggeddata_start);
 
                   // the tail ended before the start byte, so processed is moved past it.
-                  if (processed + datapacketcount < m_loggeddata_start)
+                  if (processed + runoffset < m_loggeddata_start)
                   {
                      processed += runsize;
                   }
@@ -1713,7 +1713,7 @@ namespace ECULogger
                   {
                      state |= 1;
 
-                     if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                      {
                         break;
                      }
@@ -1726,9 +1726,9 @@ namespace ECULogger
                         }
 
                         // stamp and record index follow the same rules as in the run loop.
-                        mdffile.writeRecord(freq200offset, counter200Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get200HzSize()).ToArray());
+                        mdffile.writeRecord(freq200group, counter200Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get200HzSize()).ToArray());
                         counter200Hz++;
-                        datapacketcount += (int)m_configfile.Get200HzSize();
+                        runoffset += (int)m_configfile.Get200HzSize();
                      }
                   }
 
@@ -1736,7 +1736,7 @@ namespace ECULogger
                   {
                      state |= 2;
 
-                     if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                      {
                         break;
                      }
@@ -1748,9 +1748,9 @@ namespace ECULogger
                            addtime = 10;
                         }
 
-                        mdffile.writeRecord(freq100offset, counter100Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get100HzSize()).ToArray());
+                        mdffile.writeRecord(freq100group, counter100Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get100HzSize()).ToArray());
                         counter100Hz++;
-                        datapacketcount += (int)m_configfile.Get100HzSize();
+                        runoffset += (int)m_configfile.Get100HzSize();
                      }
                   }
 
@@ -1758,7 +1758,7 @@ namespace ECULogger
                   {
                      state |= 4;
 
-                     if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                      {
                         break;
                      }
@@ -1770,9 +1770,9 @@ namespace ECULogger
                            addtime = 20;
                         }
 
-                        mdffile.writeRecord(freq50offset, counter50Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get50HzSize()).ToArray());
+                        mdffile.writeRecord(freq50group, counter50Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get50HzSize()).ToArray());
                         counter50Hz++;
-                        datapacketcount += (int)m_configfile.Get50HzSize();
+                        runoffset += (int)m_configfile.Get50HzSize();
                      }
                   }
 
@@ -1780,7 +1780,7 @@ namespace ECULogger
                   {
                      state |= 8;
 
-                     if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                      {
                         break;
                      }
@@ -1792,9 +1792,9 @@ namespace ECULogger
                            addtime = 40;
                         }
 
-                        mdffile.writeRecord(freq25offset, counter25Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get25HzSize()).ToArray());
+                        mdffile.writeRecord(freq25group, counter25Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get25HzSize()).ToArray());
                         counter25Hz++;
-                        datapacketcount += (int)m_configfile.Get25HzSize();
+                        runoffset += (int)m_configfile.Get25HzSize();
                      }
                   }
 
@@ -1802,7 +1802,7 @@ namespace ECULogger
                   {
                      state |= 16;
 
-                     if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                      {
                         break;
                      }
@@ -1814,9 +1814,9 @@ namespace ECULogger
                            addtime = 80;
                         }
 
-                        mdffile.writeRecord(freq12offset, counter12Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get12HzSize()).ToArray());
+                        mdffile.writeRecord(freq12group, counter12Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get12HzSize()).ToArray());
                         counter12Hz++;
-                        datapacketcount += (int)m_configfile.Get12HzSize();
+                        runoffset += (int)m_configfile.Get12HzSize();
                      }
                   }
 
@@ -1824,7 +1824,7 @@ namespace ECULogger
                   {
                      state |= DataFreq6Hz;
 
-                     if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                      {
                         break;
                      }
@@ -1836,9 +1836,9 @@ namespace ECULogger
                            addtime = 160;
                         }
 
-                        mdffile.writeRecord(freq6offset, counter6Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get6HzSize()).ToArray());
+                        mdffile.writeRecord(freq6group, counter6Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get6HzSize()).ToArray());
                         counter6Hz++;
-                        datapacketcount += (int)m_configfile.Get6HzSize();
+                        runoffset += (int)m_configfile.Get6HzSize();
                      }
                   }
 
@@ -1846,7 +1846,7 @@ namespace ECULogger
                   {
                      state |= DataFreq3Hz;
 
-                     if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                      {
                         break;
                      }
@@ -1858,9 +1858,9 @@ namespace ECULogger
                            addtime = 320;
                         }
 
-                        mdffile.writeRecord(freq3offset, counter3Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get3HzSize()).ToArray());
+                        mdffile.writeRecord(freq3group, counter3Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get3HzSize()).ToArray());
                         counter3Hz++;
-                        datapacketcount += (int)m_configfile.Get3HzSize();
+                        runoffset += (int)m_configfile.Get3HzSize();
                      }
                   }
 
@@ -1868,7 +1868,7 @@ namespace ECULogger
                   {
                      state |= DataFreq1Hz;
 
-                     if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                      {
                         break;
                      }
@@ -1880,9 +1880,9 @@ namespace ECULogger
                            addtime = 640;
                         }
 
-                        mdffile.writeRecord(freq1offset, counter1Hz, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get1HzSize()).ToArray());
+                        mdffile.writeRecord(freq1group, counter1Hz, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get1HzSize()).ToArray());
                         counter1Hz++;
-                        datapacketcount += (int)m_configfile.Get1HzSize();
+                        runoffset += (int)m_configfile.Get1HzSize();
                      }
                   }
 
@@ -1905,7 +1905,7 @@ namespace ECULogger
 
                   // report progress
 
-                  currentprogress = (((processed + datapacketcount - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
+                  currentprogress = (((processed + runoffset - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
 
                   if (currentprogress != oldprogress)
                   {
@@ -1966,53 +1966,53 @@ namespace ECULogger
                // the groups were created.
                if (m_configfile.Get200HzCount()>0)
                {
-                  mdffile.writeRecordCount(freq200offset, counter200Hz);
+                  mdffile.writeRecordCount(freq200group, counter200Hz);
                   logDebugMsg(String.Format("200Hz record count set to: {0}",counter200Hz));
                }
 
                if (m_configfile.Get100HzCount() > 0)
                {
-                  mdffile.writeRecordCount(freq100offset, counter100Hz);
+                  mdffile.writeRecordCount(freq100group, counter100Hz);
                   logDebugMsg(String.Format("100Hz record count set to: {0}", counter100Hz));
                }
 
                if (m_configfile.Get50HzCount() > 0)
                {
-                  mdffile.writeRecordCount(freq50offset, counter50Hz);
+                  mdffile.writeRecordCount(freq50group, counter50Hz);
                   logDebugMsg(String.Format("50Hz record count set to: {0}", counter50Hz));
                }
 
                if (m_configfile.Get25HzCount() > 0)
                {
-                  mdffile.writeRecordCount(freq25offset, counter25Hz);
+                  mdffile.writeRecordCount(freq25group, counter25Hz);
                   logDebugMsg(String.Format("25Hz record count set to: {0}", counter25Hz));
                }
 
                if (m_configfile.Get12HzCount() > 0)
                {
-                  mdffile.writeRecordCount(freq12offset, counter12Hz);
+                  mdffile.writeRecordCount(freq12group, counter12Hz);
                   logDebugMsg(String.Format("12Hz record count set to: {0}", counter12Hz));
                }
 
                if (m_configfile.Get6HzCount() > 0)
                {
-                  mdffile.writeRecordCount(freq6offset, counter6Hz);
+                  mdffile.writeRecordCount(freq6group, counter6Hz);
                   logDebugMsg(String.Format("6Hz record count set to: {0}", counter6Hz));
                }
 
                if (m_configfile.Get3HzCount() > 0)
                {
-                  mdffile.writeRecordCount(freq3offset, counter3Hz);
+                  mdffile.writeRecordCount(freq3group, counter3Hz);
                   logDebugMsg(String.Format("3Hz record count set to: {0}", counter3Hz));
                }
 
                if (m_configfile.Get1HzCount() > 0)
                {
-                  mdffile.writeRecordCount(freq1offset, counter1Hz);
+                  mdffile.writeRecordCount(freq1group, counter1Hz);
                   logDebugMsg(String.Format("1Hz record count set to: {0}", counter1Hz));
                }
 
-               logDebugMsg(String.Format("MDF - processed {0} / {1} bytes", processed, framesize));
+               logDebugMsg(String.Format("MDF - processed {0} / {1} bytes", processed, exportsize));
                m_exportjob_create.ReportProgress(100);
 
                // the file is closed only after all records, markers and counts are written.
@@ -2064,7 +2064,7 @@ namespace ECULogger
                uint endtime = 0;
                int processed = 0;
                int framecount = 0;
-               int datapacketcount = 0;
+               int runoffset = 0;
                int state = 0;
                uint addtime = uint.MaxValue;
                int runsize = 0;
@@ -2109,14 +2109,14 @@ namespace ECULogger
                      {
                         state |= 1;
 
-                        if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get200HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get200HzSize();
+                           runoffset += (int)m_configfile.Get200HzSize();
 
                            if (addtime > 5)
                            {
@@ -2124,7 +2124,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2134,14 +2134,14 @@ namespace ECULogger
                      {
                         state |= 2;
 
-                        if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get100HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get100HzSize();
+                           runoffset += (int)m_configfile.Get100HzSize();
 
                            if (addtime > 10)
                            {
@@ -2149,7 +2149,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2159,14 +2159,14 @@ namespace ECULogger
                      {
                         state |= 4;
 
-                        if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get50HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get50HzSize();
+                           runoffset += (int)m_configfile.Get50HzSize();
 
                            if (addtime > 20)
                            {
@@ -2174,7 +2174,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2184,14 +2184,14 @@ namespace ECULogger
                      {
                         state |= 8;
 
-                        if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get25HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get25HzSize();
+                           runoffset += (int)m_configfile.Get25HzSize();
 
                            if (addtime > 40)
                            {
@@ -2199,7 +2199,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2209,14 +2209,14 @@ namespace ECULogger
                      {
                         state |= 16;
 
-                        if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get12HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get12HzSize();
+                           runoffset += (int)m_configfile.Get12HzSize();
 
                            if (addtime > 80)
                            {
@@ -2224,7 +2224,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2234,14 +2234,14 @@ namespace ECULogger
                      {
                         state |= DataFreq6Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get6HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get6HzSize();
+                           runoffset += (int)m_configfile.Get6HzSize();
 
                            if (addtime > 160)
                            {
@@ -2249,7 +2249,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2259,14 +2259,14 @@ namespace ECULogger
                      {
                         state |= DataFreq3Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get3HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get3HzSize();
+                           runoffset += (int)m_configfile.Get3HzSize();
 
                            if (addtime > 320)
                            {
@@ -2274,7 +2274,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2284,14 +2284,14 @@ namespace ECULogger
                      {
                         state |= DataFreq1Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get1HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get1HzSize();
+                           runoffset += (int)m_configfile.Get1HzSize();
 
                            if (addtime > 640)
                            {
@@ -2317,11 +2317,11 @@ namespace ECULogger
 
                      state = 0;
                   }
-                  while (processed + datapacketcount < m_loggeddata_start);
+                  while (processed + runoffset < m_loggeddata_start);
 
                   // same hand-over as in the MDF export. The break keeps currentrun and the frame
                   // state for the write loop.
-                  if (processed + datapacketcount >= m_loggeddata_start)
+                  if (processed + runoffset >= m_loggeddata_start)
                   {
                      starttime = endtime;
 
@@ -2341,7 +2341,7 @@ namespace ECULogger
                   }
 
                   framecount = 0;
-                  datapacketcount = 0;
+                  runoffset = 0;
                   addtime = uint.MaxValue;
                   state = 0;
                }
@@ -2381,7 +2381,7 @@ namespace ECULogger
                      {
                         state |= 1;
 
-                        if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                         {
                            break;
                         }
@@ -2392,12 +2392,12 @@ namespace ECULogger
                            // export, not in each run, so the extra write happens once per group.
                            if (counter200Hz == 0)
                            {
-                              twodfile.writeRecord(freq200offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
+                              twodfile.writeRecord(freq200group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
                            }
 
-                           twodfile.writeRecord(freq200offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq200group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
                            counter200Hz++;
-                           datapacketcount += (int)m_configfile.Get200HzSize();
+                           runoffset += (int)m_configfile.Get200HzSize();
 
                            // addtime is set after the write here. The order does not matter,
                            // because 2D records carry no time and addtime only moves endtime for
@@ -2413,7 +2413,7 @@ namespace ECULogger
                      {
                         state |= 2;
 
-                        if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                         {
                            break;
                         }
@@ -2422,12 +2422,12 @@ namespace ECULogger
                         {
                            if (counter100Hz == 0)
                            {
-                              twodfile.writeRecord(freq100offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
+                              twodfile.writeRecord(freq100group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
                            }
 
-                           twodfile.writeRecord(freq100offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq100group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
                            counter100Hz++;
-                           datapacketcount += (int)m_configfile.Get100HzSize();
+                           runoffset += (int)m_configfile.Get100HzSize();
 
                            if (addtime > 10)
                            {
@@ -2440,7 +2440,7 @@ namespace ECULogger
                      {
                         state |= 4;
 
-                        if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                         {
                            break;
                         }
@@ -2449,12 +2449,12 @@ namespace ECULogger
                         {
                            if (counter50Hz == 0)
                            {
-                              twodfile.writeRecord(freq50offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
+                              twodfile.writeRecord(freq50group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
                            }
 
-                           twodfile.writeRecord(freq50offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq50group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
                            counter50Hz++;
-                           datapacketcount += (int)m_configfile.Get50HzSize();
+                           runoffset += (int)m_configfile.Get50HzSize();
 
                            if (addtime > 20)
                            {
@@ -2467,7 +2467,7 @@ namespace ECULogger
                      {
                         state |= 8;
 
-                        if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                         {
                            break;
                         }
@@ -2476,12 +2476,12 @@ namespace ECULogger
                         {
                            if (counter25Hz == 0)
                            {
-                              twodfile.writeRecord(freq25offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
+                              twodfile.writeRecord(freq25group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
                            }
 
-                           twodfile.writeRecord(freq25offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq25group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
                            counter25Hz++;
-                           datapacketcount += (int)m_configfile.Get25HzSize();
+                           runoffset += (int)m_configfile.Get25HzSize();
 
                            if (addtime > 40)
                            {
@@ -2494,7 +2494,7 @@ namespace ECULogger
                      {
                         state |= 16;
 
-                        if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                         {
                            break;
                         }
@@ -2503,12 +2503,12 @@ namespace ECULogger
                         {
                            if (counter12Hz == 0)
                            {
-                              twodfile.writeRecord(freq12offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
+                              twodfile.writeRecord(freq12group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
                            }
 
-                           twodfile.writeRecord(freq12offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq12group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
                            counter12Hz++;
-                           datapacketcount += (int)m_configfile.Get12HzSize();
+                           runoffset += (int)m_configfile.Get12HzSize();
 
                            if (addtime > 80)
                            {
@@ -2521,7 +2521,7 @@ namespace ECULogger
                      {
                         state |= DataFreq6Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                         {
                            break;
                         }
@@ -2530,12 +2530,12 @@ namespace ECULogger
                         {
                            if (counter6Hz == 0)
                            {
-                              twodfile.writeRecord(freq6offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
+                              twodfile.writeRecord(freq6group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
                            }
 
-                           twodfile.writeRecord(freq6offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq6group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
                            counter6Hz++;
-                           datapacketcount += (int)m_configfile.Get6HzSize();
+                           runoffset += (int)m_configfile.Get6HzSize();
 
                            if (addtime > 160)
                            {
@@ -2548,7 +2548,7 @@ namespace ECULogger
                      {
                         state |= DataFreq3Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                         {
                            break;
                         }
@@ -2557,12 +2557,12 @@ namespace ECULogger
                         {
                            if (counter3Hz == 0)
                            {
-                              twodfile.writeRecord(freq3offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
+                              twodfile.writeRecord(freq3group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
                            }
 
-                           twodfile.writeRecord(freq3offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq3group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
                            counter3Hz++;
-                           datapacketcount += (int)m_configfile.Get3HzSize();
+                           runoffset += (int)m_configfile.Get3HzSize();
 
                            if (addtime > 320)
                            {
@@ -2575,7 +2575,7 @@ namespace ECULogger
                      {
                         state |= DataFreq1Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                         {
                            break;
                         }
@@ -2584,12 +2584,12 @@ namespace ECULogger
                         {
                            if (counter1Hz == 0)
                            {
-                              twodfile.writeRecord(freq1offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
+                              twodfile.writeRecord(freq1group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
                            }
 
-                           twodfile.writeRecord(freq1offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq1group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
                            counter1Hz++;
-                           datapacketcount += (int)m_configfile.Get1HzSize();
+                           runoffset += (int)m_configfile.Get1HzSize();
 
                            if (addtime > 640)
                            {
@@ -2617,7 +2617,7 @@ namespace ECULogger
 
                      // report progress
 
-                     currentprogress = (((processed + datapacketcount - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
+                     currentprogress = (((processed + runoffset - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
 
                      if (currentprogress != oldprogress)
                      {
@@ -2639,7 +2639,7 @@ namespace ECULogger
                   // the next run is measured from this run's last lap.
                   previoustime = laptimes[currentrun].Last();
                   framecount = 0;
-                  datapacketcount = 0;
+                  runoffset = 0;
                   addtime = uint.MaxValue;
                   state = 0;
                }
@@ -2671,14 +2671,14 @@ namespace ECULogger
                      {
                         state |= 1;
 
-                        if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get200HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get200HzSize();
+                           runoffset += (int)m_configfile.Get200HzSize();
 
                            if (addtime > 5)
                            {
@@ -2686,7 +2686,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2696,14 +2696,14 @@ namespace ECULogger
                      {
                         state |= 2;
 
-                        if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get100HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get100HzSize();
+                           runoffset += (int)m_configfile.Get100HzSize();
 
                            if (addtime > 10)
                            {
@@ -2711,7 +2711,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2721,14 +2721,14 @@ namespace ECULogger
                      {
                         state |= 4;
 
-                        if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get50HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get50HzSize();
+                           runoffset += (int)m_configfile.Get50HzSize();
 
                            if (addtime > 20)
                            {
@@ -2736,7 +2736,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2746,14 +2746,14 @@ namespace ECULogger
                      {
                         state |= 8;
 
-                        if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get25HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get25HzSize();
+                           runoffset += (int)m_configfile.Get25HzSize();
 
                            if (addtime > 40)
                            {
@@ -2761,7 +2761,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2771,14 +2771,14 @@ namespace ECULogger
                      {
                         state |= 16;
 
-                        if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get12HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get12HzSize();
+                           runoffset += (int)m_configfile.Get12HzSize();
 
                            if (addtime > 80)
                            {
@@ -2786,7 +2786,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2796,14 +2796,14 @@ namespace ECULogger
                      {
                         state |= DataFreq6Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get6HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get6HzSize();
+                           runoffset += (int)m_configfile.Get6HzSize();
 
                            if (addtime > 160)
                            {
@@ -2811,7 +2811,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2821,14 +2821,14 @@ namespace ECULogger
                      {
                         state |= DataFreq3Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get3HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get3HzSize();
+                           runoffset += (int)m_configfile.Get3HzSize();
 
                            if (addtime > 320)
                            {
@@ -2836,7 +2836,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -2846,14 +2846,14 @@ namespace ECULogger
                      {
                         state |= DataFreq1Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get1HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get1HzSize();
+                           runoffset += (int)m_configfile.Get1HzSize();
 
                            if (addtime > 640)
                            {
@@ -2879,10 +2879,10 @@ namespace ECULogger
 
                      state = 0;
                   }
-                  while (processed + datapacketcount < m_loggeddata_start);
+                  while (processed + runoffset < m_loggeddata_start);
 
                   // the tail ended before the start byte, so processed is moved past it.
-                  if (processed + datapacketcount < m_loggeddata_start)
+                  if (processed + runoffset < m_loggeddata_start)
                   {
                      processed += runsize;
                   }
@@ -2898,7 +2898,7 @@ namespace ECULogger
                   {
                      state |= 1;
 
-                     if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                      {
                         break;
                      }
@@ -2907,12 +2907,12 @@ namespace ECULogger
                      {
                         if (counter200Hz == 0)
                         {
-                           twodfile.writeRecord(freq200offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq200group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
                         }
 
-                        twodfile.writeRecord(freq200offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
+                        twodfile.writeRecord(freq200group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
                         counter200Hz++;
-                        datapacketcount += (int)m_configfile.Get200HzSize();
+                        runoffset += (int)m_configfile.Get200HzSize();
 
                         if (addtime > 5)
                         {
@@ -2925,7 +2925,7 @@ namespace ECULogger
                   {
                      state |= 2;
 
-                     if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                      {
                         break;
                      }
@@ -2934,12 +2934,12 @@ namespace ECULogger
                      {
                         if (counter100Hz == 0)
                         {
-                           twodfile.writeRecord(freq100offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq100group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
                         }
 
-                        twodfile.writeRecord(freq100offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
+                        twodfile.writeRecord(freq100group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
                         counter100Hz++;
-                        datapacketcount += (int)m_configfile.Get100HzSize();
+                        runoffset += (int)m_configfile.Get100HzSize();
 
                         if (addtime > 10)
                         {
@@ -2952,7 +2952,7 @@ namespace ECULogger
                   {
                      state |= 4;
 
-                     if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                      {
                         break;
                      }
@@ -2961,12 +2961,12 @@ namespace ECULogger
                      {
                         if (counter50Hz == 0)
                         {
-                           twodfile.writeRecord(freq50offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq50group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
                         }
 
-                        twodfile.writeRecord(freq50offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
+                        twodfile.writeRecord(freq50group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
                         counter50Hz++;
-                        datapacketcount += (int)m_configfile.Get50HzSize();
+                        runoffset += (int)m_configfile.Get50HzSize();
 
                         if (addtime > 20)
                         {
@@ -2979,7 +2979,7 @@ namespace ECULogger
                   {
                      state |= 8;
 
-                     if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                      {
                         break;
                      }
@@ -2988,12 +2988,12 @@ namespace ECULogger
                      {
                         if (counter25Hz == 0)
                         {
-                           twodfile.writeRecord(freq25offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq25group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
                         }
 
-                        twodfile.writeRecord(freq25offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
+                        twodfile.writeRecord(freq25group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
                         counter25Hz++;
-                        datapacketcount += (int)m_configfile.Get25HzSize();
+                        runoffset += (int)m_configfile.Get25HzSize();
 
                         if (addtime > 40)
                         {
@@ -3006,7 +3006,7 @@ namespace ECULogger
                   {
                      state |= 16;
 
-                     if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                      {
                         break;
                      }
@@ -3015,12 +3015,12 @@ namespace ECULogger
                      {
                         if (counter12Hz == 0)
                         {
-                           twodfile.writeRecord(freq12offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq12group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
                         }
 
-                        twodfile.writeRecord(freq12offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
+                        twodfile.writeRecord(freq12group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
                         counter12Hz++;
-                        datapacketcount += (int)m_configfile.Get12HzSize();
+                        runoffset += (int)m_configfile.Get12HzSize();
 
                         if (addtime > 80)
                         {
@@ -3033,7 +3033,7 @@ namespace ECULogger
                   {
                      state |= DataFreq6Hz;
 
-                     if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                      {
                         break;
                      }
@@ -3042,12 +3042,12 @@ namespace ECULogger
                      {
                         if (counter6Hz == 0)
                         {
-                           twodfile.writeRecord(freq6offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq6group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
                         }
 
-                        twodfile.writeRecord(freq6offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
+                        twodfile.writeRecord(freq6group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
                         counter6Hz++;
-                        datapacketcount += (int)m_configfile.Get6HzSize();
+                        runoffset += (int)m_configfile.Get6HzSize();
 
                         if (addtime > 160)
                         {
@@ -3060,7 +3060,7 @@ namespace ECULogger
                   {
                      state |= DataFreq3Hz;
 
-                     if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                      {
                         break;
                      }
@@ -3069,12 +3069,12 @@ namespace ECULogger
                      {
                         if (counter3Hz == 0)
                         {
-                           twodfile.writeRecord(freq3offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq3group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
                         }
 
-                        twodfile.writeRecord(freq3offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
+                        twodfile.writeRecord(freq3group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
                         counter3Hz++;
-                        datapacketcount += (int)m_configfile.Get3HzSize();
+                        runoffset += (int)m_configfile.Get3HzSize();
 
                         if (addtime > 320)
                         {
@@ -3087,7 +3087,7 @@ namespace ECULogger
                   {
                      state |= DataFreq1Hz;
 
-                     if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                      {
                         break;
                      }
@@ -3096,12 +3096,12 @@ namespace ECULogger
                      {
                         if (counter1Hz == 0)
                         {
-                           twodfile.writeRecord(freq1offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
+                           twodfile.writeRecord(freq1group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
                         }
 
-                        twodfile.writeRecord(freq1offset, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
+                        twodfile.writeRecord(freq1group, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
                         counter1Hz++;
-                        datapacketcount += (int)m_configfile.Get1HzSize();
+                        runoffset += (int)m_configfile.Get1HzSize();
 
                         if (addtime > 640)
                         {
@@ -3129,7 +3129,7 @@ namespace ECULogger
 
                   // report progress
 
-                  currentprogress = (((processed + datapacketcount - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
+                  currentprogress = (((processed + runoffset - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
 
                   if (currentprogress != oldprogress)
                   {
@@ -3157,7 +3157,7 @@ namespace ECULogger
                }
 
                // 2D markers are plain uint values in ms, not named marker configs.
-               var markerconfigs = new uint[numberofmarkers];
+               var markertimes = new uint[numberofmarkers];
 
                int currentindex = 0;
 
@@ -3169,7 +3169,7 @@ namespace ECULogger
                      {
                         // offsets from starttime in ms, unlike the absolute seconds used for MDF
                         // markers.
-                        markerconfigs[currentindex] = laptimes[i][j] - starttime;
+                        markertimes[currentindex] = laptimes[i][j] - starttime;
                         currentindex++;
                         logDebugMsg(String.Format("marker added: {0:0.0} sec (total log duration: {1:0.0} sec)", laptimes[i][j] / 1000.0, endtime / 1000.0));
                      }
@@ -3182,9 +3182,9 @@ namespace ECULogger
                }
 
                // endtime goes along with the markers as the last time reached.
-               twodfile.writeTriggers(markerconfigs, endtime);
+               twodfile.writeTriggers(markertimes, endtime);
 
-               logDebugMsg(String.Format("2D - processed {0} / {1} bytes", processed, framesize));
+               logDebugMsg(String.Format("2D - processed {0} / {1} bytes", processed, exportsize));
                m_exportjob_create.ReportProgress(100);
 
                twodfile.close();
@@ -3218,7 +3218,7 @@ namespace ECULogger
                uint endtime = 0;
                int processed = 0;
                int framecount = 0;
-               int datapacketcount = 0;
+               int runoffset = 0;
                int state = 0;
                uint addtime = uint.MaxValue;
                int runsize = 0;
@@ -3263,14 +3263,14 @@ namespace ECULogger
                      {
                         state |= 1;
 
-                        if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get200HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get200HzSize();
+                           runoffset += (int)m_configfile.Get200HzSize();
 
                            if (addtime > 5)
                            {
@@ -3283,14 +3283,14 @@ namespace ECULogger
                      {
                         state |= 2;
 
-                        if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get100HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get100HzSize();
+                           runoffset += (int)m_configfile.Get100HzSize();
 
                            if (addtime > 10)
                            {
@@ -3303,14 +3303,14 @@ namespace ECULogger
                      {
                         state |= 4;
 
-                        if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get50HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get50HzSize();
+                           runoffset += (int)m_configfile.Get50HzSize();
 
                            if (addtime > 20)
                            {
@@ -3323,14 +3323,14 @@ namespace ECULogger
                      {
                         state |= 8;
 
-                        if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get25HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get25HzSize();
+                           runoffset += (int)m_configfile.Get25HzSize();
 
                            if (addtime > 40)
                            {
@@ -3343,14 +3343,14 @@ namespace ECULogger
                      {
                         state |= 16;
 
-                        if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get12HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get12HzSize();
+                           runoffset += (int)m_configfile.Get12HzSize();
 
                            if (addtime > 80)
                            {
@@ -3363,14 +3363,14 @@ namespace ECULogger
                      {
                         state |= DataFreq6Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get6HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get6HzSize();
+                           runoffset += (int)m_configfile.Get6HzSize();
 
                            if (addtime > 160)
                            {
@@ -3383,14 +3383,14 @@ namespace ECULogger
                      {
                         state |= DataFreq3Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get3HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get3HzSize();
+                           runoffset += (int)m_configfile.Get3HzSize();
 
                            if (addtime > 320)
                            {
@@ -3403,14 +3403,14 @@ namespace ECULogger
                      {
                         state |= DataFreq1Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get1HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get1HzSize();
+                           runoffset += (int)m_configfile.Get1HzSize();
 
                            if (addtime > 640)
                            {
@@ -3436,12 +3436,12 @@ namespace ECULogger
 
                      state = 0;
                   }
-                  while (processed + datapacketcount < m_loggeddata_start || framecount != 0);
+                  while (processed + runoffset < m_loggeddata_start || framecount != 0);
                   
                   // the loop above consumes frames until the start is reached and the 128-frame
                   // cycle is complete. Writing then resumes at frame 0 with state clear, so the
                   // first CSV row can lie up to one cycle after m_loggeddata_start.
-                  if (processed + datapacketcount >= m_loggeddata_start)
+                  if (processed + runoffset >= m_loggeddata_start)
                   {
                      break;
                   }
@@ -3460,7 +3460,7 @@ namespace ECULogger
                   }
 
                   framecount = 0;
-                  datapacketcount = 0;
+                  runoffset = 0;
                   addtime = uint.MaxValue;
                   state = 0;
                }
@@ -3501,7 +3501,7 @@ namespace ECULogger
                      {
                         state |= 1;
 
-                        if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                         {
                            break;
                         }
@@ -3515,8 +3515,8 @@ namespace ECULogger
 
                            // each CSV row carries its time and the byte order, but no record
                            // index.
-                           csvfile.writeRecord(freq200offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
-                           datapacketcount += (int)m_configfile.Get200HzSize();
+                           csvfile.writeRecord(freq200group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
+                           runoffset += (int)m_configfile.Get200HzSize();
                         }
                      }
 
@@ -3524,7 +3524,7 @@ namespace ECULogger
                      {
                         state |= 2;
 
-                        if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                         {
                            break;
                         }
@@ -3536,8 +3536,8 @@ namespace ECULogger
                               addtime = 10;
                            }
 
-                           csvfile.writeRecord(freq100offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
-                           datapacketcount += (int)m_configfile.Get100HzSize();
+                           csvfile.writeRecord(freq100group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
+                           runoffset += (int)m_configfile.Get100HzSize();
                         }
                      }
 
@@ -3545,7 +3545,7 @@ namespace ECULogger
                      {
                         state |= 4;
 
-                        if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                         {
                            break;
                         }
@@ -3557,8 +3557,8 @@ namespace ECULogger
                               addtime = 20;
                            }
 
-                           csvfile.writeRecord(freq50offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
-                           datapacketcount += (int)m_configfile.Get50HzSize();
+                           csvfile.writeRecord(freq50group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
+                           runoffset += (int)m_configfile.Get50HzSize();
                         }
                      }
 
@@ -3566,7 +3566,7 @@ namespace ECULogger
                      {
                         state |= 8;
 
-                        if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                         {
                            break;
                         }
@@ -3578,8 +3578,8 @@ namespace ECULogger
                               addtime = 40;
                            }
 
-                           csvfile.writeRecord(freq25offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
-                           datapacketcount += (int)m_configfile.Get25HzSize();
+                           csvfile.writeRecord(freq25group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
+                           runoffset += (int)m_configfile.Get25HzSize();
                         }
                      }
 
@@ -3587,7 +3587,7 @@ namespace ECULogger
                      {
                         state |= 16;
 
-                        if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                         {
                            break;
                         }
@@ -3599,8 +3599,8 @@ namespace ECULogger
                               addtime = 80;
                            }
 
-                           csvfile.writeRecord(freq12offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
-                           datapacketcount += (int)m_configfile.Get12HzSize();
+                           csvfile.writeRecord(freq12group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
+                           runoffset += (int)m_configfile.Get12HzSize();
                         }
                      }
 
@@ -3608,7 +3608,7 @@ namespace ECULogger
                      {
                         state |= DataFreq6Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                         {
                            break;
                         }
@@ -3620,8 +3620,8 @@ namespace ECULogger
                               addtime = 160;
                            }
 
-                           csvfile.writeRecord(freq6offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
-                           datapacketcount += (int)m_configfile.Get6HzSize();
+                           csvfile.writeRecord(freq6group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
+                           runoffset += (int)m_configfile.Get6HzSize();
                         }
                      }
 
@@ -3629,7 +3629,7 @@ namespace ECULogger
                      {
                         state |= DataFreq3Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                         {
                            break;
                         }
@@ -3641,8 +3641,8 @@ namespace ECULogger
                               addtime = 320;
                            }
 
-                           csvfile.writeRecord(freq3offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
-                           datapacketcount += (int)m_configfile.Get3HzSize();
+                           csvfile.writeRecord(freq3group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
+                           runoffset += (int)m_configfile.Get3HzSize();
                         }
                      }
 
@@ -3650,7 +3650,7 @@ namespace ECULogger
                      {
                         state |= DataFreq1Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                         {
                            break;
                         }
@@ -3662,8 +3662,8 @@ namespace ECULogger
                               addtime = 640;
                            }
 
-                           csvfile.writeRecord(freq1offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
-                           datapacketcount += (int)m_configfile.Get1HzSize();
+                           csvfile.writeRecord(freq1group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
+                           runoffset += (int)m_configfile.Get1HzSize();
                         }
                      }
 
@@ -3686,7 +3686,7 @@ namespace ECULogger
 
                      // report progress
 
-                     currentprogress = (((processed + datapacketcount - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
+                     currentprogress = (((processed + runoffset - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
 
                      if (currentprogress != oldprogress)
                      {
@@ -3707,7 +3707,7 @@ namespace ECULogger
 
                   previoustime = laptimes[currentrun].Last();
                   framecount = 0;
-                  datapacketcount = 0;
+                  runoffset = 0;
                   addtime = uint.MaxValue;
                   state = 0;
                }
@@ -3741,14 +3741,14 @@ namespace ECULogger
                      {
                         state |= 1;
 
-                        if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get200HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get200HzSize();
+                           runoffset += (int)m_configfile.Get200HzSize();
 
                            if (addtime > 5)
                            {
@@ -3756,7 +3756,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -3766,14 +3766,14 @@ namespace ECULogger
                      {
                         state |= 2;
 
-                        if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get100HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get100HzSize();
+                           runoffset += (int)m_configfile.Get100HzSize();
 
                            if (addtime > 10)
                            {
@@ -3781,7 +3781,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -3791,14 +3791,14 @@ namespace ECULogger
                      {
                         state |= 4;
 
-                        if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get50HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get50HzSize();
+                           runoffset += (int)m_configfile.Get50HzSize();
 
                            if (addtime > 20)
                            {
@@ -3806,7 +3806,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -3816,14 +3816,14 @@ namespace ECULogger
                      {
                         state |= 8;
 
-                        if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get25HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get25HzSize();
+                           runoffset += (int)m_configfile.Get25HzSize();
 
                            if (addtime > 40)
                            {
@@ -3831,7 +3831,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -3841,14 +3841,14 @@ namespace ECULogger
                      {
                         state |= 16;
 
-                        if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get12HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get12HzSize();
+                           runoffset += (int)m_configfile.Get12HzSize();
 
                            if (addtime > 80)
                            {
@@ -3856,7 +3856,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -3866,14 +3866,14 @@ namespace ECULogger
                      {
                         state |= DataFreq6Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get6HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get6HzSize();
+                           runoffset += (int)m_configfile.Get6HzSize();
 
                            if (addtime > 160)
                            {
@@ -3881,7 +3881,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -3891,14 +3891,14 @@ namespace ECULogger
                      {
                         state |= DataFreq3Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get3HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get3HzSize();
+                           runoffset += (int)m_configfile.Get3HzSize();
 
                            if (addtime > 320)
                            {
@@ -3906,7 +3906,7 @@ namespace ECULogger
                            }
                         }
 
-                        if (processed + datapacketcount >= m_loggeddata_start)
+                        if (processed + runoffset >= m_loggeddata_start)
                         {
                            break;
                         }
@@ -3916,14 +3916,14 @@ namespace ECULogger
                      {
                         state |= DataFreq1Hz;
 
-                        if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                        if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                         {
                            break;
                         }
 
                         if (m_configfile.Get1HzSize() > 0)
                         {
-                           datapacketcount += (int)m_configfile.Get1HzSize();
+                           runoffset += (int)m_configfile.Get1HzSize();
 
                            if (addtime > 640)
                            {
@@ -3949,10 +3949,10 @@ namespace ECULogger
 
                      state = 0;
                   }
-                  while (processed + datapacketcount < m_loggeddata_start);
+                  while (processed + runoffset < m_loggeddata_start);
 
                   // the tail ended before the start byte, so processed is moved past it.
-                  if (processed + datapacketcount < m_loggeddata_start)
+                  if (processed + runoffset < m_loggeddata_start)
                   {
                      processed += runsize;
                   }
@@ -3966,7 +3966,7 @@ namespace ECULogger
                   {
                      state |= 1;
 
-                     if (datapacketcount + (int)m_configfile.Get200HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get200HzSize() > runsize)
                      {
                         break;
                      }
@@ -3978,8 +3978,8 @@ namespace ECULogger
                            addtime = 5;
                         }
 
-                        csvfile.writeRecord(freq200offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
-                        datapacketcount += (int)m_configfile.Get200HzSize();
+                        csvfile.writeRecord(freq200group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get200HzSize()).ToArray(), database_isBigEndian);
+                        runoffset += (int)m_configfile.Get200HzSize();
                      }
                   }
 
@@ -3987,7 +3987,7 @@ namespace ECULogger
                   {
                      state |= 2;
 
-                     if (datapacketcount + (int)m_configfile.Get100HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get100HzSize() > runsize)
                      {
                         break;
                      }
@@ -3999,8 +3999,8 @@ namespace ECULogger
                            addtime = 10;
                         }
 
-                        csvfile.writeRecord(freq100offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
-                        datapacketcount += (int)m_configfile.Get100HzSize();
+                        csvfile.writeRecord(freq100group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get100HzSize()).ToArray(), database_isBigEndian);
+                        runoffset += (int)m_configfile.Get100HzSize();
                      }
                   }
 
@@ -4008,7 +4008,7 @@ namespace ECULogger
                   {
                      state |= 4;
 
-                     if (datapacketcount + (int)m_configfile.Get50HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get50HzSize() > runsize)
                      {
                         break;
                      }
@@ -4020,8 +4020,8 @@ namespace ECULogger
                            addtime = 20;
                         }
 
-                        csvfile.writeRecord(freq50offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
-                        datapacketcount += (int)m_configfile.Get50HzSize();
+                        csvfile.writeRecord(freq50group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get50HzSize()).ToArray(), database_isBigEndian);
+                        runoffset += (int)m_configfile.Get50HzSize();
                      }
                   }
 
@@ -4029,7 +4029,7 @@ namespace ECULogger
                   {
                      state |= 8;
 
-                     if (datapacketcount + (int)m_configfile.Get25HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get25HzSize() > runsize)
                      {
                         break;
                      }
@@ -4041,8 +4041,8 @@ namespace ECULogger
                            addtime = 40;
                         }
 
-                        csvfile.writeRecord(freq25offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
-                        datapacketcount += (int)m_configfile.Get25HzSize();
+                        csvfile.writeRecord(freq25group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get25HzSize()).ToArray(), database_isBigEndian);
+                        runoffset += (int)m_configfile.Get25HzSize();
                      }
                   }
 
@@ -4050,7 +4050,7 @@ namespace ECULogger
                   {
                      state |= 16;
 
-                     if (datapacketcount + (int)m_configfile.Get12HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get12HzSize() > runsize)
                      {
                         break;
                      }
@@ -4062,8 +4062,8 @@ namespace ECULogger
                            addtime = 80;
                         }
 
-                        csvfile.writeRecord(freq12offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
-                        datapacketcount += (int)m_configfile.Get12HzSize();
+                        csvfile.writeRecord(freq12group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get12HzSize()).ToArray(), database_isBigEndian);
+                        runoffset += (int)m_configfile.Get12HzSize();
                      }
                   }
 
@@ -4071,7 +4071,7 @@ namespace ECULogger
                   {
                      state |= DataFreq6Hz;
 
-                     if (datapacketcount + (int)m_configfile.Get6HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get6HzSize() > runsize)
                      {
                         break;
                      }
@@ -4083,8 +4083,8 @@ namespace ECULogger
                            addtime = 160;
                         }
 
-                        csvfile.writeRecord(freq6offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
-                        datapacketcount += (int)m_configfile.Get6HzSize();
+                        csvfile.writeRecord(freq6group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get6HzSize()).ToArray(), database_isBigEndian);
+                        runoffset += (int)m_configfile.Get6HzSize();
                      }
                   }
 
@@ -4092,7 +4092,7 @@ namespace ECULogger
                   {
                      state |= DataFreq3Hz;
 
-                     if (datapacketcount + (int)m_configfile.Get3HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get3HzSize() > runsize)
                      {
                         break;
                      }
@@ -4104,8 +4104,8 @@ namespace ECULogger
                            addtime = 320;
                         }
 
-                        csvfile.writeRecord(freq3offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
-                        datapacketcount += (int)m_configfile.Get3HzSize();
+                        csvfile.writeRecord(freq3group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get3HzSize()).ToArray(), database_isBigEndian);
+                        runoffset += (int)m_configfile.Get3HzSize();
                      }
                   }
 
@@ -4113,7 +4113,7 @@ namespace ECULogger
                   {
                      state |= DataFreq1Hz;
 
-                     if (datapacketcount + (int)m_configfile.Get1HzSize() > runsize)
+                     if (runoffset + (int)m_configfile.Get1HzSize() > runsize)
                      {
                         break;
                      }
@@ -4125,8 +4125,8 @@ namespace ECULogger
                            addtime = 640;
                         }
 
-                        csvfile.writeRecord(freq1offset, endtime + addtime, m_loggeddata.AsSpan(processed + datapacketcount, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
-                        datapacketcount += (int)m_configfile.Get1HzSize();
+                        csvfile.writeRecord(freq1group, endtime + addtime, m_loggeddata.AsSpan(processed + runoffset, (int)m_configfile.Get1HzSize()).ToArray(), database_isBigEndian);
+                        runoffset += (int)m_configfile.Get1HzSize();
                      }
                   }
 
@@ -4149,7 +4149,7 @@ namespace ECULogger
 
                   // report progress
 
-                  currentprogress = (((processed + datapacketcount - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
+                  currentprogress = (((processed + runoffset - m_loggeddata_start) >> 7) * 100) / ((m_loggeddata_end - m_loggeddata_start) >> 7);
 
                   if (currentprogress != oldprogress)
                   {
@@ -4160,7 +4160,7 @@ namespace ECULogger
 
                // counts the tail without page rounding, for the log line only.
                processed += runsize;
-               logDebugMsg(String.Format("CSV - processed {0} / {1} bytes", processed, framesize));
+               logDebugMsg(String.Format("CSV - processed {0} / {1} bytes", processed, exportsize));
                m_exportjob_create.ReportProgress(100);
 
                // setup triggers - NA for CSV
