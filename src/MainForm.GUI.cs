@@ -147,22 +147,22 @@ namespace ECULogger
             {
                 uint maxloggersize = (uint)m_devicedatabase.getDataloggerMemorySize();
 
-                (uint maxframesize, uint maxframefreq) = m_configfile.GetLogFrameSize();
-                // A frequency of 0 gives no estimate and shows the placeholder instead.
-                if (maxframefreq > 0)
+                (uint maxframesize, uint maxframetime) = m_configfile.GetLogFrameSize();
+                // A frame time of 0 gives no estimate and shows the placeholder instead.
+                if (maxframetime > 0)
                 {
-                    // Whole frames that fit in memory, times maxframefreq, divided by 1000. The
+                    // Whole frames that fit in memory, times maxframetime, divided by 1000. The
                     // first division is in uint and truncates, and the product is taken in ulong
                     // so it cannot wrap at 32 bits. Example: 1,000,000 B / 100 B = 10,000 frames,
                     // times 5 = 50,000, / 1000 = 50 s.
-                    uint seconds = (uint)((ulong)(maxloggersize / maxframesize) * (ulong)maxframefreq / (ulong)1000);
+                    uint seconds = (uint)((ulong)(maxloggersize / maxframesize) * maxframetime / 1000);
 
                     // Splits the total into days, hours, minutes and seconds. Example: 90061 s
                     // gives 1 d, 1 h, 1 min, 1 s, shown as "1d 01:01:01".
-                    uint days = (uint)(seconds / 86400);
-                    uint hours = (uint)((seconds - (days * 60 * 60 * 24)) / 3600);
-                    uint min = (uint)((seconds - (days * 60 * 60 * 24) - hours * 60 * 60) / 60);
-                    uint sec = (uint)(seconds - (days * 60 * 60 * 24) - hours * 60 * 60 - min * 60);
+                    uint days = seconds / 86400;
+                    uint hours = (seconds - (days * 60 * 60 * 24)) / 3600;
+                    uint min = (seconds - (days * 60 * 60 * 24) - hours * 60 * 60) / 60;
+                    uint sec = seconds - (days * 60 * 60 * 24) - hours * 60 * 60 - min * 60;
 
                     // The day part appears only when at least one full day fits. Hours, minutes
                     // and seconds are always two digits.
@@ -189,37 +189,37 @@ namespace ECULogger
                 for (int i = 0; i < m_configfile.GetNrOfSelectedChannels(); i++)
                 {
 					CConfigurationFile.channelinfo_t channel = m_configfile.GetSelectedChannel(i);
-					UInt32 datalogger_index = channel.selectedSpeed;
+					UInt32 interval = channel.selectedSpeed;
 					float speed;
 
 					// Each band is twice as wide as the one before (10, 20, 40 … 640) and halves
-					// the rate. Example: index 25 falls in 20..39 and gives 50 Hz. Every index
+					// the rate. Example: interval 25 falls in 20..39 and gives 50 Hz. Every interval
 					// from 640 up gives 1.5 Hz.
-					if (datalogger_index < 10)
+					if (interval < 10)
                     {
                         speed = 200;
                     }
-                    else if (datalogger_index < 20)
+                    else if (interval < 20)
                     {
                         speed = 100;
                     }
-                    else if (datalogger_index < 40)
+                    else if (interval < 40)
                     {
                         speed = 50;
                     }
-                    else if (datalogger_index < 80)
+                    else if (interval < 80)
                     {
                         speed = 25;
                     }
-					else if (datalogger_index < 160)
+					else if (interval < 160)
 					{
 						speed = 12;
 					}
-					else if (datalogger_index < 320)
+					else if (interval < 320)
 					{
 						speed = 6;
 					}
-					else if (datalogger_index < 640)
+					else if (interval < 640)
                     {
                         speed = 3;
                     }
@@ -234,36 +234,36 @@ namespace ECULogger
                 for (int i = 0; i < m_configfile.GetNrOfOffsetCorrChannels(); i++)
                 {
 					CConfigurationFile.channelinfo_t channel = m_configfile.GetOffsetCorrectableChannel(i);
-					UInt32 datalogger_index = channel.selectedSpeed;
+					UInt32 interval = channel.selectedSpeed;
 					float speed;
 
 					// Same index-to-rate bands as for the selected channels; the two mappings must
 					// stay identical.
-					if (datalogger_index < 10)
+					if (interval < 10)
                     {
                         speed = 200;
                     }
-                    else if (datalogger_index < 20)
+                    else if (interval < 20)
                     {
                         speed = 100;
                     }
-                    else if (datalogger_index < 40)
+                    else if (interval < 40)
                     {
                         speed = 50;
                     }
-                    else if (datalogger_index < 80)
+                    else if (interval < 80)
                     {
                         speed = 25;
                     }
-					else if (datalogger_index < 160)
+					else if (interval < 160)
 					{
 						speed = 12;
 					}
-					else  if (datalogger_index < 320)
+					else  if (interval < 320)
 					{
 						speed = 6;
 					}
-					else  if (datalogger_index < 640)
+					else  if (interval < 640)
                     {
                         speed = 3;
                     }
@@ -318,20 +318,20 @@ namespace ECULogger
 								addr = channel.Address;
 							}
                             // find the datalogger intex
-                            uint diff_address;
+                            uint config_address;
                             // For BASIC_LOGGER the config stores the database index in place of an
                             // address, so that is what gets compared.
                             if ((CConfigurationFile.logger_type_t)m_configfile.GetDeviceType() == CConfigurationFile.logger_type_t.BASIC_LOGGER)
                             {
 								// the TabHeader is in fact the database index ...
-								diff_address = channel_logger.databaseIndex;
+								config_address = channel_logger.databaseIndex;
 							}
                             else
                             {
-                                diff_address = channel_logger.channelAddress;
+                                config_address = channel_logger.channelAddress;
                             }
 
-                            if (addr == diff_address)
+                            if (addr == config_address)
                             {
 								bFoundChannel = true;
                                 // One matching entry is enough to mark the row as logged.
@@ -406,7 +406,7 @@ namespace ECULogger
             // Without a maximum from the database, DefaultMaxChannels is used as the channel count.
             int maxchannel = database_maxchannels > 0 ? database_maxchannels : DefaultMaxChannels;
             uint addr_header = 0;
-            uint addr_ch_info = 0;
+            uint addr_ch_info_size = 0;
             // Default channel-info size of 55 bytes per channel, used when the ECU does not report
             // a size. Example: 100 channels gives 5500 bytes.
             short sizeof_ch_info = (short)(55 * maxchannel);
@@ -537,11 +537,11 @@ namespace ECULogger
 
                         // The size entry is optional. If it is missing, the default computed from
                         // maxchannel stays in place.
-                        uint? tabindex2 = m_devicedatabase.getDataloggerAddrChannelInfoSize();
+                        uint? sizetableindex = m_devicedatabase.getDataloggerAddrChannelInfoSize();
 
-                        if (tabindex2 != null)
+                        if (sizetableindex != null)
                         {
-                            tableindex = (uint)tabindex2;
+                            tableindex = (uint)sizetableindex;
                             // get table entry for the channel info, determining the channel info size
                             (address, len, retries) = m_ecbclient.GetStaticTableChannelInfo(
                                 m_devicedatabase.getCANIDPcToEcu(),
@@ -549,16 +549,16 @@ namespace ECULogger
                                 tableindex,
                                 (!m_devicedatabase.isMicrochipLittleEndian())
 			    				|| (m_devicedatabase.isStaticTableAddrForcedBigEndian()));
-                            addr_ch_info = address;
+                            addr_ch_info_size = address;
 
                             logDebugMsg(string.Format("ECU static table read - start logger config channel info size: 0x{0:x8} (table index: {1}) {2} bytes",
-                                addr_ch_info, tableindex, len) +
+                                addr_ch_info_size, tableindex, len) +
                                 (retries > 0 ? string.Format(" ({0} read retries)", retries) : ""));
 
                             // read address pointed to by the above
                             (sizeof_ch_info, retries) = m_ecbclient.readSHORTFromECU(
                                 m_devicedatabase.getCANIDPcToEcu(),
-                                addr_ch_info,
+                                addr_ch_info_size,
                                 (!m_devicedatabase.isMicrochipLittleEndian()));
                             logDebugMsg(string.Format("ECU read short - logger config channel info size: {0}", sizeof_ch_info) +
                                 (retries > 0 ? string.Format(" ({0} read retries)", retries) : ""));
@@ -584,14 +584,14 @@ namespace ECULogger
                         channelinfo_address = m_devicedatabase.getDataloggerAddrChannelInfoBegin();
 
                         // in the link only a maxchannle is given, read this directly from ram
-                        uint? tmploggersize = m_devicedatabase.getDataloggerAddrChannelInfoSize();
-                        if (tmploggersize != null)
+                        uint? sizeaddr = m_devicedatabase.getDataloggerAddrChannelInfoSize();
+                        if (sizeaddr != null)
                         {
-                            addr_ch_info = (uint)tmploggersize;
+                            addr_ch_info_size = (uint)sizeaddr;
                             int retry;
                             (sizeof_ch_info, retry) = m_ecbclient.readSHORTFromECU(
                                 m_devicedatabase.getCANIDPcToEcu(),
-                                addr_ch_info,
+                                addr_ch_info_size,
                                 (!m_devicedatabase.isMicrochipLittleEndian()));
 
                             logDebugMsg(string.Format("ECU read short - logger config channel info size: {0}", sizeof_ch_info) +
