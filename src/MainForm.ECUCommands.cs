@@ -118,7 +118,7 @@ namespace ECULogger
                     if (m_devicedatabase.isStaticTableBased())
                     {
                         uint table_index;
-                        byte channel_size;
+                        byte entry_size;
                         int num_rd_retries;
 
                         (addr_static_table, num_rd_retries) = m_ecbclient.GetStaticTableAddress(m_devicedatabase.getCANIDPcToEcu());
@@ -126,19 +126,19 @@ namespace ECULogger
                         logDebugMsg(string.Format("ECU read static table start address: 0x{0:x8}", addr_static_table) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
 
                         //get start address for logger header table
-                        table_index = (uint)m_devicedatabase.getDataloggerAddrHeaderBegin();
-                        (addr_config_header, channel_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true) ? true : false);
-                        logDebugMsg(string.Format("ECU static table read - start logger config header: 0x{0:x8} (table index: {1}) {2} bytes", addr_config_header, table_index, channel_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
+                        table_index = m_devicedatabase.getDataloggerAddrHeaderBegin();
+                        (addr_config_header, entry_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true));
+                        logDebugMsg(string.Format("ECU static table read - start logger config header: 0x{0:x8} (table index: {1}) {2} bytes", addr_config_header, table_index, entry_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
 
                         //get address for logger config setup table
-						table_index = (uint)m_devicedatabase.getDataloggerAddrSetupBegin();
-						(configsetup_address, channel_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true) ? true : false);
-						logDebugMsg(string.Format("ECU static table read - start logger config setup: 0x{0:x8} (table index: {1}) {2} bytes", configsetup_address, table_index, channel_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
+						table_index = m_devicedatabase.getDataloggerAddrSetupBegin();
+						(configsetup_address, entry_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true));
+						logDebugMsg(string.Format("ECU static table read - start logger config setup: 0x{0:x8} (table index: {1}) {2} bytes", configsetup_address, table_index, entry_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
 
                         //get address for logger config channel info table
-                        table_index = (uint)m_devicedatabase.getDataloggerAddrChannelInfoBegin();
-                        (channelinfo_address, channel_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true) ? true : false);
-                        logDebugMsg(string.Format("ECU static table read - start logger config channel info: 0x{0:x8} (table index: {1}) {2} bytes", channelinfo_address, table_index, channel_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
+                        table_index = m_devicedatabase.getDataloggerAddrChannelInfoBegin();
+                        (channelinfo_address, entry_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true));
+                        logDebugMsg(string.Format("ECU static table read - start logger config channel info: 0x{0:x8} (table index: {1}) {2} bytes", channelinfo_address, table_index, entry_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
 
                         //check for specific sizeof_channel_info, if not in database take default size assuming copy of ms2_datalog_header with added indexed adress per entry and 3Hz frequency
                         uint? table_index_infotablesize = m_devicedatabase.getDataloggerAddrChannelInfoSize();
@@ -149,8 +149,8 @@ namespace ECULogger
                         if (table_index_infotablesize.HasValue)
                         {
                             table_index = table_index_infotablesize.Value;
-                            (addr_channel_info_size, channel_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true) ? true : false);
-                            logDebugMsg(string.Format("ECU static table read - start logger config channel info size: 0x{0:x8} (table index: {1}) {2} bytes", addr_channel_info_size, table_index, channel_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
+                            (addr_channel_info_size, entry_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true));
+                            logDebugMsg(string.Format("ECU static table read - start logger config channel info size: 0x{0:x8} (table index: {1}) {2} bytes", addr_channel_info_size, table_index, entry_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
 
                             //get actual sizeof_channel_info
                             (sizeof_channel_info, num_rd_retries) = m_ecbclient.readSHORTFromECU(m_devicedatabase.getCANIDPcToEcu(), addr_channel_info_size, (m_devicedatabase.isMicrochipLittleEndian() == false));
@@ -168,19 +168,19 @@ namespace ECULogger
                         }
 
                         //get address for logger stop command
-                        table_index = (uint)m_devicedatabase.getDataloggerAddrLoggerStopCmd();
-						(stoplogger_address, channel_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true) ? true : false);
-						logDebugMsg(string.Format("ECU static table read - stop logger cmd: 0x{0:x8} (table index: {1}) {2} bytes", stoplogger_address, table_index, channel_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
+                        table_index = m_devicedatabase.getDataloggerAddrLoggerStopCmd();
+						(stoplogger_address, entry_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true));
+						logDebugMsg(string.Format("ECU static table read - stop logger cmd: 0x{0:x8} (table index: {1}) {2} bytes", stoplogger_address, table_index, entry_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
 
                         //get address for logger runstate command
-                        table_index = (uint)m_devicedatabase.getDataloggerAddrLoggerRunState();
-                        (runstate_address, channel_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true) ? true : false);
-						logDebugMsg(string.Format("ECU static table read - run logger state: 0x{0:x8} (table index: {1}) {2} bytes", runstate_address, table_index, channel_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
+                        table_index = m_devicedatabase.getDataloggerAddrLoggerRunState();
+                        (runstate_address, entry_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true));
+						logDebugMsg(string.Format("ECU static table read - run logger state: 0x{0:x8} (table index: {1}) {2} bytes", runstate_address, table_index, entry_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
 
 						//get address for logger clear data command
-						table_index = (uint)m_devicedatabase.getDataloggerAddrLoggerClearCmd();
-						(clearlogger_address, channel_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true) ? true : false);
-						logDebugMsg(string.Format("ECU static table read - clear logger data cmd: 0x{0:x8} (table index: {1}) {2} bytes", clearlogger_address, table_index, channel_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
+						table_index = m_devicedatabase.getDataloggerAddrLoggerClearCmd();
+						(clearlogger_address, entry_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, table_index, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true));
+						logDebugMsg(string.Format("ECU static table read - clear logger data cmd: 0x{0:x8} (table index: {1}) {2} bytes", clearlogger_address, table_index, entry_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
 					}
                     else
                     {
@@ -209,7 +209,7 @@ namespace ECULogger
                     // channel size before writing.
                     if (String.IsNullOrEmpty(error) && m_devicedatabase.isStaticTableBased() == true)
                     {
-                        uint mem_attrib;
+                        uint channel_address;
                         byte data_size;
                         uint addr;
                         int num_rd_retries;
@@ -217,23 +217,23 @@ namespace ECULogger
                         for (int ixchannel = 0; ixchannel < numChannels; ixchannel++)
                         {
                             CECUConfiguration.datainfo_t info_channel = m_ecuconfigfile.GetChannelInfo(ixchannel);
-                            addr = (uint)info_channel.addr;
-                            (mem_attrib, data_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, addr, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true) ? true : false);
+                            addr = info_channel.addr;
+                            (channel_address, data_size, num_rd_retries) = m_ecbclient.GetStaticTableChannelInfo(m_devicedatabase.getCANIDPcToEcu(), addr_static_table, addr, (m_devicedatabase.isMicrochipLittleEndian() == false || m_devicedatabase.isStaticTableAddrForcedBigEndian() == true));
 
                             if (data_size > 2)
                             {
                                 logDebugMsg(string.Format("ECU static table read - channel {0} truncated, addr: 0x{1:x8} (table index: {2}) {3} bytes (truncated to 2 bytes)",
-                                    info_channel.name, mem_attrib, addr, data_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
+                                    info_channel.name, channel_address, addr, data_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
                             }
                             else if (data_size != info_channel.size)
                             {
                                 logDebugMsg(string.Format("ECU static table read - channel {0} corrected, addr: 0x{1:x8} (table index: {2}) {3} bytes (was {4} bytes)",
-                                    info_channel.name, mem_attrib, addr, data_size, info_channel.size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
+                                    info_channel.name, channel_address, addr, data_size, info_channel.size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
                             }
                             else
                             {
                                 logDebugMsg(string.Format("ECU static table read - channel {0} ok, addr: 0x{1:x8} (table index: {2}) {3} bytes",
-                                    info_channel.name, mem_attrib, addr, data_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
+                                    info_channel.name, channel_address, addr, data_size) + (num_rd_retries > 0 ? string.Format(" ({0} read retries)", num_rd_retries) : ""));
                             }
                             // The table index is written back unchanged; only the size is replaced
                             // by the size the unit reports, capped at 2 bytes. For example, a
@@ -269,10 +269,10 @@ namespace ECULogger
                         (runstate, num_rd_retries) = m_ecbclient.readBYTEFromECU(m_devicedatabase.getCANIDPcToEcu(), runstate_address);
                         if (max_num_rd_retries < num_rd_retries)
                             max_num_rd_retries = num_rd_retries;
-                    } while (runstate != (char)0);
+                    } while (runstate != 0);
 
                     if (String.IsNullOrEmpty(error))
-                        logDebugMsg(string.Format("logger stopped after {0:0.00} sec", (float)time_out.ElapsedMilliseconds / (float)1000) + (max_num_rd_retries > 0 ? string.Format(" ({0} read retries)", max_num_rd_retries) : ""));
+                        logDebugMsg(string.Format("logger stopped after {0:0.00} sec", (float)time_out.ElapsedMilliseconds / 1000) + (max_num_rd_retries > 0 ? string.Format(" ({0} read retries)", max_num_rd_retries) : ""));
 
                     time_out.Stop();
 				}
