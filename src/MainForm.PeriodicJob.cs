@@ -17,7 +17,7 @@ namespace ECULogger
         /// </summary>
         private void ecuJobPeriodic_DoWork(object sender, DoWorkEventArgs e)
         {
-            int tmp;
+            int retries;
             bool communicationProblem = false;
             bool genericRetrievedData = false;
             // The caller passes a bool. Any other argument type makes this cast throw before the
@@ -54,8 +54,8 @@ namespace ECULogger
                         }
                         else
                         {
-                            (firmwarename_address, len, tmp) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, (uint)device_firmwarename_table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
-                            logDebugMsg(String.Format("ECU periodic static table read - firmware name: 0x{0:x8} (table index: {1}) {2} bytes", firmwarename_address, device_firmwarename_table_index, len) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
+                            (firmwarename_address, len, retries) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, (uint)device_firmwarename_table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
+                            logDebugMsg(String.Format("ECU periodic static table read - firmware name: 0x{0:x8} (table index: {1}) {2} bytes", firmwarename_address, device_firmwarename_table_index, len) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
                         }
                     }
                     else
@@ -63,7 +63,7 @@ namespace ECULogger
                         //detect ECU type from the firmware name in the ECU memory
                         String deviceName = "";
                         byte[] data = new byte[32];
-                        tmp = m_ecbclient.readECUMemory(database_canaddr_transmit, ref data, 0, firmwarename_address, data.Length);
+                        retries = m_ecbclient.readECUMemory(database_canaddr_transmit, ref data, 0, firmwarename_address, data.Length);
 
                         try
                         {
@@ -96,8 +96,8 @@ namespace ECULogger
                         {
                             UInt32 channelAddress;
                             byte len;
-                            (channelAddress, len, tmp) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, channel.databaseIndex, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
-                            logDebugMsg(String.Format("ECU periodic static table read - channel {0}, addr: 0x{1:x8} {2} bytes", channel.channelName, channelAddress, len) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
+                            (channelAddress, len, retries) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, channel.databaseIndex, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
+                            logDebugMsg(String.Format("ECU periodic static table read - channel {0}, addr: 0x{1:x8} {2} bytes", channel.channelName, channelAddress, len) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
                             // Sizes of 2 or more are stored as 2. The baseline reads below
                             // therefore use 16-bit reads for any channel of size 2 or more.
                             if (len >= 2)
@@ -135,7 +135,7 @@ namespace ECULogger
                                 if (channel.channelType == channeltype_t.decimalsigned)
                                 {
                                     short signedValue;
-                                    (signedValue, tmp) = m_ecbclient.readSHORTFromECU(database_canaddr_transmit, channel.channelAddress, !m_devicedatabase.isMicrochipLittleEndian());
+                                    (signedValue, retries) = m_ecbclient.readSHORTFromECU(database_canaddr_transmit, channel.channelAddress, !m_devicedatabase.isMicrochipLittleEndian());
                                     // The zero constant is kept raw: the list and the export
                                     // apply the channel scaling to it.
                                     zeroconst = signedValue;
@@ -143,7 +143,7 @@ namespace ECULogger
                                 else
                                 {
                                     UInt16 unsignedValue;
-                                    (unsignedValue, tmp) = m_ecbclient.readUSHORTFromECU(database_canaddr_transmit, channel.channelAddress, !m_devicedatabase.isMicrochipLittleEndian());
+                                    (unsignedValue, retries) = m_ecbclient.readUSHORTFromECU(database_canaddr_transmit, channel.channelAddress, !m_devicedatabase.isMicrochipLittleEndian());
                                     zeroconst = unsignedValue;
                                 }
                             }
@@ -152,13 +152,13 @@ namespace ECULogger
                                 if (channel.channelType == channeltype_t.decimalsigned)
                                 {
                                     sbyte signedValue8;
-                                    (signedValue8, tmp) = m_ecbclient.readSBYTEFromECU(database_canaddr_transmit, channel.channelAddress);
+                                    (signedValue8, retries) = m_ecbclient.readSBYTEFromECU(database_canaddr_transmit, channel.channelAddress);
                                     zeroconst = signedValue8;
                                 }
                                 else
                                 {
                                     byte unsignedValue8;
-                                    (unsignedValue8, tmp) = m_ecbclient.readBYTEFromECU(database_canaddr_transmit, channel.channelAddress);
+                                    (unsignedValue8, retries) = m_ecbclient.readBYTEFromECU(database_canaddr_transmit, channel.channelAddress);
                                     zeroconst = unsignedValue8;
                                 }
                             }
@@ -178,22 +178,22 @@ namespace ECULogger
                     byte nextpercentage;
                     if (clearlogger_address == UInt32.MaxValue)
                     {
-                        UInt32 datamemory_table_index = m_devicedatabase.getDataloggerAddrLoggerClearCmd();
+                        UInt32 table_index = m_devicedatabase.getDataloggerAddrLoggerClearCmd();
                         byte len;
 
-                        (clearlogger_address, len, tmp) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, datamemory_table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
-                        logDebugMsg(String.Format("ECU periodic static table read - clear logger data cmd: 0x{0:x8} (table index: {1}) {2} bytes", clearlogger_address, datamemory_table_index, len) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
+                        (clearlogger_address, len, retries) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
+                        logDebugMsg(String.Format("ECU periodic static table read - clear logger data cmd: 0x{0:x8} (table index: {1}) {2} bytes", clearlogger_address, table_index, len) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
                     }
                     else
                     {
-                        (nextvalue, tmp) = m_ecbclient.readBYTEFromECU(database_canaddr_transmit, clearlogger_address);
+                        (nextvalue, retries) = m_ecbclient.readBYTEFromECU(database_canaddr_transmit, clearlogger_address);
                         // The history is a ring of iir_cnst + 1 = 5 samples at indexes 0 to 4, so
                         // the arrays need at least 5 entries.
                         clearlogger_states[clearlogger_states_index] = nextvalue;
 
                         if (erasefeedback_address != UInt32.MaxValue)
                         {
-                            (nextpercentage, tmp) = m_ecbclient.readBYTEFromECU(database_canaddr_transmit, erasefeedback_address);
+                            (nextpercentage, retries) = m_ecbclient.readBYTEFromECU(database_canaddr_transmit, erasefeedback_address);
                             // Scales the raw byte 0..255 to 0..100 in integer arithmetic: 128
                             // gives 12800 / 255 = 50.
                             percentage_erased = nextpercentage * 100 / 255;
@@ -229,14 +229,14 @@ namespace ECULogger
                             // state stays 2.
                             if (clearlogger_filtered == 2) //erasing done
                             {
-                                int sent = m_ecbclient.writeBYTEToECU(database_canaddr_transmit, clearlogger_address, 0);
+                                m_ecbclient.writeBYTEToECU(database_canaddr_transmit, clearlogger_address, 0);
                             }
                             else if (clearlogger_filtered == 0 && m_ecustate == ecustate_t.ECU_ERASING)
                             {
                                 // This goes to the PC-to-ECU CAN id. It happens only while the
                                 // application is in ECU_ERASING and the filtered clear state is 0.
-                                int tmp2 = m_ecbclient.writeBYTEToECU(m_devicedatabase.getCANIDPcToEcu(), stoplogger_address, 0);
-                                logDebugMsg("request to reset logger stop status after erase" + (tmp2 > 0 ? String.Format(" ({0} write retries)", tmp2) : ""));
+                                int num_wr_retries = m_ecbclient.writeBYTEToECU(m_devicedatabase.getCANIDPcToEcu(), stoplogger_address, 0);
+                                logDebugMsg("request to reset logger stop status after erase" + (num_wr_retries > 0 ? String.Format(" ({0} write retries)", num_wr_retries) : ""));
                             }
                         }
                         else
@@ -248,15 +248,15 @@ namespace ECULogger
                     //RUN LOGGER BUFFER feedback
                     if (runstate_address == UInt32.MaxValue)
                     {
-                        UInt32 datamemory_table_index = m_devicedatabase.getDataloggerAddrLoggerRunState();
+                        UInt32 table_index = m_devicedatabase.getDataloggerAddrLoggerRunState();
                         byte len;
 
-                        (runstate_address, len, tmp) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, datamemory_table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
-                        logDebugMsg(String.Format("ECU periodic static table read - run logger state: 0x{0:x8} (table index: {1}) {2} bytes", runstate_address, datamemory_table_index, len) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
+                        (runstate_address, len, retries) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
+                        logDebugMsg(String.Format("ECU periodic static table read - run logger state: 0x{0:x8} (table index: {1}) {2} bytes", runstate_address, table_index, len) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
                     }
                     else
                     {
-                        (nextvalue, tmp) = m_ecbclient.readBYTEFromECU(database_canaddr_transmit, runstate_address);
+                        (nextvalue, retries) = m_ecbclient.readBYTEFromECU(database_canaddr_transmit, runstate_address);
                         runlogger_states[runlogger_states_index] = nextvalue;
                         if (runlogger_states_index < iir_cnst)
                         {
@@ -283,50 +283,50 @@ namespace ECULogger
                     //LOGGER CONFIGURATION
                     if (configsetup_address == UInt32.MaxValue)
                     {
-                        UInt32 datamemory_table_index = m_devicedatabase.getDataloggerAddrSetupBegin();
+                        UInt32 table_index = m_devicedatabase.getDataloggerAddrSetupBegin();
                         byte len;
 
-                        (configsetup_address, len, tmp) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, datamemory_table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
-                        logDebugMsg(String.Format("ECU periodic static table read - start logger config setup: 0x{0:x8} (table index: {1}) {2} bytes", configsetup_address, datamemory_table_index, len) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
+                        (configsetup_address, len, retries) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
+                        logDebugMsg(String.Format("ECU periodic static table read - start logger config setup: 0x{0:x8} (table index: {1}) {2} bytes", configsetup_address, table_index, len) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
                     }
 
                     // This is resolved before the channel size reads below, which are offset from
                     // it.
                     if (channelinfo_address == UInt32.MaxValue)
                     {
-                        UInt32 datamemory_table_index = m_devicedatabase.getDataloggerAddrChannelInfoBegin();
+                        UInt32 table_index = m_devicedatabase.getDataloggerAddrChannelInfoBegin();
                         byte len;
 
-                        (channelinfo_address, len, tmp) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, datamemory_table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
-                        logDebugMsg(String.Format("ECU periodic static table read - start logger config channel info: 0x{0:x8} (table index: {1}) {2} bytes", channelinfo_address, datamemory_table_index, len) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
+                        (channelinfo_address, len, retries) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
+                        logDebugMsg(String.Format("ECU periodic static table read - start logger config channel info: 0x{0:x8} (table index: {1}) {2} bytes", channelinfo_address, table_index, len) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
                     }
 
                     //GET DATALOGGER TIMING INFO
                     if (datastart_address == UInt32.MaxValue)
                     {
-                        UInt32 datamemory_table_index = m_devicedatabase.getDataloggerAddrDataBegin();
+                        UInt32 table_index = m_devicedatabase.getDataloggerAddrDataBegin();
                         byte len;
 
-                        (datastart_address, len, tmp) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, datamemory_table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
-                        logDebugMsg(String.Format("ECU periodic static table read - start logger data: 0x{0:x8} (table index: {1}) {2} bytes", datastart_address, datamemory_table_index, len) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
+                        (datastart_address, len, retries) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
+                        logDebugMsg(String.Format("ECU periodic static table read - start logger data: 0x{0:x8} (table index: {1}) {2} bytes", datastart_address, table_index, len) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
                     }
                     else
                     {
                         //Datalogging memory in use
-                        (datastart, tmp) = m_ecbclient.readUINTFromECU(m_devicedatabase.getCANIDPcToEcu(), datastart_address, !m_devicedatabase.isMicrochipLittleEndian());
+                        (datastart, retries) = m_ecbclient.readUINTFromECU(m_devicedatabase.getCANIDPcToEcu(), datastart_address, !m_devicedatabase.isMicrochipLittleEndian());
                     }
 
                     if (dataend_address == UInt32.MaxValue)
                     {
-                        UInt32 datamemory_table_index = m_devicedatabase.getDataloggerAddrDataEnd();
+                        UInt32 table_index = m_devicedatabase.getDataloggerAddrDataEnd();
                         byte len;
 
-                        (dataend_address, len, tmp) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, datamemory_table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
-                        logDebugMsg(String.Format("ECU periodic static table read - end logger data: 0x{0:x8} (table index: {1}) {2} bytes", dataend_address, datamemory_table_index, len) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
+                        (dataend_address, len, retries) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
+                        logDebugMsg(String.Format("ECU periodic static table read - end logger data: 0x{0:x8} (table index: {1}) {2} bytes", dataend_address, table_index, len) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
                     }
                     else
                     {
-                        (dataend, tmp) = m_ecbclient.readUINTFromECU(m_devicedatabase.getCANIDPcToEcu(), dataend_address, !m_devicedatabase.isMicrochipLittleEndian());
+                        (dataend, retries) = m_ecbclient.readUINTFromECU(m_devicedatabase.getCANIDPcToEcu(), dataend_address, !m_devicedatabase.isMicrochipLittleEndian());
                     }
 
                     //erase feedback byte
@@ -336,11 +336,11 @@ namespace ECULogger
 
                         // Erase feedback is optional. Without a database index the address stays
                         // unresolved and percentage_erased is -1 on every poll.
-                        UInt32? datamemory_table_index = m_devicedatabase.getAddrEraseFeedback();
-                        if (datamemory_table_index != null)
+                        UInt32? table_index = m_devicedatabase.getAddrEraseFeedback();
+                        if (table_index != null)
                         {
-                            (erasefeedback_address, len, tmp) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, (UInt32)datamemory_table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
-                            logDebugMsg(String.Format("ECU periodic static table read - erase feedback: 0x{0:x8} (table index: {1}) {2} bytes", erasefeedback_address, datamemory_table_index, len) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
+                            (erasefeedback_address, len, retries) = m_ecbclient.GetStaticTableChannelInfo(database_canaddr_transmit, statictable_address, (UInt32)table_index, !m_devicedatabase.isMicrochipLittleEndian() || m_devicedatabase.isStaticTableAddrForcedBigEndian());
+                            logDebugMsg(String.Format("ECU periodic static table read - erase feedback: 0x{0:x8} (table index: {1}) {2} bytes", erasefeedback_address, table_index, len) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
                         }
                     }
 
@@ -351,12 +351,12 @@ namespace ECULogger
                         if (m_ecuconfigfile.isInValidRealTimeFreqCounters())
                         {
                             // new way reads the frequency counters from the ECU configuration
-                            byte[] tmp3 = new byte[8];
+                            byte[] freqcounters = new byte[8];
                             // Reads the 8 bytes of frequency counters at offset 16 of the logger
                             // configuration setup.
-                            tmp = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref tmp3, 0, configsetup_address + 16, 8);
-                            logDebugMsg(String.Format("read frequency counters ({0} bytes) from ECU mem addr 0x{1:x8}", 8, configsetup_address + 16) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
-                            m_ecuconfigfile.LoadRealTimeFreqCounters(tmp3);
+                            retries = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref freqcounters, 0, configsetup_address + 16, 8);
+                            logDebugMsg(String.Format("read frequency counters ({0} bytes) from ECU mem addr 0x{1:x8}", 8, configsetup_address + 16) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
+                            m_ecuconfigfile.LoadRealTimeFreqCounters(freqcounters);
                         }
                         else if (m_ecuconfigfile.isInValidRealTimeChSizes())
                         {
@@ -370,10 +370,10 @@ namespace ECULogger
                                 // Channel records are 55 bytes apart with the size byte at offset
                                 // 24. Channel 0 reads at +24 and channel 2 at +134. The channel
                                 // count must not exceed DefaultMaxChannels or ch_sizes overflows.
-                                tmp = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref tmpdata, 0, channelinfo_address + 24u + (uint)(i * 55), 1);
+                                retries = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref tmpdata, 0, channelinfo_address + 24u + (uint)(i * 55), 1);
                                 ch_sizes[i] = tmpdata[0];
 
-                                logDebugMsg(String.Format("read channel {0} size of {1} bytes (1 byte data) from ECU mem addr 0x{2:x8}", i + 1, ch_sizes[i], channelinfo_address + 24u + (uint)(i * 55)) + (tmp > 0 ? String.Format(" ({0} retries)", tmp) : ""));
+                                logDebugMsg(String.Format("read channel {0} size of {1} bytes (1 byte data) from ECU mem addr 0x{2:x8}", i + 1, ch_sizes[i], channelinfo_address + 24u + (uint)(i * 55)) + (retries > 0 ? String.Format(" ({0} retries)", retries) : ""));
                             }
                             // Unused slots are loaded as size 0.
                             for (int i = nrChannels; i < DefaultMaxChannels; ++i)
@@ -406,7 +406,7 @@ namespace ECULogger
                 }
                 else
                 {
-                    (statictable_address, tmp) = m_ecbclient.GetStaticTableAddress(database_canaddr_transmit);
+                    (statictable_address, retries) = m_ecbclient.GetStaticTableAddress(database_canaddr_transmit);
                     // An address of 0 from the ECU is treated as not found, so the next call tries
                     // again.
                     if (statictable_address == 0) statictable_address = UInt32.MaxValue;
@@ -432,7 +432,7 @@ namespace ECULogger
         private void ecuJobPeriodic_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             int input = (int)e.Result;
-            bool redrawOffsetCorrChannels = ((input & (1 << 8)) != 0 ? true : false);
+            bool redrawOffsetCorrChannels = ((input & (1 << 8)) != 0);
             if ((input & (1 << 16)) != 0) UpdateGUIloggingSpeed(false);
 
             if (redrawOffsetCorrChannels)
