@@ -13,7 +13,7 @@ namespace ECULogger
         /// <summary>
         /// Prepares a logger download on the UI thread: connects, resolves the logger addresses,
         /// stops the logger, locks the comm server and sizes the read, then hands everything to the
-        /// read-data worker. Each step runs only while in_datalog_temp is still empty, so the first
+        /// read-data worker. Each step runs only while errstr is still empty, so the first
         /// error skips all later steps and ends in the abort branch.
         /// </summary>
         private void ReadLoggerData(bool reverse)
@@ -33,7 +33,7 @@ namespace ECULogger
             uint datamemorysize = 0; // total bytes of memory reserved on ECU for logged data buffer
             Stopwatch stoplogger_timeout;
 
-            string in_datalog_temp = string.Empty;   // error string, can be used by methods and by method caller
+            string errstr = string.Empty;   // error string, can be used by methods and by method caller
 
             // A second press while a download is running acts as cancel. Both buttons are disabled
             // so the request cannot be sent twice while the worker winds down.
@@ -69,17 +69,17 @@ namespace ECULogger
                 if (m_ecbclient.ConnectToCommServer() == false)
                 {
                     logDebugMsg("ERROR not able to connect to comm server");
-                    in_datalog_temp = strings.txtErrEFICommServer;
+                    errstr = strings.txtErrEFICommServer;
                 }
 
                 // check if comm server has EFI Interface
-                if (System.String.IsNullOrEmpty(in_datalog_temp) && m_ecbclient.IsInterfaceConnected() == false)
+                if (System.String.IsNullOrEmpty(errstr) && m_ecbclient.IsInterfaceConnected() == false)
                 {
                     logDebugMsg("no EFI interface found! Please connect an EFI interface.");
-                    in_datalog_temp = strings.txtErrEFIInterface;
+                    errstr = strings.txtErrEFIInterface;
                 }
 
-                if (System.String.IsNullOrEmpty(in_datalog_temp))
+                if (System.String.IsNullOrEmpty(errstr))
                 {
                     // check interface permissions
                     CEcbClient.LoggerAuthorisations_t server_permissions = m_ecbclient.getInterfaceLoggerPermissions();
@@ -89,10 +89,10 @@ namespace ECULogger
                             && server_permissions != CEcbClient.LoggerAuthorisations_t.DATADOWNLOAD_PERMISSION)
                     {
                         logDebugMsg(string.Format("EFI Interface does not have correct permissions to download data: {0}", server_permissions));
-                        in_datalog_temp = strings.txtErrEFIInterPermissDownload + "\n" + strings.txtErrContactSupplier;
+                        errstr = strings.txtErrEFIInterPermissDownload + "\n" + strings.txtErrContactSupplier;
                     }
                 }
-                if (System.String.IsNullOrEmpty(in_datalog_temp))
+                if (System.String.IsNullOrEmpty(errstr))
                 {
                     // The receive filter mask matches the identifier width, 29 bits for extended
                     // and 11 bits for standard, so only the exact ECU-to-PC identifier gets
@@ -111,7 +111,7 @@ namespace ECULogger
                     }
                 }
 
-                if (System.String.IsNullOrEmpty(in_datalog_temp))
+                if (System.String.IsNullOrEmpty(errstr))
                 {
                     // A zero transmission interval lets each request and its reply follow at once,
                     // which the polling loops below rely on.
@@ -119,7 +119,7 @@ namespace ECULogger
                     logDebugMsg("set CAN interval to 0 msec");
                 }
 
-                if (System.String.IsNullOrEmpty(in_datalog_temp))
+                if (System.String.IsNullOrEmpty(errstr))
                 {
                     // read static table address if needed
                     if (m_devicedatabase.isStaticTableBased())
@@ -236,7 +236,7 @@ namespace ECULogger
 
                 // Writing 1 to the stop command asks the logger to stop. The run state is then
                 // polled until it reads 0, so the data pointers stay fixed during the download.
-                if (System.String.IsNullOrEmpty(in_datalog_temp))
+                if (System.String.IsNullOrEmpty(errstr))
                 {
                     int writeretries = m_ecbclient.writeBYTEToECU(m_devicedatabase.getCANIDPcToEcu(), stoplogger_address, 1);
                     logDebugMsg("request to stop Logger" + ((writeretries > 0) ? string.Format(" ({0} write retries)", writeretries) : ""));
@@ -252,7 +252,7 @@ namespace ECULogger
                         if (stoplogger_timeout.ElapsedMilliseconds > StopLoggerTimeOutMs)
                         {
                             logDebugMsg(string.Format("ERROR time out waiting on logger to stop: {0:0.00} sec", (stoplogger_timeout.ElapsedMilliseconds / 1000f)));
-                            in_datalog_temp = string.Format("{0}: {1:0.00} sec", strings.txtErrTimeOutLoggerStop, stoplogger_timeout.ElapsedMilliseconds / 1000f);
+                            errstr = string.Format("{0}: {1:0.00} sec", strings.txtErrTimeOutLoggerStop, stoplogger_timeout.ElapsedMilliseconds / 1000f);
                             break; // jump out of while loop reading the address
                         }
 
@@ -266,26 +266,24 @@ namespace ECULogger
                     }
                     while (0 != ecu_logger_state);
 
-                    if (System.String.IsNullOrEmpty(in_datalog_temp))
+                    if (System.String.IsNullOrEmpty(errstr))
                         logDebugMsg(string.Format("logger stopped after {0:0.00} sec", ((float)stoplogger_timeout.ElapsedMilliseconds / 1000.0)) + ((maxreadretries > 0) ? string.Format(" ({0} read retries)", maxreadretries) : ""));
                     stoplogger_timeout.Stop();
                 }
 
-                if (System.String.IsNullOrEmpty(in_datalog_temp))
+                if (System.String.IsNullOrEmpty(errstr))
                 {
                     // lock comm server from sending secondary requests (which take up CAN bandwidth)
                     m_ecbclient.lockCommServer();
                     logDebugMsg("locked comm server successfully");
                 }
 
-                if (System.String.IsNullOrEmpty(in_datalog_temp))
+                if (System.String.IsNullOrEmpty(errstr))
                 {
-                    uint addr_loggeddatastart_tmp;
                     int readretries_tmp;
 
                     // download data start address
-                    (addr_loggeddatastart_tmp, readretries_tmp) = m_ecbclient.readUINTFromECU(m_devicedatabase.getCANIDPcToEcu(), datastart_address, (!m_devicedatabase.isMicrochipLittleEndian()));
-                    addr_loggeddatastart = addr_loggeddatastart_tmp;
+                    (addr_loggeddatastart, readretries_tmp) = m_ecbclient.readUINTFromECU(m_devicedatabase.getCANIDPcToEcu(), datastart_address, (!m_devicedatabase.isMicrochipLittleEndian()));
                     logDebugMsg(string.Format("ECU read uint - logged data start address: 0x{0:x8}", addr_loggeddatastart) + ((readretries_tmp > 0) ? string.Format(" ({0} read retries)", readretries_tmp) : ""));
 
                     // download data end address
@@ -301,7 +299,6 @@ namespace ECULogger
                         logDebugMsg(string.Format("WARNING - corrected start address (0x00000000 is unconfigured) to: 0x{0:x8}", addr_loggeddatastart));
                     }
 
-                    uint addr_loggeddata = addr_loggeddatastart;
                     // When the end pointer is not past the start pointer, for example an empty or
                     // wrapped buffer, the size becomes 0 and the download is reported as having no
                     // data. For example, start 0x00100000 and end 0x00100400 give 1024 bytes.
@@ -326,21 +323,21 @@ namespace ECULogger
                     else if (sizereadbuffer == 0)
                     {
                         logDebugMsg(string.Format("ERROR - no data: start 0x{0:x8}, end 0x{1:x8}, size {2} bytes", addr_loggeddatastart, addr_loggeddataend, sizereadbuffer));
-                        in_datalog_temp = strings.txtErrNoDataStored;
+                        errstr = strings.txtErrNoDataStored;
                     }
                     else
                     {
-                        logDebugMsg(string.Format("successfully prepared data read for address 0x{0:x8} of {1} bytes", addr_loggeddata, sizereadbuffer));
+                        logDebugMsg(string.Format("successfully prepared data read for address 0x{0:x8} of {1} bytes", addr_loggeddatastart, sizereadbuffer));
                     }
                 }
             }
             catch (ApplicationException ex)
             {
                 logDebugMsg(ex.Message);
-                in_datalog_temp = ex.Message;
+                errstr = ex.Message;
             }
 
-            if (System.String.IsNullOrEmpty(in_datalog_temp))
+            if (System.String.IsNullOrEmpty(errstr))
             {
                 // send all info to background worker
                 m_bReadingLoggerDataECU = true;
@@ -392,7 +389,7 @@ namespace ECULogger
                 m_bPitlaneModeActive = false;
                 txtStatusMsg.Text = strings.txtStatusReadLoggerDataErr;
                 txtStatusMsg.BackColor = Color.IndianRed;
-                MessageBox.Show(this, in_datalog_temp, strings.txtError, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this, errstr, strings.txtError, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                 // Marks the cached ECU settings as stale, because the session may have ended
                 // partway through.
@@ -410,11 +407,11 @@ namespace ECULogger
         {
             int channelinfo_maxchannels = (database_maxchannels > 0) ? database_maxchannels : DefaultMaxChannels; // variable given to parser for output array size
 
-            string in_cfg = string.Empty;
-            int readretries = 0;
-            int returnsize = 0;
+            string errstr = string.Empty;
+            int blockoffset = 0;
+            int chunksize = 0;
             int callretries;
-            int addrprogress = 0;
+            int progress = 0;
             argEcuJobReadConfig jobarguments = (argEcuJobReadConfig)e.Argument;
             // The setup block is 24 bytes plus 2 bytes per channel. For example, 16 channels give
             // 56 bytes.
@@ -424,78 +421,75 @@ namespace ECULogger
             {
                 // The database block size is clamped to the range 20 to 1000 bytes per request.
                 // For example, 5 becomes 20 and 4096 becomes 1000.
-                int addr_data_blocksize = (m_devicedatabase.getDataloggerDownloadBlockSize() > 1000) ?
+                int blocksize = (m_devicedatabase.getDataloggerDownloadBlockSize() > 1000) ?
                                             (1000) : ((m_devicedatabase.getDataloggerDownloadBlockSize() < 20) ?
                                                 (20) : (m_devicedatabase.getDataloggerDownloadBlockSize())); // safety margin: cap at 20 .. 1.000 bytes
                 byte[] in_logger_config_header = new byte[38];
                 byte[] in_logger_config_setup = new byte[size_datalogsetups];
-                // This buffer holds sizeChannelInfo + 2 bytes. The caller already adds 2 for the
-                // CRC, so the CRC bytes are counted twice in total.
+                // This buffer holds sizeChannelInfo + 2 bytes.
                 byte[] in_logger_config_channel_info = new byte[jobarguments.sizeChannelInfo + 2];  // CRC at end (word)
                 int offset = 0;
                 int totalbytes = 38 + size_datalogsetups + jobarguments.sizeChannelInfo + 2;
-                readretries = 0;
-                // The read loops use readretries as the byte offset reached within the current
-                // block, not as a retry count.
-                returnsize = (38 > addr_data_blocksize) ? (addr_data_blocksize) : 38;
+                blockoffset = 0;
+                chunksize = (38 > blocksize) ? (blocksize) : 38;
 
                 // read logger config header
-                while (readretries < 38)
+                while (blockoffset < 38)
                 {
-                    callretries = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref in_logger_config_header, readretries, jobarguments.addrHeader, returnsize);
-                    offset += returnsize;
-                    readretries += returnsize;
+                    callretries = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref in_logger_config_header, blockoffset, jobarguments.addrHeader, chunksize);
+                    offset += chunksize;
+                    blockoffset += chunksize;
                     // The next chunk is either a full block or whatever is left. For example, 38
                     // bytes with a 20-byte block size are read as 20 and then 18.
-                    returnsize = (38 - readretries > addr_data_blocksize) ? (addr_data_blocksize) : (38 - readretries);
+                    chunksize = (38 - blockoffset > blocksize) ? (blocksize) : (38 - blockoffset);
 
                     // Progress counts across all three blocks, so the percentage rises steadily
                     // across them. A report is sent only when the integer percentage changes.
-                    int newaddrprogress = (offset * 100) / totalbytes;
-                    if (newaddrprogress != addrprogress)
+                    int newprogress = (offset * 100) / totalbytes;
+                    if (newprogress != progress)
                     {
-                        addrprogress = newaddrprogress;
-                        m_ecujob_readconfig.ReportProgress(addrprogress);
+                        progress = newprogress;
+                        m_ecujob_readconfig.ReportProgress(progress);
                     }
-                    logDebugMsg(string.Format("read {0}/{1} bytes ({2}%) from ECU mem addr 0x{3:x8}", readretries, 38, newaddrprogress, jobarguments.addrHeader) + ((callretries > 0) ? string.Format(" ({0} retries)", callretries) : ""));
+                    logDebugMsg(string.Format("read {0}/{1} bytes ({2}%) from ECU mem addr 0x{3:x8}", blockoffset, 38, newprogress, jobarguments.addrHeader) + ((callretries > 0) ? string.Format(" ({0} retries)", callretries) : ""));
 
                 }
 
-                readretries = 0;
-                returnsize = (size_datalogsetups > addr_data_blocksize) ? (addr_data_blocksize) : (size_datalogsetups);
-                while (readretries < size_datalogsetups)
+                blockoffset = 0;
+                chunksize = (size_datalogsetups > blocksize) ? (blocksize) : (size_datalogsetups);
+                while (blockoffset < size_datalogsetups)
                 {
-                    callretries = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref in_logger_config_setup, readretries, jobarguments.addrSetup, returnsize);
-                    offset += returnsize;
-                    readretries += returnsize;
-                    returnsize = (size_datalogsetups - readretries > addr_data_blocksize) ? (addr_data_blocksize) : (size_datalogsetups - readretries);
+                    callretries = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref in_logger_config_setup, blockoffset, jobarguments.addrSetup, chunksize);
+                    offset += chunksize;
+                    blockoffset += chunksize;
+                    chunksize = (size_datalogsetups - blockoffset > blocksize) ? (blocksize) : (size_datalogsetups - blockoffset);
 
-                    int newaddrprogress = (offset * 100) / totalbytes;
-                    if (newaddrprogress != addrprogress)
+                    int newprogress = (offset * 100) / totalbytes;
+                    if (newprogress != progress)
                     {
-                        addrprogress = newaddrprogress;
-                        m_ecujob_readconfig.ReportProgress(addrprogress);
+                        progress = newprogress;
+                        m_ecujob_readconfig.ReportProgress(progress);
                     }
-                    logDebugMsg(string.Format("read {0}/{1} bytes ({2}%) from ECU mem addr 0x{3:x8}", readretries, size_datalogsetups, newaddrprogress, jobarguments.addrSetup) + ((callretries > 0) ? string.Format(" ({0} retries)", callretries) : ""));
+                    logDebugMsg(string.Format("read {0}/{1} bytes ({2}%) from ECU mem addr 0x{3:x8}", blockoffset, size_datalogsetups, newprogress, jobarguments.addrSetup) + ((callretries > 0) ? string.Format(" ({0} retries)", callretries) : ""));
 
                 }
 
-                readretries = 0;
-                returnsize = (jobarguments.sizeChannelInfo + 2 > addr_data_blocksize) ? (addr_data_blocksize) : (jobarguments.sizeChannelInfo + 2);
-                while (readretries < jobarguments.sizeChannelInfo + 2)
+                blockoffset = 0;
+                chunksize = (jobarguments.sizeChannelInfo + 2 > blocksize) ? (blocksize) : (jobarguments.sizeChannelInfo + 2);
+                while (blockoffset < jobarguments.sizeChannelInfo + 2)
                 {
-                    callretries = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref in_logger_config_channel_info, readretries, jobarguments.addrChannelInfo, returnsize);
-                    offset += returnsize;
-                    readretries += returnsize;
-                    returnsize = (jobarguments.sizeChannelInfo + 2 - readretries > addr_data_blocksize) ? (addr_data_blocksize) : (jobarguments.sizeChannelInfo + 2 - readretries);
+                    callretries = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref in_logger_config_channel_info, blockoffset, jobarguments.addrChannelInfo, chunksize);
+                    offset += chunksize;
+                    blockoffset += chunksize;
+                    chunksize = (jobarguments.sizeChannelInfo + 2 - blockoffset > blocksize) ? (blocksize) : (jobarguments.sizeChannelInfo + 2 - blockoffset);
 
-                    int newaddrprogress = (offset * 100) / totalbytes;
-                    if (newaddrprogress != addrprogress)
+                    int newprogress = (offset * 100) / totalbytes;
+                    if (newprogress != progress)
                     {
-                        addrprogress = newaddrprogress;
-                        m_ecujob_readconfig.ReportProgress(addrprogress);
+                        progress = newprogress;
+                        m_ecujob_readconfig.ReportProgress(progress);
                     }
-                    logDebugMsg(string.Format("read {0}/{1} bytes ({2}%) from ECU mem addr 0x{3:x8}", readretries, jobarguments.sizeChannelInfo + 2, newaddrprogress, jobarguments.addrChannelInfo) + ((callretries > 0) ? string.Format(" ({0} retries)", callretries) : ""));
+                    logDebugMsg(string.Format("read {0}/{1} bytes ({2}%) from ECU mem addr 0x{3:x8}", blockoffset, jobarguments.sizeChannelInfo + 2, newprogress, jobarguments.addrChannelInfo) + ((callretries > 0) ? string.Format(" ({0} retries)", callretries) : ""));
                 }
 
                 // succesfully downloaded all config and update info header, fill in the m_ecuconfigfile structure
@@ -522,14 +516,14 @@ namespace ECULogger
                     }
 
                     // notify a single error for dialog prompt
-                    in_cfg = m_ecuconfigfile.GetConfigurationErrors()[0];
+                    errstr = m_ecuconfigfile.GetConfigurationErrors()[0];
                 }
             }
             catch (ApplicationException ex)
             {
                 logDebugMsg(ex.Message);
 
-                in_cfg = ex.Message;
+                errstr = ex.Message;
             }
 
             // The comm server is released whether the read succeeded or not. A release error is
@@ -544,18 +538,18 @@ namespace ECULogger
             {
                 logDebugMsg(ex.Message);
 
-                if (string.IsNullOrEmpty(in_cfg))
-                    in_cfg = ex.Message;
+                if (string.IsNullOrEmpty(errstr))
+                    errstr = ex.Message;
             }
 
-            if (string.IsNullOrEmpty(in_cfg))
+            if (string.IsNullOrEmpty(errstr))
             {
                 e.Result = null;
             }
             else
             {
                 // error!
-                e.Result = in_cfg;
+                e.Result = errstr;
             }
         }
 
@@ -567,13 +561,14 @@ namespace ECULogger
         /// </summary>
         private void ecuJobWriteConfig_DoWork(object sender, DoWorkEventArgs e)
         {
-            string in_cfg = string.Empty;
+            string errstr = string.Empty;
             int readretries;
-            int returnsize;
+            int blockoffset;
+            int chunksize;
             int writeretries;
             int ackretries;
-            int callretries;
-            int addrprogress = 0;
+            int readbackretries;
+            int progress = 0;
             bool configwrote = false;           // set when the logger configuration was written successfully
             argEcuJobWriteConfig jobarguments = (argEcuJobWriteConfig)e.Argument;
 
@@ -590,45 +585,45 @@ namespace ECULogger
                 int writeblocksize = 4;
 
                 // build data arrays
-                byte[] out_calib = m_ecuconfigfile.SaveECUConfigSetup(jobarguments.maxChannels);
+                byte[] out_setup = m_ecuconfigfile.SaveECUConfigSetup(jobarguments.maxChannels);
                 byte[] out_cinfo = m_ecuconfigfile.SaveECUConfigChannelInfo(jobarguments.sizeChannelInfo, jobarguments.maxChannels);
                 int offset = 0;
-                int totalbytes = out_calib.Length + out_cinfo.Length;
+                int totalbytes = out_setup.Length + out_cinfo.Length;
 
-                readretries = 0;
-                returnsize = (out_calib.Length > writeblocksize) ? (writeblocksize) : (out_calib.Length);
-                while (readretries < out_calib.Length)
+                blockoffset = 0;
+                chunksize = (out_setup.Length > writeblocksize) ? (writeblocksize) : (out_setup.Length);
+                while (blockoffset < out_setup.Length)
                 {
-                    (writeretries, callretries, ackretries) = m_ecbclient.writeECUMemoryAck(m_devicedatabase.getCANIDPcToEcu(), ref out_calib, readretries, jobarguments.addrSetup, returnsize);
-                    offset += returnsize;
-                    readretries += returnsize;
-                    returnsize = (out_calib.Length - readretries > writeblocksize) ? (writeblocksize) : (out_calib.Length - readretries);
+                    (writeretries, readbackretries, ackretries) = m_ecbclient.writeECUMemoryAck(m_devicedatabase.getCANIDPcToEcu(), ref out_setup, blockoffset, jobarguments.addrSetup, chunksize);
+                    offset += chunksize;
+                    blockoffset += chunksize;
+                    chunksize = (out_setup.Length - blockoffset > writeblocksize) ? (writeblocksize) : (out_setup.Length - blockoffset);
 
-                    int newaddrprogress = (offset * 100) / totalbytes;
-                    if (newaddrprogress != addrprogress)
+                    int newprogress = (offset * 100) / totalbytes;
+                    if (newprogress != progress)
                     {
-                        addrprogress = newaddrprogress;
-                        m_ecujob_writeconfig.ReportProgress(addrprogress);
+                        progress = newprogress;
+                        m_ecujob_writeconfig.ReportProgress(progress);
                     }
-                    logDebugMsg(string.Format("written {0}/{1} bytes ({2}%) to ECU mem addr 0x{3:x8}", readretries, out_calib.Length, newaddrprogress, jobarguments.addrSetup) + ((writeretries > 0) ? string.Format(" ({0} write retries)", writeretries) : "") + ((callretries > 0) ? string.Format(" ({0} readback retries)", callretries) : "") + ((ackretries > 0) ? string.Format(" ({0} ack retries)", ackretries) : ""));
+                    logDebugMsg(string.Format("written {0}/{1} bytes ({2}%) to ECU mem addr 0x{3:x8}", blockoffset, out_setup.Length, newprogress, jobarguments.addrSetup) + ((writeretries > 0) ? string.Format(" ({0} write retries)", writeretries) : "") + ((readbackretries > 0) ? string.Format(" ({0} readback retries)", readbackretries) : "") + ((ackretries > 0) ? string.Format(" ({0} ack retries)", ackretries) : ""));
                 }
 
-                readretries = 0;
-                returnsize = (out_cinfo.Length > writeblocksize) ? (writeblocksize) : (out_cinfo.Length);
-                while (readretries < out_cinfo.Length)
+                blockoffset = 0;
+                chunksize = (out_cinfo.Length > writeblocksize) ? (writeblocksize) : (out_cinfo.Length);
+                while (blockoffset < out_cinfo.Length)
                 {
-                    (writeretries, callretries, ackretries) = m_ecbclient.writeECUMemoryAck(m_devicedatabase.getCANIDPcToEcu(), ref out_cinfo, readretries, jobarguments.addrChannelInfo, returnsize);
-                    offset += returnsize;
-                    readretries += returnsize;
-                    returnsize = (out_cinfo.Length - readretries > writeblocksize) ? (writeblocksize) : (out_cinfo.Length - readretries);
+                    (writeretries, readbackretries, ackretries) = m_ecbclient.writeECUMemoryAck(m_devicedatabase.getCANIDPcToEcu(), ref out_cinfo, blockoffset, jobarguments.addrChannelInfo, chunksize);
+                    offset += chunksize;
+                    blockoffset += chunksize;
+                    chunksize = (out_cinfo.Length - blockoffset > writeblocksize) ? (writeblocksize) : (out_cinfo.Length - blockoffset);
 
-                    int newaddrprogress = (offset * 100) / totalbytes;
-                    if (newaddrprogress != addrprogress)
+                    int newprogress = (offset * 100) / totalbytes;
+                    if (newprogress != progress)
                     {
-                        addrprogress = newaddrprogress;
-                        m_ecujob_writeconfig.ReportProgress(addrprogress);
+                        progress = newprogress;
+                        m_ecujob_writeconfig.ReportProgress(progress);
                     }
-                    logDebugMsg(string.Format("written {0}/{1} bytes ({2}%) to ECU mem addr 0x{3:x8}", readretries, out_cinfo.Length, newaddrprogress, jobarguments.addrChannelInfo) + ((writeretries > 0) ? string.Format(" ({0} write retries)", writeretries) : "") + ((callretries > 0) ? string.Format(" ({0} readback retries)", callretries) : "") + ((ackretries > 0) ? string.Format(" ({0} ack retries)", ackretries) : ""));
+                    logDebugMsg(string.Format("written {0}/{1} bytes ({2}%) to ECU mem addr 0x{3:x8}", blockoffset, out_cinfo.Length, newprogress, jobarguments.addrChannelInfo) + ((writeretries > 0) ? string.Format(" ({0} write retries)", writeretries) : "") + ((readbackretries > 0) ? string.Format(" ({0} readback retries)", readbackretries) : "") + ((ackretries > 0) ? string.Format(" ({0} ack retries)", ackretries) : ""));
                 }
                 m_ecujob_writeconfig.ReportProgress(100);
                 configwrote = true;
@@ -636,7 +631,7 @@ namespace ECULogger
             catch (ApplicationException ex)
             {
                 logDebugMsg(ex.Message);
-                in_cfg = ex.Message;
+                errstr = ex.Message;
             }
 
             try
@@ -648,13 +643,13 @@ namespace ECULogger
             catch (ApplicationException ex)
             {
                 logDebugMsg(ex.Message);
-                if (string.IsNullOrEmpty(in_cfg))
-                    in_cfg = ex.Message;
+                if (string.IsNullOrEmpty(errstr))
+                    errstr = ex.Message;
             }
 
             try
             {
-                // Unlike the unlock above, an error here is kept only when no earlier error was
+                // As with the unlock above, an error here is kept only when no earlier error was
                 // recorded.
                 m_ecbclient.SetCANTransmissionInterval(0);
                 logDebugMsg("set CAN interval to 0 msec");
@@ -662,8 +657,8 @@ namespace ECULogger
             catch (ApplicationException ex)
             {
                 logDebugMsg(ex.Message);
-                if (string.IsNullOrEmpty(in_cfg))
-                    in_cfg = ex.Message;
+                if (string.IsNullOrEmpty(errstr))
+                    errstr = ex.Message;
             }
 
             try
@@ -694,14 +689,14 @@ namespace ECULogger
                             if (logdata_reset_timeout.ElapsedMilliseconds > m_devicedatabase.getDataloggerClearTimeout())
                             {
                                 logDebugMsg(string.Format("ERROR time out waiting on logger to prepare clearing data: {0:0.00} sec", logdata_reset_timeout.ElapsedMilliseconds / 1000f));
-                                in_cfg = string.Format("{0}: {1:0.00} sec", strings.txtErrTimeOutLoggerClear, logdata_reset_timeout.ElapsedMilliseconds / 1000f);
+                                errstr = string.Format("{0}: {1:0.00} sec", strings.txtErrTimeOutLoggerClear, logdata_reset_timeout.ElapsedMilliseconds / 1000f);
                                 break;
                             }
                             // A cancel during the wait records an abort message and sets e.Cancel.
                             // The clear request already sent to the ECU is not withdrawn.
                             if (m_ecujob_writeconfig.CancellationPending)
                             {
-                                in_cfg = strings.txtErrAbortLoggerClear;
+                                errstr = strings.txtErrAbortLoggerClear;
                                 e.Cancel = true;
                                 break;
                             }
@@ -728,17 +723,17 @@ namespace ECULogger
 
                 // An exception here overwrites any earlier unlock or CAN interval error, unlike
                 // the steps above, which keep the first error.
-                in_cfg = ex.Message;
+                errstr = ex.Message;
             }
 
-            if (string.IsNullOrEmpty(in_cfg))
+            if (string.IsNullOrEmpty(errstr))
             {
                 e.Result = null;
             }
             else
             {
                 // error!
-                e.Result = in_cfg;
+                e.Result = errstr;
             }
         }
     }
