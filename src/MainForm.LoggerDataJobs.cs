@@ -26,7 +26,7 @@ namespace ECULogger
             // The lap section sits after the 38-byte header, the 24-byte switchpoint block and 2
             // bytes per channel. For example, with 16 channels that is addrHeader + 38 + 24 + 32 =
             // addrHeader + 94.
-            uint addrLoggerHardware = arg.addrHeader + 38 + 24u + (uint)(arg.maxChannels * 2);
+            uint addrLaps = arg.addrHeader + 38 + 24u + (uint)(arg.maxChannels * 2);
             // The switchpoint section is 24 bytes plus 2 per channel, so it matches the channel
             // part of the lap address above.
             int sizeSwitchpointSection = 24 + arg.maxChannels * 2;
@@ -159,7 +159,7 @@ namespace ECULogger
                 while (idx < 832)
                 {
 
-                    retriescount = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref lap, idx, addrLoggerHardware, readsize);
+                    retriescount = m_ecbclient.readECUMemory(m_devicedatabase.getCANIDPcToEcu(), ref lap, idx, addrLaps, readsize);
                     total_config_read += readsize;
                     idx += readsize;
                     readsize = (832 - idx) > blocksize ? blocksize : 832 - idx;
@@ -170,7 +170,7 @@ namespace ECULogger
                     {
                         pct_save = i;
                         m_ecujob_readdata.ReportProgress(pct_save);
-                        logDebugMsg(string.Format("read {0}/{1} bytes ({2}%) from ECU mem addr 0x{3:x8}", idx, 832, i, addrLoggerHardware) + (retriescount > 0 ? string.Format(" ({0} retries)", retriescount) : ""));
+                        logDebugMsg(string.Format("read {0}/{1} bytes ({2}%) from ECU mem addr 0x{3:x8}", idx, 832, i, addrLaps) + (retriescount > 0 ? string.Format(" ({0} retries)", retriescount) : ""));
                     }
 
                     if (m_ecujob_readdata.CancellationPending)
@@ -248,8 +248,8 @@ namespace ECULogger
                     FileStream fs = null;
                     try
                     {
-                        // prepare same timestamp for both configuration and data
-                        byte[] datetime_buffer = new byte[4];
+                        // each header field is written as 4 big-endian bytes
+                        byte[] header_buffer = new byte[4];
 
                         // create the dump file
                         string logdumpfname = string.Format("dump_{0:0000}{1:00}{2:00}_{3:00}{4:00}{5:00}.bin", m_loggeddata_datetime.Year, m_loggeddata_datetime.Month, m_loggeddata_datetime.Day, m_loggeddata_datetime.Hour, m_loggeddata_datetime.Minute, m_loggeddata_datetime.Second);
@@ -265,24 +265,24 @@ namespace ECULogger
                         fs.WriteByte(1);
 
                         // write the log data type (actually rpm)
-                        BinaryPrimitives.WriteUInt32BigEndian(datetime_buffer, 0);
-                        fs.Write(datetime_buffer, 0, 4);
-                        // write the log data lenght
-                        BinaryPrimitives.WriteUInt32BigEndian(datetime_buffer, arg.readreverse ? (uint)0x10000 : (uint)0);
-                        fs.Write(datetime_buffer, 0, 4);
-                        // write the dump frame lenght
-                        BinaryPrimitives.WriteUInt32BigEndian(datetime_buffer, (uint)database_pagesize);
-                        fs.Write(datetime_buffer, 0, 4);
+                        BinaryPrimitives.WriteUInt32BigEndian(header_buffer, 0);
+                        fs.Write(header_buffer, 0, 4);
+                        // write the flags (0x10000 = reverse download)
+                        BinaryPrimitives.WriteUInt32BigEndian(header_buffer, arg.readreverse ? (uint)0x10000 : (uint)0);
+                        fs.Write(header_buffer, 0, 4);
+                        // write the memory page size
+                        BinaryPrimitives.WriteUInt32BigEndian(header_buffer, (uint)database_pagesize);
+                        fs.Write(header_buffer, 0, 4);
                         // write the lenght of channels in frame
-                        BinaryPrimitives.WriteInt32BigEndian(datetime_buffer, arg.maxChannels);
-                        fs.Write(datetime_buffer, 0, 4);
+                        BinaryPrimitives.WriteInt32BigEndian(header_buffer, arg.maxChannels);
+                        fs.Write(header_buffer, 0, 4);
                         // write the lenght of logged data
-                        BinaryPrimitives.WriteInt32BigEndian(datetime_buffer, loggedbytescount);
-                        fs.Write(datetime_buffer, 0, 4);
+                        BinaryPrimitives.WriteInt32BigEndian(header_buffer, loggedbytescount);
+                        fs.Write(header_buffer, 0, 4);
                         // write the lenght configuration
                         byte[] eculoggerconfig = m_ecuconfigfile.SaveECUConfigDump(arg.maxChannels);
-                        BinaryPrimitives.WriteInt32BigEndian(datetime_buffer, eculoggerconfig.Length);
-                        fs.Write(datetime_buffer, 0, 4);
+                        BinaryPrimitives.WriteInt32BigEndian(header_buffer, eculoggerconfig.Length);
+                        fs.Write(header_buffer, 0, 4);
                         // write the configuration block
                         fs.Write(eculoggerconfig, 0, eculoggerconfig.Length);
                     }
@@ -480,20 +480,20 @@ namespace ECULogger
             if (e.ProgressPercentage > 100)
             {
                 string capturedTime;
-                (uint pageSize, uint databasePages) = m_configfile.GetLogFrameSize();
-                if (databasePages > 0)
+                (uint logframesize, uint logframetime) = m_configfile.GetLogFrameSize();
+                if (logframetime > 0)
                 {
-                    // The capture time is whole frames read multiplied by databasePages, then
+                    // The capture time is whole frames read multiplied by logframetime, then
                     // divided by 1000, giving seconds. The days, hours, minutes and seconds are
                     // split from that total. Integer division drops any partial frame.
-                    uint log_remaining_time = (uint)(((m_loggeddata_end - m_loggeddata_start) / pageSize * databasePages) / 1000);
-                    uint log_remaining_time_days = log_remaining_time / (60 * 60 * 24);
-                    uint log_remaining_time_hours = (log_remaining_time - (log_remaining_time_days * 60 * 60 * 24)) / (60 * 60);
-                    uint log_remaining_time_mins = (log_remaining_time - (log_remaining_time_days * 60 * 60 * 24) - (log_remaining_time_hours * 60 * 60)) / 60;
-                    uint log_remaining_time_secs = log_remaining_time - (log_remaining_time_days * 60 * 60 * 24) - (log_remaining_time_hours * 60 * 60) - (log_remaining_time_mins * 60);
+                    uint log_captured_time = (uint)(((m_loggeddata_end - m_loggeddata_start) / logframesize * logframetime) / 1000);
+                    uint log_captured_time_days = log_captured_time / (60 * 60 * 24);
+                    uint log_captured_time_hours = (log_captured_time - (log_captured_time_days * 60 * 60 * 24)) / (60 * 60);
+                    uint log_captured_time_mins = (log_captured_time - (log_captured_time_days * 60 * 60 * 24) - (log_captured_time_hours * 60 * 60)) / 60;
+                    uint log_captured_time_secs = log_captured_time - (log_captured_time_days * 60 * 60 * 24) - (log_captured_time_hours * 60 * 60) - (log_captured_time_mins * 60);
                     // A day count is shown only when it is nonzero. For example, 90061 s becomes
                     // "1d 01:01:01".
-                    capturedTime = (log_remaining_time_days > 0 ? string.Format("{0}d ", log_remaining_time_days) : "") + string.Format("{0:00}:{1:00}:{2:00}", log_remaining_time_hours, log_remaining_time_mins, log_remaining_time_secs);
+                    capturedTime = (log_captured_time_days > 0 ? string.Format("{0}d ", log_captured_time_days) : "") + string.Format("{0:00}:{1:00}:{2:00}", log_captured_time_hours, log_captured_time_mins, log_captured_time_secs);
                     this.txtStatusMsg.Text = string.Format("{0}{1}% ({2}: {3})", strings.txtStatusReadLoggerData, e.ProgressPercentage - 100, strings.txtStatusCapturedTime, capturedTime);
                 }
                 else
@@ -579,14 +579,14 @@ namespace ECULogger
             database_maxchannels = m_devicedatabase.getDataloggerMaxChannels();
 
             // calculate the remaining logging time before overwriting logger data
-            (uint pageSize, uint databasePages) = m_configfile.GetLogFrameSize();
+            (uint logframesize, uint logframetime) = m_configfile.GetLogFrameSize();
             string capturedTime;
-            if (databasePages > 0)
+            if (logframetime > 0)
             {
                 // The remaining capture time uses the memory not covered by the downloaded buffer.
-                // For example, with a 1 MiB memory, a 64 KiB buffer, a pageSize of 256 and
-                // databasePages of 10, this gives (983040/256*10)/1000 = 38 s.
-                uint log_remaining_time = (uint)((((database_memorysize - m_loggeddata.Length) / pageSize) * databasePages) / 1000);
+                // For example, with a 1 MiB memory, a 64 KiB buffer, a logframesize of 256 and
+                // logframetime of 10, this gives (983040/256*10)/1000 = 38 s.
+                uint log_remaining_time = (uint)((((database_memorysize - m_loggeddata.Length) / logframesize) * logframetime) / 1000);
                 uint log_remaining_time_days = log_remaining_time / (60 * 60 * 24);
                 uint log_remaining_time_hours = (log_remaining_time - (log_remaining_time_days * 60 * 60 * 24)) / (60 * 60);
                 uint log_remaining_time_mins = (log_remaining_time - (log_remaining_time_days * 60 * 60 * 24) - (log_remaining_time_hours * 60 * 60)) / 60;
