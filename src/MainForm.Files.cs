@@ -522,15 +522,15 @@ namespace ECULogger
         {
 
             DatabaseSelectionForm databaseform = new DatabaseSelectionForm(m_usersettings.getStoragePathDatabase(), m_usersettings.getMostRecentDevice());
-            System.Windows.Forms.DialogResult win = (databaseform).ShowDialog(this);
+            System.Windows.Forms.DialogResult dialogresult = databaseform.ShowDialog(this);
             string path;
-            if (win == System.Windows.Forms.DialogResult.OK)
+            if (dialogresult == System.Windows.Forms.DialogResult.OK)
             {
                 
                 path = databaseform.selecteddevice;
 
             }
-            else if (win == System.Windows.Forms.DialogResult.Retry)
+            else if (dialogresult == System.Windows.Forms.DialogResult.Retry)
             {
                 path = m_usersettings.getMostRecentDevice();
 
@@ -705,9 +705,8 @@ namespace ECULogger
             // ask to save current file
             if (result == System.Windows.Forms.DialogResult.Yes)
             {
-                // Despite its name, this variable holds the most recent config path. It supplies
-                // the default file name.
-                string error = m_usersettings.getMostRecentConfig();
+                // the most recent config path supplies the default file name
+                string recentconfig = m_usersettings.getMostRecentConfig();
 
                 // ask for .spt config file
                 var savefiledialog = new System.Windows.Forms.SaveFileDialog();
@@ -715,9 +714,9 @@ namespace ECULogger
                 savefiledialog.InitialDirectory = m_usersettings.getStoragePathConfig();
                 savefiledialog.Filter = strings.txtDlgFilterSnapshotFiles + " (*.spt)|*.spt";
                 // cleanup most recent file for export default
-                if (error.Length > 0)
+                if (recentconfig.Length > 0)
                 {
-                    savefiledialog.FileName = System.IO.Path.GetFileNameWithoutExtension(error);
+                    savefiledialog.FileName = System.IO.Path.GetFileNameWithoutExtension(recentconfig);
                 }
                 else
                 {
@@ -756,7 +755,7 @@ namespace ECULogger
                 string path = m_usersettings.getStoragePathDatalog();
                 // File names and export metadata use the timestamp stored in the dump, not the
                 // current time.
-                System.DateTime datetimenow = m_loggeddata_datetime;
+                System.DateTime loggeddata_datetime = m_loggeddata_datetime;
                 string filename;
                 if (dataform.export == dataexport_t.EXPORT_MDF)
                 {
@@ -764,17 +763,17 @@ namespace ECULogger
                     // MDFLog_YYYYMM03_140509.mdf. The hour is in 24-hour format and every field is
                     // zero-padded.
                     filename = string.Format("MDFLog_{0:0000}{1:00}{2:00}_{3:00}{4:00}{5:00}.mdf",
-                        datetimenow.Year, datetimenow.Month, datetimenow.Day, datetimenow.Hour, datetimenow.Minute, datetimenow.Second);
+                        loggeddata_datetime.Year, loggeddata_datetime.Month, loggeddata_datetime.Day, loggeddata_datetime.Hour, loggeddata_datetime.Minute, loggeddata_datetime.Second);
                 }
                 else if (dataform.export == dataexport_t.EXPORT_2D)
                 {
                     filename = string.Format("2DLog_{0:0000}{1:00}{2:00}_{3:00}{4:00}{5:00}.mes",
-                        datetimenow.Year, datetimenow.Month, datetimenow.Day, datetimenow.Hour, datetimenow.Minute, datetimenow.Second);
+                        loggeddata_datetime.Year, loggeddata_datetime.Month, loggeddata_datetime.Day, loggeddata_datetime.Hour, loggeddata_datetime.Minute, loggeddata_datetime.Second);
                 }
                 else
                 {
                     filename = string.Format("CSVLog_{0:0000}{1:00}{2:00}_{3:00}{4:00}{5:00}.csv",
-                        datetimenow.Year, datetimenow.Month, datetimenow.Day, datetimenow.Hour, datetimenow.Minute, datetimenow.Second);
+                        loggeddata_datetime.Year, loggeddata_datetime.Month, loggeddata_datetime.Day, loggeddata_datetime.Hour, loggeddata_datetime.Minute, loggeddata_datetime.Second);
                 }
                 m_loggeddata_export = dataform.export;
 
@@ -797,12 +796,12 @@ namespace ECULogger
                     arg.path = savefiledialog.FileName;
                     arg.ecuinfo = m_configfile.GetFirmwareName();
                     arg.laptimetable = m_configfile.GetLapTable();
-                    arg.year = datetimenow.Year;
-                    arg.month = datetimenow.Month;
-                    arg.day = datetimenow.Day;
-                    arg.hour = datetimenow.Hour;
-                    arg.minute = datetimenow.Minute;
-                    arg.sec = datetimenow.Second;
+                    arg.year = loggeddata_datetime.Year;
+                    arg.month = loggeddata_datetime.Month;
+                    arg.day = loggeddata_datetime.Day;
+                    arg.hour = loggeddata_datetime.Hour;
+                    arg.minute = loggeddata_datetime.Minute;
+                    arg.sec = loggeddata_datetime.Second;
 
                     //lock EcuTransfer
                     m_bDataTransferECU = true;
