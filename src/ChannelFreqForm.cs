@@ -66,9 +66,9 @@ namespace ECULogger
         }
 
         /// <summary>
-        /// This returns the interval value, for example 5 for 200 Hz, not a frequency.
+        /// This returns the interval value, for example 5 for 200 Hz.
         /// </summary>
-        public uint GetSelectedFrequency()
+        public uint GetSelectedInterval()
         {
             return logginginterval;
         }

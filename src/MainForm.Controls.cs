@@ -99,7 +99,6 @@ namespace ECULogger
                 // mark selected channel as trigger channel ...
                 for (int i = 0; i < m_configfile.GetNrOfChannels(); i++)
                 {
-                    CConfigurationFile.channelinfo_t chinfo = m_configfile.GetChannel(i);
                     // Only the channel whose index equals the combo selection is passed on. A
                     // selection of -1 matches none, and the config is left unchanged.
                     if (i == cmbTriggerChannel.SelectedIndex)
@@ -218,8 +217,8 @@ namespace ECULogger
                 {
                     // maxperrate is passed along so the config can enforce the per-rate cap
                     // that the dialog shows as flags.
-                    m_configfile.UpdateSelectedChannelLoggingSpeed(listItem.Index, dlgFreqForm.GetSelectedFrequency(), maxperrate);
-                    logDebugMsg(String.Format("channel {0} changed interval to: {1} msec", ch.channelName, dlgFreqForm.GetSelectedFrequency()));
+                    m_configfile.UpdateSelectedChannelLoggingSpeed(listItem.Index, dlgFreqForm.GetSelectedInterval(), maxperrate);
+                    logDebugMsg(String.Format("channel {0} changed interval to: {1} msec", ch.channelName, dlgFreqForm.GetSelectedInterval()));
                 }
                 dlgFreqForm.Dispose();
                 // This runs even when the dialog is cancelled, so the displayed rates are
@@ -241,8 +240,8 @@ namespace ECULogger
                 dlgFreqForm.StartPosition = FormStartPosition.CenterParent;
                 if (dlgFreqForm.ShowDialog(this) == DialogResult.OK)
                 {
-                    m_configfile.UpdateOffsetCorrChannelLoggingSpeed(listItem.Index, dlgFreqForm.GetSelectedFrequency(), maxperrate);
-                    logDebugMsg(String.Format("channel {0} changed interval to: {1} msec", ch.channelName, dlgFreqForm.GetSelectedFrequency()));
+                    m_configfile.UpdateOffsetCorrChannelLoggingSpeed(listItem.Index, dlgFreqForm.GetSelectedInterval(), maxperrate);
+                    logDebugMsg(String.Format("channel {0} changed interval to: {1} msec", ch.channelName, dlgFreqForm.GetSelectedInterval()));
                 }
                 dlgFreqForm.Dispose();
                 UpdateGUIloggingSpeed(true);
@@ -422,14 +421,14 @@ namespace ECULogger
         }
         private void ClickedBtnGoToDumpFolder(object sender, EventArgs e)
         {
-            string tempPath = m_usersettings.getStoragePathDumpFile();
+            string dumpPath = m_usersettings.getStoragePathDumpFile();
             // A missing folder does nothing, with no message. The path is passed to explorer
             // unquoted, so a path with spaces may not open as intended.
-            if (Directory.Exists(tempPath))
+            if (Directory.Exists(dumpPath))
             {
                 var psi = new ProcessStartInfo()
                 {
-                    Arguments = tempPath,
+                    Arguments = dumpPath,
                     FileName = "explorer.exe"
                 };
                 Process.Start(psi);
