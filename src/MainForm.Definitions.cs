@@ -117,7 +117,7 @@ namespace ECULogger
 		// to a new address when the ECU is loaded. The exception to this are the following:
 		// - statictable_address : value is set by user or when CalDeveloper macro is launched on excel spreadsheet
 		// - ecutype : value is set by user or by token search in firmware header
-		// - clearlogger_states_buffer : this buffer can't be changed without modifying the EcuFlash source code.
+		// - clearlogger_states : this buffer can't be changed without modifying the EcuFlash source code.
 		// - runlogger_states : must be changed only when using "trigger mode"
 		// Remember to update the address values when changing the current rom.
 		/*******************************************************************************************************************************/
@@ -128,7 +128,7 @@ namespace ECULogger
 		/// </summary>
 		static uint clearlogger_address = 0xFFFFFFFF; // address of the function clearlogger()
 		static uint stoplogger_address = 0xFFFFFFFF; // address of the function stoplogger()
-		static uint runstate_address = 0xFFFFFFFF; // address of the function runFuelMap()
+		static uint runstate_address = 0xFFFFFFFF; // address of the logger run state
 		static uint configsetup_address = 0xFFFFFFFF; // address of the device configuration structure in logger.ram (fw V1.36 or newer)
 		static uint channelinfo_address = 0xFFFFFFFF; // address of the channels decription structure in logger.ram (fw V1.43 or newer)
 		static uint datastart_address = 0xFFFFFFFF; // address of the logger data start in logger.ram  (fw V1.36 or newer)
@@ -141,17 +141,15 @@ namespace ECULogger
 		/// </summary>
 		static ecutype_t? device_ecutype; // ecutype extracted directly from the ECU block 0 of the loaded firmware
 		/// <summary>
-		/// Each entry is one step of the erase sequence, consumed in order through
-		/// clearlogger_states_index. Changing the length or values changes what is sent at each
-		/// step.
+		/// The last five clear-logger states polled from the ECU, a ring stepped through by
+		/// clearlogger_states_index.
 		/// </summary>
 		static byte[] clearlogger_states = { 2, 2, 0, 0, 0 };
 		static int clearlogger_states_index = 0; // initialize the clearlogger counter to first state. This changes progressively
 		/// <summary>
-		/// -1 means no clearlogger call is pending. Any other value blocks a new call until the
-		/// previous one has finished.
+		/// The state that all five polled clear-logger states agree on, or -1 while they differ.
 		/// </summary>
-		static int clearlogger_filtered = -1; // refresh variable. This is to ensure that no new clearlogger calls are launched until the previous is completed
+		static int clearlogger_filtered = -1;
 		/// <summary>
 		/// Starts at -1 so the first real percentage always differs from prev_percentage_erased.
 		/// </summary>
@@ -159,16 +157,15 @@ namespace ECULogger
 		static int prev_percentage_erased = -1; // Used for calculating erase progress bar in percentage.
 
 		/// <summary>
-		/// Each entry is one step of the run sequence, stepped through by runlogger_states_index.
-		/// It shares the five-step shape of clearlogger_states.
+		/// The last five run states polled from the ECU, a ring stepped through by
+		/// runlogger_states_index, as clearlogger_states.
 		/// </summary>
 		static byte[] runlogger_states = { 0, 0, 0, 1, 1 };
 		static int runlogger_states_index = 0; // initialize the runlogger counter to first state. This changes progressively
 		/// <summary>
-		/// -1 means no runlogger call is pending, and new calls stay blocked until it returns to
-		/// that state.
+		/// The run state that all five polled run states agree on, or -1 while they differ.
 		/// </summary>
-		static int runlogger_filtered = -1; // refresh variable. This is to ensure that no new runlogger calls are launched until the previous is completed
+		static int runlogger_filtered = -1;
 		static int logger_framesize = -1; // used internally for calculating the logging frequency
 		static int logger_frametime = -1; // used internally for calculating the logging frequency
 		static int logger_usedmemory = -1; // used for knowing used memory and calculate approximated remaining logging time
@@ -191,7 +188,7 @@ namespace ECULogger
 		/*******************************************************************************************************************************/
 		// Header Column HDITEM struct. Used to change single header cell
 		/*******************************************************************************************************************************/
-		public struct HDITEM // Helper for changing the datagridView column Header
+		public struct HDITEM // Helper for changing the list view column Header
 		{
 			/// <summary>
 			/// Bit flags set here choose which of the following fields the receiver reads; the
