@@ -264,7 +264,7 @@ namespace ECULogger
         private static int RateIndex(uint interval)
         {
             int rate = 0;
-            while (rate < 7 && interval >= c_intervals[rate + 1])
+            while (rate < c_intervals.Length - 1 && interval >= c_intervals[rate + 1])
             {
                 rate++;
             }

@@ -306,7 +306,7 @@ namespace ECULogger
 
         public int GetRealTimeChannelCount()
         {
-            return m_rtFreqCounters == null ? 0 : m_rtFreqCounters.Sum(c => (int)c);
+            return m_rtFreqCounters == null ? 0 : m_rtFreqCounters.Sum(c => c);
         }
 
         /// <summary>
