@@ -126,10 +126,10 @@ namespace CommServerStandIn
         /// </summary>
         private string Answer(string line)
         {
-            string[] p = line.Split(' ');
+            string[] words = line.Split(' ');
             try
             {
-                switch (p[0])
+                switch (words[0])
                 {
                     case "HELLO": return "OK " + Folder;
                     case "INTERFACE": return InterfaceOn ? "OK 1" : "OK 0";
@@ -143,11 +143,11 @@ namespace CommServerStandIn
                     case "READ":
                     case "WRITE":
                         // nothing answers on CAN without the interface, the ECU or the right id
-                        if (!InterfaceOn || !EcuOn || int.Parse(p[1]) != EcuCanId)
+                        if (!InterfaceOn || !EcuOn || int.Parse(words[1]) != EcuCanId)
                             return "NOECU";
                         lock (Memory)
-                            return p[0] == "TABLE" ? string.Format("OK {0:X8}", TableAddress) : p[0] == "READ" ? Read(p) : Write(p);
-                    default: return "ERR unknown command " + p[0];
+                            return words[0] == "TABLE" ? string.Format("OK {0:X8}", TableAddress) : words[0] == "READ" ? Read(words) : Write(words);
+                    default: return "ERR unknown command " + words[0];
                 }
             }
             catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException || ex is OverflowException || ex is ArgumentException)
@@ -156,24 +156,24 @@ namespace CommServerStandIn
             }
         }
 
-        private string Read(string[] p)
+        private string Read(string[] words)
         {
-            uint address = uint.Parse(p[2], NumberStyles.HexNumber);
-            int length = int.Parse(p[3]);
+            uint address = uint.Parse(words[2], NumberStyles.HexNumber);
+            int length = int.Parse(words[3]);
             if (address + (ulong)length > (ulong)Memory.Length)
                 return "ERR address out of range";
             return "OK " + BitConverter.ToString(Memory, (int)address, length).Replace("-", "");
         }
 
-        private string Write(string[] p)
+        private string Write(string[] words)
         {
-            uint address = uint.Parse(p[2], NumberStyles.HexNumber);
-            int length = p[3].Length / 2;
+            uint address = uint.Parse(words[2], NumberStyles.HexNumber);
+            int length = words[3].Length / 2;
             // like the firmware, it acknowledges and drops a write outside its memory
             if (address + (ulong)length > (ulong)Memory.Length)
                 return "OK";
             for (int i = 0; i < length; i++)
-                Memory[address + i] = byte.Parse(p[3].Substring(2 * i, 2), NumberStyles.HexNumber);
+                Memory[address + i] = byte.Parse(words[3].Substring(2 * i, 2), NumberStyles.HexNumber);
 
             // the firmware's reactions: the stop command sets the run state, a clear command 1
             // empties the log and reports the erase done

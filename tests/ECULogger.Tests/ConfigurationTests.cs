@@ -8,7 +8,7 @@ namespace ECULogger.Tests
 {
     public class ConfigurationTests
     {
-        // sample database channels (shared facts): name, table index, size, typical interval
+        // sample database channels (Databases/SampleLogger.xml): name, table index, size, typical interval
         static CDeviceXML.Channel_t DbChannel(string name, uint tabadr, byte size, uint interval, channeltype_t type = channeltype_t.decimalunsigned)
         {
             return new CDeviceXML.Channel_t
